@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TrialTimeoutOneTimeChecker : MonoBehaviour {
+
+    void Start () {
+        // Runs once, when this component starts.
+        TrialManager.Instance.CheckForTimeout();
+    }
+
+}
