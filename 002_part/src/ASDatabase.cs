@@ -138,7 +138,7 @@ public class ASDatabase {
                 songByID = new SQLiteQuery(db, "SELECT * FROM songs WHERE songid=?");
             }
 
-            songByID.Bind(UnityEngine.Random.Range(0, numSongs));
+            songByID.Bind(UnityEngine.Random.Range(1, numSongs + 1));
             if (songByID.Step()) {
                 if (songByID.IsNULL("path") == false) {
                     string pathToSong = songByID.GetString("path");
@@ -199,7 +199,7 @@ public class ASDatabase {
                 songInsert.Bind(theLowerCaseSongName);
                 songInsert.Bind(theArtistId);
                 songInsert.Bind(Mathf.RoundToInt(theSong.DurationSeconds));
-                songInsert.Bind(theSong.Path.ToLower());
+                songInsert.Bind(theSong.Path);
                 songInsert.Step();
                 songInsert.Reset();
                 theSongID = (int)db.LastInsertRowId();

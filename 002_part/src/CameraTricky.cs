@@ -270,7 +270,7 @@ public class CameraTricky : MonoBehaviour
 		
 		bExtremeSteep = true;
 		
-		bTricky = ( Game.Instance.mode == Game.Modes.Freeride || Game.Instance.mode == Game.Modes.Visualizer );
+		bTricky = ( Game.Instance.mode == Game.Modes.Tricky || Game.Instance.mode == Game.Modes.Visualizer );
 		bMulti = ( Game.Instance.playerCount > 1 );
 		isElite = ( Game.Instance.GetLeague() == Game.Leagues.Elite );
 		

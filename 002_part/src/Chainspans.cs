@@ -1,5 +1,5 @@
 using UnityEngine;
-using SongSync;
+using static SongSync;
 using AssemblyCSharp;
 
 [RequireComponent(typeof(MeshFilter))]

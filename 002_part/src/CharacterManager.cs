@@ -268,7 +268,7 @@ public class CharacterManager {
         multiLane = false;
 
 
-        if (league == Game.Leagues.Noob) // Why Noob? It doesn't need to be pretty. It just needs to work.
+        if (league == Game.Leagues.MonoClassic)
         {
             switch (charID)
             {

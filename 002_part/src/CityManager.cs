@@ -1,9 +1,9 @@
 using UnityEngine;
 using System;
-using SongSync;
+using static SongSync;
 using System.Collections.Generic;
 using System.Linq;
-using TrackServer;
+using static TrackServer;
 
 
 /// <summary>

@@ -9,7 +9,7 @@ using FarseerPhysics.DebugView;
 /// <summary>
 /// Sends whatever body touches this one back to RespawnPosition and stops its motion.
 /// </summary>
-public class FsRespawner : MonoBehaviour {
+public class FSRespawner : MonoBehaviour {
     public Transform RespawnPosition;
     private FSBody _body;
 

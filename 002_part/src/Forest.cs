@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using SimpleJSON;
-using SceneManager;
+using static SceneManager;
 
 /// <summary>
 /// Keeps a fixed pool of numrendered scenery objects and moves hidden or far-behind ones ahead of

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using SimpleJSON;
-using SceneManager;
+using static SceneManager;
 
 public class FuckingGarbageCollector : MonoBehaviour
 {

@@ -361,7 +361,7 @@ public class Puzzle : MonoBehaviour
                 else if (cells[x, y + 1].colorID == 5)
                 //if the cell above is a stone, combine with that stone instead of lowering.
                 {
-                    if (CharacterManager.Instance.greyBlockMode != CharacterManager.GREYBLOCKMODE.none)
+                    if (CharacterManager.Instance.greyBlockMode != CharacterManager.GREYBLOCKMODE.stayingrid)
                     {
                         if (CharacterManager.Instance.greyBlockMode == CharacterManager.GREYBLOCKMODE.deletesingle)
                         {
@@ -641,7 +641,7 @@ public class Puzzle : MonoBehaviour
         }
 
         //Added stone handling because we need it before hard mode
-        if (colorID == 5 && CharacterManager.Instance.greyBlockMode != CharacterManager.GREYBLOCKMODE.none)
+        if (colorID == 5 && CharacterManager.Instance.greyBlockMode != CharacterManager.GREYBLOCKMODE.stayingrid)
         {
             if (CharacterManager.Instance.greyBlockMode == CharacterManager.GREYBLOCKMODE.deleteall)
             {

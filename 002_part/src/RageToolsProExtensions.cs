@@ -32,4 +32,11 @@ internal static class RageToolsProExtensions
 		}
 		return null;
 	}
+
+	public static void SmartDestroy( this Object obj )
+	{
+		if ( obj == null ) return;
+		if ( Application.isPlaying ) Object.Destroy( obj );
+		else Object.DestroyImmediate( obj );
+	}
 }

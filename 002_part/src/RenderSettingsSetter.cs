@@ -39,7 +39,7 @@ public class RenderSettingsSetter : MonoBehaviour {
 	void Update () {
 		if (!hasStarted) return;
 		
-		if (allowJumpFogEffect && Game.Instance.skin == Game.Skins.Default) {
+		if (allowJumpFogEffect && Game.Instance.skin == Game.Skins.Black) {
 			if (surfer.isJumping) {
 				// The fog mode and colour switch only on a jump frame after one second in the air
 				// that follows a frame of not jumping.

@@ -395,7 +395,7 @@ public class Surfer : MonoBehaviour, IAttachToHighwayPostUpdater
 
     public void OnTrafficCollected(int type, int lane, Vector3 pos)
     {
-        if (Game.Instance.mode != Game.Modes.PLAY) {
+        if (Game.Instance.mode != Game.Modes.Tricky) {
             return;
         }
         if (type != 6) {
@@ -771,7 +771,7 @@ public class Surfer : MonoBehaviour, IAttachToHighwayPostUpdater
             secondsSinceLanded += Time.deltaTime;
             vel = FlightPathCalculator.Instance.GetCurrentYVel(Highway.Instance.rings, highwayParent.playhead);
             worldHeight = highwayy;
-            if (Game.Instance.mode == Game.Modes.PLAY && !bQuickFlipping) {
+            if (Game.Instance.mode == Game.Modes.Tricky && !bQuickFlipping) {
                 float minWakeHeight = 0f;
                 // After landing, the extra wake height falls off at 15 units per second and never
                 // below zero, so the rider settles instead of snapping down.

@@ -147,13 +147,13 @@ public class ToggleByMode : MonoBehaviour
 	
 		switch (toggleType) {
 		case ToggleType.JumpEnable:
-			if (Game.Instance.mode == Game.Modes.Jump) {
+			if (Game.Instance.mode == Game.Modes.Tricky) {
 				RecursivelyEnable (gameObject, true);
 			}
 			break;
 
 		case ToggleType.JumpDisable:
-			if (Game.Instance.mode == Game.Modes.Jump) {
+			if (Game.Instance.mode == Game.Modes.Tricky) {
 				RecursivelyEnable (gameObject, false);
 			}
 			break;
@@ -344,7 +344,7 @@ public class ToggleByMode : MonoBehaviour
 			break;
 		case ToggleType.NotCasualOrMono_Disable:
 			// Keeps the object only in Casual or Mono leagues.
-			if(Game.Instance.GetLeague () != Game.Leagues.Casual && Game.Instance.GetLeague() != Game.Leagues.Mono) {
+			if(Game.Instance.GetLeague () != Game.Leagues.Casual && Game.Instance.GetLeague() != Game.Leagues.MonoClassic) {
 				RecursivelyEnable(gameObject, false);
 			}
 			break;

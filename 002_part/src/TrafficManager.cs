@@ -120,9 +120,9 @@ public class TrafficManager : MonoBehaviour
 
         mPlayHead = new SongSync.HighwayPosition();
 
-        // Classic and Visualizer use tricky rules (grey type 5 blocks drawn as spikes, separate
+        // Tricky and Visualizer use tricky rules (grey type 5 blocks drawn as spikes, separate
         // hit widths). Elite turns this off except in Visualizer.
-        bTricky =(Game.Instance.mode==Game.Modes.Classic)||(Game.Instance.mode==Game.Modes.Visualizer);
+        bTricky =(Game.Instance.mode==Game.Modes.Tricky)||(Game.Instance.mode==Game.Modes.Visualizer);
 
         if (Game.Instance.GetLeague() == Game.Leagues.Elite && Game.Instance.mode != Game.Modes.Visualizer)
         {
@@ -744,7 +744,7 @@ public class TrafficManager : MonoBehaviour
                                     }
                                     else
                                     {
-                                        if (activeTraffic[i].special != TrafficGenerator.SpecialBlockType.Basic)
+                                        if (activeTraffic[i].special != TrafficGenerator.SpecialBlockType.None)
                                         {
                                             if(SpecialPurpose.instance.isScooping)
                                             {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using SongSync;
+using static SongSync;
 
 /// <summary>
 /// Drives a ring of trick HUDs: one is active per jump, and after a scored landing the next one

@@ -191,7 +191,7 @@ public class TunnelSprites : MonoBehaviour
         CancelInvoke();
     }
 
-    void OnHighwayBuilt_LateOne(SongSync.TrackServer.Node[] rings)
+    void OnHighwayBuilt_LateOne(TrackServer.Node[] rings)
     {
         this.rings = rings;
 		

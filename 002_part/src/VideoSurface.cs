@@ -10,7 +10,7 @@ public class VideoSurface : MonoBehaviour {
 	public void OnDisable()
 	{
 		// Frees the loaded movie whenever this object is disabled.
-		RageToolsExtension.SmartDestroy( (Object)movieTexture );
+		RageToolsProExtensions.SmartDestroy( (Object)movieTexture );
 	}
 	
     public void OnHoverChanged(bool isHovered)

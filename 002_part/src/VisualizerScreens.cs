@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LuaMods;
+using static LuaMods;
 
 public class VisualizerScreens : MonoBehaviour {
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 public class Game {
-    public enum VisualizerModes { Kaleid, Breaker };
+    public enum VisualizerModes { Kaleid, Breaker, FreeRide };
     public enum Skins { Black, White };
 
     public VisualizerModes visMode;
@@ -40,6 +40,7 @@ public class Game {
         Duel,
         Visualizer,
         NA,
+        EasyArcade,
     };
     Modes _mode = Modes.NA;
 
