@@ -1,0 +1,20 @@
+// Stand-in for the game engine's Behaviour (UnityEngine API): a component that can be enabled and disabled.
+
+namespace UnityEngine
+{
+	public class Behaviour : Component
+	{
+		internal bool isEnabled = true;
+		public bool enabled
+		{
+			get { return isEnabled; }
+			set
+			{
+				if (isEnabled == value) return;
+				isEnabled = value;
+				if (go != null && go.activeInHierarchy && awoken) Engine.Call(this, value ? "OnEnable" : "OnDisable");
+			}
+		}
+		internal bool started;
+	}
+}
