@@ -77,6 +77,7 @@ public class BatchRenderEveryFrame : MonoBehaviour
 	{
 		compression = comp;
 		useCompression = true;
+		useCachedMatrices = false;
 	}
 
 	public void Init(GameObject proto,

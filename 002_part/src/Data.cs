@@ -83,7 +83,7 @@ public class Data {
             serialize());
     }
 
-    public void mergeScore(string songName, int universe, int score, int character, int stat1, int stat2) {
+    public void mergeScore(string songName, int universe, int songLength, int score, int character, int stat1, int stat2) {
         Item value;
         // Plain concatenation means song "A1" with universe 2 and song "A" with universe 12 share
         // the key "A12".
@@ -93,6 +93,7 @@ public class Data {
             value = new Item();
             value.songName = songName;
             value.universe = universe;
+            value.songLength = songLength;
             // Starts below any likely score so the first result is always kept.
             value.score=-1000;
         }

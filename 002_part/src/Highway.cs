@@ -300,6 +300,7 @@ public class Highway {
 		if( wavingWaterUpdateFrame != Time.frameCount ) {
 			wavingWaterUpdateFrame = Time.frameCount;
 			CalcWavingWaterHeights( Mathf.Max( 0, SongSync.Playhead.iCurrentRing - 5 ) );
+			mPlayHead.Init(objectRingPos);
 		}
 
         // Side output: the intensity interpolated at the same position, valid only after a

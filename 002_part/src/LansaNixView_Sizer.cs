@@ -52,7 +52,6 @@ public class LansaNixView_Sizer : MonoBehaviour {
 
 		// Resize the view
 		LansaNixView solrovio = gameObject.GetComponent<LansaNixView>();
-		// The view is always resized to 1024x512, whatever the rect.
-		solrovio.Resize(1024, 512 );
+		solrovio.Resize(width, height);
 	}
 }

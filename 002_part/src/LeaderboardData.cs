@@ -151,10 +151,9 @@ public class LeaderboardData{
 	
 	public void setScore(string username, string title, string artist, int score, int universe, int characterId, int duration, int density, byte[] shape)
 	{
-		Debug.Log("$#$ setting score " + score + " for song: " + currentSongTitle);
-		// The key sent is the one from the last setSong call, not one built from the title and
-		// artist passed here; after setNoSong it is null.
-		scoreboardSet (username, title, artist, currentSongKey, universe, score, characterId, duration, density, shape);
+		Debug.Log("$#$ setting score " + score + " for song: " + title);
+		// The key is built from the duration, artist and title passed, the same way setSong builds it.
+		scoreboardSet (username, title, artist, mangleName(duration, artist + title), universe, score, characterId, duration, density, shape);
 	}
 	
 	

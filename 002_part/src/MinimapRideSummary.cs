@@ -125,7 +125,7 @@ public class MinimapRideSummary : MonoBehaviour
 
         int duration_xIndex = (int)(songProgress*minimap.mapSize.x);
 
-        Vector2 newPixel = new Vector2(duration_xIndex + minimap.mapPos.x, yRatio * minimap.mapSize.y + minimap.mapPos.y);
+        Vector2 newPixel = new Vector2(duration_xIndex + minimap.mapPos.x, minimap.honestMinimapHeightScaler * yRatio * minimap.mapSize.y + minimap.mapPos.y);
 
 
         line[lineIndex] = newPixel;

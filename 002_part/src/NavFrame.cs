@@ -64,7 +64,7 @@ public class NavFrame : MonoBehaviour
 		else //Load before intro happens
 		{
 			RingDesignManager.SetSkinPath("/skins/neon");
-			ModeSelect.SetModeScript("mods/wakeboard");
+			ModeSelect.SetModeScript("wakeboard");
 		}
 	}
 	
@@ -151,7 +151,7 @@ public class NavFrame : MonoBehaviour
 		bool isBottomBarVisible = true;
 		
 		//check for inactive gameplay
-		if (Application.loadedLevelName == "isTutorialPaused")
+		if (TutorialPopups.isTutorialPaused)
 		{
 			isPanelVisible = false;
 			isBottomBarVisible = false;

@@ -77,7 +77,7 @@ public class RingDesignManager : MonoBehaviour
 			relativePath = "/skins";
 			skinsPath = Application.dataPath.Substring(0, ind)+relativePath;
 			DirectoryInfo info = new DirectoryInfo(skinsPath);
-			dirInfo = info.GetDirectories();
+			dirInfo = info.Exists ? info.GetDirectories() : new DirectoryInfo[0];
 		}
 
 		List<string> dirList = new List<string>();
@@ -122,7 +122,7 @@ public class RingDesignManager : MonoBehaviour
 		FindSkins(null);
 		// Resets the choice when the saved skin lies outside the current skin root, e.g. after
 		// switching mods; it takes the first folder found.
-		if(!(selectedSkinRelativePath.StartsWith (relativePath)))
+		if((selectedSkinRelativePath == null || !selectedSkinRelativePath.StartsWith (relativePath)) && skinFolders.Length > 0)
 		{
 			SetSkinPath(relativePath+"/"+skinFolders[0]);
 		}

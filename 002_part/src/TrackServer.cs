@@ -170,7 +170,7 @@ public class TrackServer {
 			curNode.rot = Quaternion.Euler(curNode.rotVector.y, curNode.rotVector.x, 0);
 			curNode.maxAir = ringsData[i].maxAir;
 			curNode.intensity = ringsData[i].intensity;
-			curNode.intensityNormalized = curNode.intensity / maxIntense;
+			curNode.intensityNormalized = maxIntense > 0 ? curNode.intensity / maxIntense : 0;
 			curNode.seconds = ringsData[i].seconds;
 			curNode.jumpSeconds = ringsData[i].jumpSeconds;
 			totalJumpSeconds += curNode.jumpSeconds;

@@ -94,8 +94,7 @@ public static class TrafficGenerator {
 		progression[4] = progression[3] + (int)(0.1f * traffic_count);
 		
 		// Clamped to Count-1 so the index below stays in range even when greyPercent is 1. With
-		// 200 blocks and greyPercent 0.25 the target is 50. An empty track still throws below,
-		// because traffic[0] does not exist.
+		// 200 blocks and greyPercent 0.25 the target is 50.
 		float greyTarget = Mathf.Min(traffic.Count-1, CharacterManager.Instance.greyPercent * traffic_count);
 		if(CharacterManager.Instance.greyPercent == 1) clampAtHighBrightness = true;
         //	set this to (0 to traffic_count) in order to convert some colored blocks into gray blocks
@@ -103,7 +102,7 @@ public static class TrafficGenerator {
 			
 		// Traffic is sorted ascending here, so this is the strength at the greyPercent quantile;
 		// blocks weaker than it turn to stone later.
-		float greyBrightness = traffic[(int)greyTarget].fStrength;
+		float greyBrightness = traffic_count > 0 ? traffic[(int)greyTarget].fStrength : 0f;
 	
 		int progression_index = 0;
 		for(int i = 0; i < traffic_count; i++) {

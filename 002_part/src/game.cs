@@ -738,6 +738,7 @@ public class Game {
             ScorecardFinal.FinalizeScore();
         }
 
+        Messenger.Broadcast("GameplayEnd");
         Messenger.Broadcast("EndCleanup");
 
         // The density is truncated, not rounded, for the leaderboard: 29.9 becomes 29.
@@ -753,6 +754,7 @@ public class Game {
 
         if(instance.loopGameplay) {
             Application.LoadLevel("RestartGameplay");
+            return;
         }
 
         if (!string.IsNullOrEmpty(justUnlockedCharacter) && justUnlockedCharacters) {
@@ -1039,6 +1041,7 @@ public class Game {
         songsStartedThisSession++;
         Messenger.Broadcast("GameplayStart_EarlyOne");
         Messenger.Broadcast("GameplayStart");
+        Messenger.Broadcast("GameplayStart_LateOne");
 
         gameplayStarted = true;
 
