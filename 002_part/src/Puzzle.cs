@@ -353,7 +353,9 @@ public class Puzzle : MonoBehaviour
                     //move all blocks down by 1 row
                     if (cells[x, y + 1].colorID >= 0)
                     {
+                        bool[] ownCols = cells[x, y].colsTouched;
                         cells[x, y] = cells[x, y + 1];
+                        cells[x, y + 1].colsTouched = ownCols;
                         cells[x, y + 1].colorID = -1;
                         numLowered++;
                     }

@@ -204,7 +204,7 @@ public class Rail_MeshRepeater : MonoBehaviour {
 		}
 		
 		// give unused verts same value as the last one
-		newVert = vertices[vert-1];
+		newVert = vert > 0 ? vertices[vert-1] : rings[rings.Length-1].pos;
 		for (;vert<vertices.Length;vert++) {
 			vertices[vert] = newVert;
 		}

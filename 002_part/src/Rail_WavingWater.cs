@@ -33,11 +33,11 @@ public class Rail_WavingWater : MonoBehaviour {
 	
 	public float waveCompression = 0.65f;
 	
-	public Color color1 = new Color(0f/255f, 158/255f, 190/255f);
-	public Color color2 = new Color(18f/255f, 30f/255f, 181/255f);
+	public Color color1 = new Color(0f/255f, 158f/255f, 190f/255f);
+	public Color color2 = new Color(18f/255f, 30f/255f, 181f/255f);
 	
-	public Color color1Dark = new Color(0f/255f, 158/255f, 190/255f);
-	public Color color2Dark = new Color(18f/255f, 30f/255f, 181/255f);
+	public Color color1Dark = new Color(0f/255f, 158f/255f, 190f/255f);
+	public Color color2Dark = new Color(18f/255f, 30f/255f, 181f/255f);
 	
 	bool useJumpMarkers = true;
 	
@@ -464,7 +464,7 @@ public class Rail_WavingWater : MonoBehaviour {
 		}
 		
 		// give unused verts same value as the last one
-		Vector3 newVert2 = vertices[vert-1];
+		Vector3 newVert2 = vert > 0 ? vertices[vert-1] : rings[rings.Length-1].pos;
 		for (;vert<vertices.Length;vert++) {
 			vertices[vert] = newVert2;
 		}

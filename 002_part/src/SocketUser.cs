@@ -13,7 +13,8 @@ public class SocketUser : MonoBehaviour {
     void Start()
     {
         socket = new SocketConnector();
-        string con = socket.Connect("203.0.113.8", 8124);
+        System.Net.DnsEndPoint to = ServiceAddresses.MapHost("203.0.113.8", 8124);
+        string con = socket.Connect(to.Host, to.Port);
         Debug.Log("Socket connection attempt result: " + con);
         
         socket.Subscribe("testChannel");

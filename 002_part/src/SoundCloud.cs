@@ -98,7 +98,7 @@ public class SoundCloud
 		
 		view = webViewCamera.GetComponent<LansaNixView>();
 		
-		view.Page = "https://soundcloud.com/connect?client_id=YOUR_SOUNDCLOUD_CLIENT_ID&redirect_uri=qq%3A%2F%2Fq&scope=non-expiring&response_type=code_and_token&display=popup";
+		view.Page = ServiceAddresses.Map("https://soundcloud.com/connect?client_id=YOUR_SOUNDCLOUD_CLIENT_ID&redirect_uri=qq%3A%2F%2Fq&scope=non-expiring&response_type=code_and_token&display=popup");
 		
 		SoundCloudLoginCatcher loginCatcher = webViewCamera.GetComponent<SoundCloudLoginCatcher>();
 		// The token is stored and the whole folder tree is downloaded synchronously before the
@@ -274,12 +274,12 @@ public class SoundCloud
 		root.items = new List<Item>();
 
 		//get profile
-		JSONObject jme = new JSONObject (client.DownloadString ("https://api.soundcloud.com/me.json?oauth_token=" + token));
+		JSONObject jme = new JSONObject (client.DownloadString (ServiceAddresses.Map("https://api.soundcloud.com/me.json?oauth_token=") + token));
 
 		//for track in my tracks
 		if ((int)jme["track_count"].n > 0)
 		{
-			List<Item> trackItems = getTracks ("https://api.soundcloud.com/me/tracks.json?oauth_token=" + token);
+			List<Item> trackItems = getTracks (ServiceAddresses.Map("https://api.soundcloud.com/me/tracks.json?oauth_token=") + token);
 			Folder tracksFolder = new Folder();
 			tracksFolder.title = "Tracks";
 			tracksFolder.items = trackItems;
@@ -289,7 +289,7 @@ public class SoundCloud
 		//for folder in followed users
 		if ((int)jme["followings_count"].n > 0)
 		{
-			JSONObject jfollowings = new JSONObject (client.DownloadString ("https://api.soundcloud.com/me/followings.json?oauth_token=" + token));
+			JSONObject jfollowings = new JSONObject (client.DownloadString (ServiceAddresses.Map("https://api.soundcloud.com/me/followings.json?oauth_token=") + token));
 			List<Item> followingsItems = new List<Item>();
 			for (int i = 0; i < jfollowings.list.Count; i++)
 			{
@@ -309,7 +309,7 @@ public class SoundCloud
 				// final value.
 				int iFolder = i;
 				folder.populateItems = () => {
-					folder.items = getTracks ("https://api.soundcloud.com/users/" + jfollowings[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
+					folder.items = getTracks (ServiceAddresses.Map("https://api.soundcloud.com/users/") + jfollowings[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
 				};
 				followingsItems.Add (folder);
 			}
@@ -323,7 +323,7 @@ public class SoundCloud
 			}
 		}
 
-		JSONObject jgroups = new JSONObject (client.DownloadString ("https://api.soundcloud.com/users/" + jme["id"].n + "/groups.json?oauth_token=" + token));
+		JSONObject jgroups = new JSONObject (client.DownloadString (ServiceAddresses.Map("https://api.soundcloud.com/users/") + jme["id"].n + "/groups.json?oauth_token=" + token));
 		if (jgroups != null && jgroups.list.Count > 0)
 		{
 			List<Item> groupItems = new List<Item>();
@@ -337,7 +337,7 @@ public class SoundCloud
 
 				int iFolder = i;
 				folder.populateItems = () => {
-					folder.items = getTracks ("https://api.soundcloud.com/groups/" + jgroups[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
+					folder.items = getTracks (ServiceAddresses.Map("https://api.soundcloud.com/groups/") + jgroups[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
 				};
 				groupItems.Add (folder);
 			}
@@ -352,7 +352,7 @@ public class SoundCloud
 		}
 
 		//get activities feed for anything that wasn't covered from above
-		JSONObject jstream = new JSONObject (client.DownloadString ("https://api.soundcloud.com/me/activities.json?oauth_token=" + token));
+		JSONObject jstream = new JSONObject (client.DownloadString (ServiceAddresses.Map("https://api.soundcloud.com/me/activities.json?oauth_token=") + token));
 		if (jstream != null && jstream.list.Count > 0)
 		{
 			// Only the first field of the activities response is walked as the list of entries.

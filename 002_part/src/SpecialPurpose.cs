@@ -129,6 +129,7 @@ public class SpecialPurpose : MonoBehaviour {
 						direction = -1;
 					}
 					transitionBlocks.Launch(7, direction, direction, 0, new Vector3(surfer.strafe, 0.4f, 0), false);
+					scoopOccupant = TrafficGenerator.SpecialBlockType.None;
 		    	}
 			}
 		}

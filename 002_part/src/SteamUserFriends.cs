@@ -167,7 +167,7 @@ public class SteamUserFriends : MonoBehaviour {
 		form.AddField( "steamticket", hexTicket, System.Text.Encoding.UTF8 );
 		form.AddField( "steamfriends", GetFriendsCSV(), System.Text.Encoding.UTF8 );
 		
-		string path = "https://game-backend.example/as/airgame_steamAuthenticate.php";
+		string path = ServiceAddresses.Map("https://game-backend.example/as/airgame_steamAuthenticate.php");
 		
 		WWW www = new WWW( path, form );
 		

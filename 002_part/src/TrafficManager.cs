@@ -270,7 +270,8 @@ public class TrafficManager : MonoBehaviour
                         }
                     }
                     // The block at zoneEnd is kept because the range excludes lastIndexToRemove.
-                    blockList.RemoveRange(firstIndexToRemove, lastIndexToRemove - firstIndexToRemove);
+                    if(lastIndexToRemove < 0) lastIndexToRemove = blockList.Count;
+                    if(firstIndexToRemove >= 0) blockList.RemoveRange(firstIndexToRemove, lastIndexToRemove - firstIndexToRemove);
                 }
             }
             allTraffic = blockList.ToArray();
@@ -320,7 +321,7 @@ public class TrafficManager : MonoBehaviour
                         if(blockList[j].impactNode > trailStart)
                         {
                             int k = j;
-                            while(blockList[k].impactNode <= trailEnd + 2)
+                            while(k < blockList.Count && blockList[k].impactNode <= trailEnd + 2)
                             {
                                 ++k;
                             }

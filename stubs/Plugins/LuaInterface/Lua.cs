@@ -8,6 +8,9 @@ namespace LuaInterface
 {
 	public class Lua : IDisposable
 	{
+		// MoonSharp would pick its engine script loader on seeing an assembly named UnityEngine; files are plain here.
+		static Lua() { Script.DefaultOptions.ScriptLoader = new MoonSharp.Interpreter.Loaders.FileSystemScriptLoader(); }
+
 		readonly Script script = new Script(CoreModules.Preset_Complete);
 
 		// Globals by name; "a.b.c" walks nested tables.

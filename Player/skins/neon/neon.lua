@@ -1,0 +1,1 @@
+-- Neon: the default skin; it keeps the built-in look and changes nothing.
