@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
@@ -10,6 +11,7 @@ using System.IO;
 public class Loader : MonoBehaviour
 {
 	public static Loader instance = null;
+	readonly HashSet<string> watched = new HashSet<string>();
 
 	private void Awake()
 	{
@@ -28,6 +30,7 @@ public class Loader : MonoBehaviour
 	public void AsyncLoadTextureInto(string path, GameObject notify, Material material, string property = null,
 	                                 TextureWrapMode wrap = TextureWrapMode.Repeat, bool mipmap = true, FilterMode filter = FilterMode.Bilinear)
 	{
+		Watch(path, property, null, material, null);
 		StartCoroutine(LoadTexture(path, notify, material, property, wrap, mipmap, filter));
 	}
 
@@ -37,6 +40,7 @@ public class Loader : MonoBehaviour
 	/// </summary>
 	public void AsyncLoadMeshInto(string path, MeshFilter meshFilter, GameObject notify, string message, bool useSharedMesh)
 	{
+		Watch(path, null, meshFilter != null ? meshFilter.gameObject : null, null, message);
 		StartCoroutine(LoadMesh(path, meshFilter, notify, message, useSharedMesh));
 	}
 
@@ -95,6 +99,15 @@ public class Loader : MonoBehaviour
 		{
 			target.SendMessage(message, mesh, SendMessageOptions.DontRequireReceiver);
 		}
+	}
+
+	// The first load of a file starts its hot-reload watch (Loader_Hotload reloads it while the code editor is open).
+	void Watch(string path, string property, GameObject go, Material material, string message)
+	{
+		if (!watched.Add(path)) return;
+		Loader_Hotload hotload = GetComponent<Loader_Hotload>();
+		if (hotload == null) hotload = gameObject.AddComponent<Loader_Hotload>();
+		hotload.WatchFileChanges(path, property, go, material, message);
 	}
 
 	// Local paths become file:// addresses; http and file addresses pass unchanged.
