@@ -179,8 +179,8 @@ public class CharacterManager {
 		trickTimeScalers[2] = 1.0f;
 		trickTimeScalers[3] = 1.0f;
 
-		// The default setup is Pro league, character 0.
-		SetCharacter(Game.Leagues.Pro, 0);
+		// The default setup is character 0 of the league Game holds (Pro unless one was chosen).
+		SetCharacter(Game.Instance.GetLeague(), 0);
 	}
 		
 	

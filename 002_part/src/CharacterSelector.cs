@@ -255,11 +255,13 @@ public class CharacterSelector : MonoBehaviour
 
 			if(currentMenu == 0)
 			{
-				// Row 1 sets no league.
 				switch(hoveredRow)
 				{
 					case 0:
 						Game.Instance.SetLeague(Game.Leagues.Casual);
+						break;
+					case 1:
+						Game.Instance.SetLeague(Game.Leagues.Pro);
 						break;
 					case 2:
 						Game.Instance.SetLeague(Game.Leagues.Elite);

@@ -245,6 +245,7 @@ public class Puzzle : MonoBehaviour
     void OnBlocksInARowUpdate(int count)
     {
         blocksInARow = count;
+        Messenger<float>.Broadcast("TrickMultiplierChanged", GetTrickMultiplier(), MessengerMode.DONT_REQUIRE_LISTENER);
     }
 
     void OnScoreMultiplierAttained(float multiplier)
@@ -918,6 +919,7 @@ public class Puzzle : MonoBehaviour
                 }
             }
         }
+        Messenger<float>.Broadcast("TrickMultiplierChanged", GetTrickMultiplier(), MessengerMode.DONT_REQUIRE_LISTENER);
         return _numMatchedCells;
     }
 

@@ -14,6 +14,9 @@ public class SongSelector : MonoBehaviour
 	public GameObject prefab_ListItem;
 
 	static readonly string[] songExtensions = { ".wav", ".ogg", ".mp3" };
+	// The music service's folder tree, entered from the music folder; kept signed in for the session.
+	public static SoundCloud soundCloud = new SoundCloud();
+	static readonly string scRoot = "sc:" + Path.DirectorySeparatorChar;
 	List<string> history = new List<string>();
 	// Full paths of the listed folders and files; null stands for the random library song.
 	List<string> entries = new List<string>();
@@ -38,12 +41,23 @@ public class SongSelector : MonoBehaviour
 		if (history.Count == 1)
 		{
 			entries.Add(null);
+			entries.Add(scRoot);
 		}
-		List<string> dirs = new List<string>(Directory.GetDirectories(dir));
+		List<string> dirs = new List<string>();
 		List<string> files = new List<string>();
-		foreach (string f in Directory.GetFiles(dir))
+		if (dir.StartsWith(scRoot))
 		{
-			if (Array.IndexOf(songExtensions, Path.GetExtension(f).ToLowerInvariant()) >= 0) files.Add(f);
+			soundCloud.getFolder(dir, dirs, files);
+			dirs = dirs.ConvertAll(d => dir + d + Path.DirectorySeparatorChar);
+			files = files.ConvertAll(t => dir + t);
+		}
+		else
+		{
+			dirs.AddRange(Directory.GetDirectories(dir));
+			foreach (string f in Directory.GetFiles(dir))
+			{
+				if (Array.IndexOf(songExtensions, Path.GetExtension(f).ToLowerInvariant()) >= 0) files.Add(f);
+			}
 		}
 		dirs.Sort(StringComparer.OrdinalIgnoreCase);
 		files.Sort(StringComparer.OrdinalIgnoreCase);
@@ -54,7 +68,7 @@ public class SongSelector : MonoBehaviour
 		foreach (string e in entries)
 		{
 			IUIListObject item = scrollList.CreateItem(prefab_ListItem);
-			item.Text = e == null ? "Random song from your library" : Directory.Exists(e) ? Path.GetFileName(e) + "/" : Path.GetFileName(e);
+			item.Text = e == null ? "Random song from your library" : e == scRoot ? "SoundCloud/" : IsFolder(e) ? Path.GetFileName(e.TrimEnd(Path.DirectorySeparatorChar)) + "/" : Path.GetFileName(e);
 			item.AddValueChangedDelegate(UIGlobals.Instance.ListItemClickedDelegate);
 		}
 	}
@@ -69,13 +83,18 @@ public class SongSelector : MonoBehaviour
 			return;
 		}
 		string e = entries[index];
-		if (e != null && Directory.Exists(e))
+		if (e == scRoot && !soundCloud.getLoggedIn())
+		{
+			soundCloud.login(() => { soundCloud.hideLoginWindow(); history.Add(e); Fill(); }, () => { soundCloud.hideLoginWindow(); Debug.LogError("SongSelector: SoundCloud login failed"); });
+			return;
+		}
+		if (IsFolder(e))
 		{
 			history.Add(e);
 			Fill();
 			return;
 		}
-		Song song = e == null ? ASDatabase.instance.GetRandomSong() : Music.Instance.GetSongWithMetaData(e);
+		Song song = e == null ? ASDatabase.instance.GetRandomSong() : GetSong(e);
 		if (song == null)
 		{
 			Debug.LogError("SongSelector: the song library is empty");
@@ -96,9 +115,20 @@ public class SongSelector : MonoBehaviour
 		Playlist.Add(song);
 		for (int i = index + 1; e != null && i < entries.Count; i++)
 		{
-			Playlist.Add(Music.Instance.GetSongWithMetaData(entries[i]));
+			Playlist.Add(GetSong(entries[i]));
 		}
 		Music.Instance.SetCurrentSong(song);
+	}
+
+	// A music-service folder ends with the separator, so it needs no lookup.
+	static bool IsFolder(string e)
+	{
+		return e != null && (e.StartsWith(scRoot) ? e.EndsWith(Path.DirectorySeparatorChar) : Directory.Exists(e));
+	}
+
+	static Song GetSong(string e)
+	{
+		return e.StartsWith(scRoot) ? soundCloud.getSong(e) : Music.Instance.GetSongWithMetaData(e);
 	}
 
 	/// <summary>

@@ -82,8 +82,8 @@ public class SoundCloud
 	}
 
 	/// <summary>
-	/// Any earlier view is destroyed first so the camera holds one LansaNixView, which the login
-	/// catcher then finds.
+	/// Any earlier view and catcher are destroyed first so the camera holds one LansaNixView, which
+	/// the new login catcher then finds.
 	/// </summary>
 	public void login(System.Action loggedInCallback, System.Action failedLogInCallback)	
 	{
@@ -92,15 +92,15 @@ public class SoundCloud
 		LansaNixView view = webViewCamera.GetComponent<LansaNixView>();
 		if (view != null)
 			UnityEngine.Object.Destroy(view);
+		SoundCloudLoginCatcher loginCatcher = webViewCamera.GetComponent<SoundCloudLoginCatcher>();
+		if (loginCatcher != null)
+			UnityEngine.Object.Destroy(loginCatcher);
 
-		webViewCamera.AddComponent<LansaNixView> ();
-		webViewCamera.AddComponent<SoundCloudLoginCatcher> ();
-		
-		view = webViewCamera.GetComponent<LansaNixView>();
+		view = webViewCamera.AddComponent<LansaNixView> ();
+		loginCatcher = webViewCamera.AddComponent<SoundCloudLoginCatcher> ();
 		
 		view.Page = ServiceAddresses.Map("https://soundcloud.com/connect?client_id=YOUR_SOUNDCLOUD_CLIENT_ID&redirect_uri=qq%3A%2F%2Fq&scope=non-expiring&response_type=code_and_token&display=popup");
 		
-		SoundCloudLoginCatcher loginCatcher = webViewCamera.GetComponent<SoundCloudLoginCatcher>();
 		// The token is stored and the whole folder tree is downloaded synchronously before the
 		// caller's callback runs, so content is ready when it fires.
 		loginCatcher.loggedInCallback = (string token) => {
@@ -159,7 +159,7 @@ public class SoundCloud
 					{
 						print ("pooopulate");
 						folder.populateItems();
-						assert(currentFolder.items != null);
+						assert(folder.items != null);
 					}
 
 					subItemFound = true;
@@ -239,7 +239,7 @@ public class SoundCloud
 		if (j.HasField ("user") && j["user"].HasField("username"))
 			track.artist = chopQuotes (j["user"]["username"].ToString());
 
-		track.id = (int)j["id"].n;
+		track.id = (long)j["id"].n;
 		track.duration = (int)j["duration"].n;
 		// The token is appended so the stream address can be fetched without a separate sign-in.
 		track.url = chopQuotes (j["stream_url"].ToString()) + "?oauth_token=" + token;
@@ -309,7 +309,7 @@ public class SoundCloud
 				// final value.
 				int iFolder = i;
 				folder.populateItems = () => {
-					folder.items = getTracks (ServiceAddresses.Map("https://api.soundcloud.com/users/") + jfollowings[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
+					folder.items = getTracks (ServiceAddresses.Map("https://api.soundcloud.com/users/") + (long)jfollowings[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
 				};
 				followingsItems.Add (folder);
 			}
@@ -323,7 +323,7 @@ public class SoundCloud
 			}
 		}
 
-		JSONObject jgroups = new JSONObject (client.DownloadString (ServiceAddresses.Map("https://api.soundcloud.com/users/") + jme["id"].n + "/groups.json?oauth_token=" + token));
+		JSONObject jgroups = new JSONObject (client.DownloadString (ServiceAddresses.Map("https://api.soundcloud.com/users/") + (long)jme["id"].n + "/groups.json?oauth_token=" + token));
 		if (jgroups != null && jgroups.list.Count > 0)
 		{
 			List<Item> groupItems = new List<Item>();
@@ -337,7 +337,7 @@ public class SoundCloud
 
 				int iFolder = i;
 				folder.populateItems = () => {
-					folder.items = getTracks (ServiceAddresses.Map("https://api.soundcloud.com/groups/") + jgroups[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
+					folder.items = getTracks (ServiceAddresses.Map("https://api.soundcloud.com/groups/") + (long)jgroups[iFolder]["id"].n + "/tracks.json?oauth_token=" + token);
 				};
 				groupItems.Add (folder);
 			}

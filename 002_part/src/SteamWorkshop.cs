@@ -33,9 +33,9 @@ public class SteamWorkshop : MonoBehaviour
     while (totalPublishedFilesEnumerating < 0 || currentSelfPublishedEnumerationIndex < totalPublishedFilesEnumerating)
     {
       cloud.EnumerateUserPublishedFiles(currentSelfPublishedEnumerationIndex);
-      // Waits until CallbackEnumerateUserPublishedFiles advances the index. If that callback never
-      // arrives, or returns zero results, this loop never ends, since there is no timeout here.
-      while (currentSelfPublishedEnumerationIndex == prev_currentSelfPublishedEnumerationIndex)
+      // Waits until CallbackEnumerateUserPublishedFiles advances the index, or reports no items at
+      // all. If that callback never arrives, this loop never ends, since there is no timeout here.
+      while (currentSelfPublishedEnumerationIndex == prev_currentSelfPublishedEnumerationIndex && totalPublishedFilesEnumerating != 0)
       {
         yield return null;
       }
@@ -182,7 +182,7 @@ public class SteamWorkshop : MonoBehaviour
         }
 
         // write img
-        bool cloudWriteImgRet = cloud.Write(previewImageName, imgBytes);
+        bool cloudWriteImgRet = imgBytes != null && cloud.Write(previewImageName, imgBytes);
         Debug.Log("cloud.Write of preview image returned:" + cloudWriteImgRet + " image name was:" + previewImageName);
 
         publishFileResultContainer.ready = false;
@@ -446,7 +446,7 @@ public class SteamWorkshop : MonoBehaviour
     {
       cloud.EnumerateUserSubscribedFiles(currentSubscribedEnumerationIndex);
       float startSeconds = Time.realtimeSinceStartup;
-      while (!fugazi && currentSubscribedEnumerationIndex == prev_currentSuscribedEnumerationIndex)
+      while (!fugazi && currentSubscribedEnumerationIndex == prev_currentSuscribedEnumerationIndex && totalSubscribedFilesEnumerating != 0)
       {
         yield return null;
         float waitSeconds = Time.realtimeSinceStartup - startSeconds;

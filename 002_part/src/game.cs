@@ -933,8 +933,8 @@ public class Game {
             settings.puzzleLevel = 1;
             justUnlockedCharacters = true;
         }
-        if (ModeSelect.selectedModeScript.dir.Name.ToLower () == "air" && settings.trainingLevel <= 0) {
-            settings.trainingLevel = 1;
+        if (ModeSelect.selectedModeScript.dir.Name.ToLower () == "air" && !settings.seenAirAlerts) {
+            settings.seenAirAlerts = true;
             justUnlockedCharacters = true;
         }
 
