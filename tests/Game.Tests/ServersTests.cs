@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+public class ServersTests
+{
+	// Runs frames with a data folder whose addresses.txt sends the fixed address to the stand-in; returns the log.
+	static List<string> WithAddresses(string line, Func<bool> done)
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "servers_test_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "addresses.txt"), line + "\n");
+		string old = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
+		try
+		{
+			Engine.Reset();
+			for (int i = 0; i < 3000 && !done(); i++)
+			{
+				Engine.RunFrame();
+				Thread.Sleep(1);
+			}
+			return new List<string>(Engine.Log);
+		}
+		finally
+		{
+			Engine.Reset();
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", old);
+			Directory.Delete(folder, true);
+		}
+	}
+
+	[Fact]
+	public void SocketUserPostsComeBackThroughTheChannel()
+	{
+		ChannelServer server = ChannelServer.Start(0);
+		SocketUser user = null;
+		List<string> log = WithAddresses("tcp://203.0.113.8:8124 tcp://127.0.0.1:" + server.Port, () =>
+		{
+			if (user == null) user = new GameObject("socket").AddComponent<SocketUser>();
+			return Engine.Log.Contains("SOCKET--Receive: We jumped out of a building!");
+		});
+		server.Stop();
+		Assert.Contains("Socket connection attempt result: Connection Succeeded", log);
+		Assert.Contains("SOCKET--Receive: We jumped out of a building!", log);
+	}
+
+	[Fact]
+	public void SteamUserFriendsLogsInToTheBackendAndKeepsItsSession()
+	{
+		BackendServer backend = BackendServer.Start(0);
+		SteamUserFriends user = null;
+		string steamid = null;
+		WithAddresses("https://game-backend.example/ " + backend.BaseUrl, () =>
+		{
+			if (user == null) user = new GameObject("steam").AddComponent<SteamUserFriends>();
+			steamid = user.steamid.ToString();
+			return user.sessionToken != string.Empty;
+		});
+		backend.Stop();
+		Assert.NotEqual(string.Empty, user.sessionToken);
+		Assert.Equal(steamid, backend.SteamIdOf(user.sessionToken));
+	}
+}
