@@ -17,6 +17,10 @@ public class HelpOptions : Menu
 		setContents(stuff);
 	}
 	
+	public void nothing()
+	{
+	}
+
 	public void startSettings()
 	{
 		// The 1 is passed straight to startOtherMenu.

@@ -7,7 +7,7 @@ public class PauseScreenManager : Menu {
 
 	override public void Start() {
 		base.Start();
-		ButtonItem[] list = {new ButtonItem("Resume", "onBack")};
+		ButtonItem[] list = {new ButtonItem("Resume", "onBack"), new ButtonItem("Restart", "Restart"), new ButtonItem("To Title", "ToTitle"), new ButtonItem("Help & Options", "startHelpOptions")};
 
 		// Draws the pause menu on layer 31, above the regular gameplay layers.
 		drawLayer = 31;
@@ -82,7 +82,7 @@ public class PauseScreenManager : Menu {
 	}
 
 	public void startHelpOptions() {
-		startOtherMenu("HelpOptionsMenu", 4);
+		startOtherMenu("HelpOptionsMenu", 3);
 	}
 	
 }

@@ -71,6 +71,14 @@ public class SongSelector : MonoBehaviour
 			item.Text = e == null ? "Random song from your library" : e == scRoot ? "SoundCloud/" : IsFolder(e) ? Path.GetFileName(e.TrimEnd(Path.DirectorySeparatorChar)) + "/" : Path.GetFileName(e);
 			item.AddValueChangedDelegate(UIGlobals.Instance.ListItemClickedDelegate);
 		}
+		// The rows are linked in a ring for the gamepad and keyboard; the first row takes the focus.
+		for (int i = 0; i < entries.Count; i++)
+		{
+			UIGamepadCompass c = scrollList.GetItem(i).gameObject.GetComponent<UIGamepadCompass>();
+			c.nextUp = scrollList.GetItem((i + entries.Count - 1) % entries.Count).gameObject.GetComponent<UIGamepadCompass>();
+			c.nextDown = scrollList.GetItem((i + 1) % entries.Count).gameObject.GetComponent<UIGamepadCompass>();
+		}
+		if (entries.Count > 0) Game.Instance.startingHover = scrollList.GetItem(0).gameObject;
 	}
 
 	/// <summary>

@@ -221,5 +221,6 @@ public class UIGamepadCompass : MonoBehaviour
 	
 	public void OnHoverChange(bool hasFocus)
 	{
+		isHovered = hasFocus;
 	}
 }

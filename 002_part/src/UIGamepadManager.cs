@@ -563,9 +563,11 @@ private static UIGamepadManager s_Instance = null;
 			if( firstHoverObject == null )
 				firstHoverObject = focusObject;
 		}
-		UIGamepadCompass compass = focusObject.GetComponent<UIGamepadCompass>();
+		UIGamepadCompass compass = focusObject.GetComponent<UIGamepadCompass>() ?? focusObject.GetComponentInChildren<UIGamepadCompass>();
 		UIGamepadCompass passFocusTo = null;
-		if (compass != null)
+		if (compass == null)
+			return;
+		else
 		{
 		  	// The compass may redirect focus to another compass; the result is dereferenced below
 		  	// without a null check.
@@ -600,6 +602,8 @@ private static UIGamepadManager s_Instance = null;
 			uiControl.OnInput( ptr );
 		}
 		
+		if (prevActiveControl != null && prevActiveControl != uiControl)
+			RemoveHoverFrom(prevActiveControl);
 		activeControl = uiControl;
 		activeCompass = activeControl.gameObject.GetComponent<UIGamepadCompass>();
 

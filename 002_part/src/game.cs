@@ -211,6 +211,7 @@ public class Game {
             unlockedElite = System.BitConverter.ToBoolean (data,i);  i += 1;
             taughtMulticolorGrid = System.BitConverter.ToBoolean (data,i);  i += 1;
             taughtProPushCrash = System.BitConverter.ToBoolean (data,i);  i += 1;
+            if (unlockedPro) Game.Instance.UnlockAllTricks ();
         }
 
         public void save () {
@@ -299,9 +300,6 @@ public class Game {
         // Index 0 is never used, since trick ids start at 1, so valid ids are 1 to 4.
         trickUnlockStates = new bool[5];
         settings.reset ();
-        if (settings.unlockedPro) {
-            UnlockAllTricks ();
-        }
         Reset();
         Messenger.AddListener("SongEnded", OnSongEnded);
         Messenger.AddListener ("GameplayModeSet", OnGameplayModeSet);

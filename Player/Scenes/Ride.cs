@@ -1,0 +1,131 @@
+// The start's builders of the ride (GameplayTricky), its restart and its summary.
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using static Player.Build;
+
+namespace Player
+{
+	public static partial class Scenes
+	{
+		// Each object of the gameplay scene and the components it holds (components that find each other by GetComponent share one).
+		static readonly (string name, Type[] components)[] rideRigs =
+		{
+			("SceneManager", new[] { typeof(SceneManager), typeof(ScoreManager), typeof(LuaController), typeof(CodeEditor), typeof(SongLoader), typeof(TrickHUD_Manager), typeof(SoundEffectManager), typeof(LiveScoreboard), typeof(Flyups), typeof(BeatFlashes), typeof(VisualizerScreens), typeof(RideStatsRecorder) }),
+			("Rider/Surfer", new[] { typeof(Surfer), typeof(SurferTricks), typeof(AttachToHighway), typeof(SurferCollision), typeof(SurferAnimator), typeof(SurferCharacter), typeof(ArmMover), typeof(LegMover), typeof(SpecialPurpose), typeof(Toggle_OnJumpLand) }),
+			("Rider/Vehicle", new[] { typeof(Vehicle), typeof(AttachToHighway), typeof(Rooster), typeof(Thruster), typeof(TronTrail) }),
+			("SurferWake", new[] { typeof(WakeWaves) }),
+			("Boat", new[] { typeof(Boat), typeof(AttachToHighway_ManualUpdate), typeof(Rope_SpheresSlack) }),
+			("BoatWake", new[] { typeof(WakeWaves) }),
+			("Camera", new[] { typeof(Camera), typeof(CameraTricky), typeof(AttachToHighway_NoRotation), typeof(MotionBlurAmountSetter) }),
+			("Puzzle", new[] { typeof(Puzzle), typeof(PuzzleRenderer), typeof(PuzzleTransitionBlocks), typeof(BlockStash), typeof(SetMaterialRenderQueue) }),
+			("Traffic", new[] { typeof(TrafficManager), typeof(TrafficXInARow) }),
+			("TrickHUD", new[] { typeof(TrickHUD) }),
+			("FlightPlan", new[] { typeof(FlightPlan), typeof(FlightTargets) }),
+			("Water", new[] { typeof(WaterSurface), typeof(WavingWaterHeightEarlyCaller) }),
+			("WaterCubes", new[] { typeof(WaterSurfaceCubes) }),
+			("WaterRolling", new[] { typeof(WaterSurfaceRolling), typeof(WaterSurfaceRollingColorShift) }),
+			("Rail", new[] { typeof(Rail) }),
+			("RailRepeater", new[] { typeof(Rail_MeshRepeater) }),
+			("RailScripted", new[] { typeof(Rail_Scripted) }),
+			("RailWavingWater", new[] { typeof(Rail_WavingWater) }),
+			("RailJump", new[] { typeof(RailJump) }),
+			("JumpRamps", new[] { typeof(JumpRamps), typeof(JumpCloud) }),
+			("LaneLines", new[] { typeof(LaneLines) }),
+			("Chainspans", new[] { typeof(Chainspans) }),
+			("City", new[] { typeof(CityManager) }),
+			("Forest", new[] { typeof(Forest) }),
+			("Mountains", new[] { typeof(MountainManager) }),
+			("AirDebris", new[] { typeof(AirDebris) }),
+			("Tunnel", new[] { typeof(TunnelSprites) }),
+			("Pinatas", new[] { typeof(Pinatas) }),
+			("Yardsticks", new[] { typeof(YardstickManager), typeof(WavetopMarkers) }),
+			("TrackEnd", new[] { typeof(LookAtTrackEnd), typeof(MoveToTrackEnd) }),
+			("Track3D", new[] { typeof(Track_3DModelMaker) }),
+			("Minimap", new[] { typeof(MinimapTexture), typeof(MinimapJumpMarkers), typeof(MinimapHistory) }),
+			("MinimapMarker", new[] { typeof(MinimapMarker) }),
+			("Light", new[] { typeof(Light), typeof(LightColorSetter) }),
+			("RenderSettings", new[] { typeof(RenderSettingsSetter), typeof(SkyboxColorSetter) }),
+			("SongName", new[] { typeof(GUIText), typeof(PutSongNameInText) }),
+			("Tutorial", new[] { typeof(TutorialPopups) }),
+		};
+
+		static void GameplayTricky()
+		{
+			var ui = Ui();
+			var rider = Go("Rider");
+			var rigs = rideRigs.Select(r => Go(r.name.Replace("Rider/", ""), r.name.StartsWith("Rider/") ? rider : null, r.components)).ToList();
+			var pause = Obj<PauseScreenManager>("Pause", null, p => p.backgroundPrefab = Prefab("PauseBackground"));
+			Add<ControllerDisconnect>(pause.gameObject, c => c.pauser = pause);
+			Button(ui.gameObject, "Pause", pause, "TogglePauseMenu", "BACK");
+			foreach (var c in rigs.Concat(new[] { pause.gameObject }).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList()) Wire(c);
+			var find = (Func<string, GameObject>)(n => rigs.First(g => g.name == n));
+			find("Camera").tag = "MainCamera";
+			find("Camera").GetComponent<CameraTricky>().followedPlayerNum = 1;
+			find("SceneManager").GetComponent<SceneManager>().vehicle = find("Vehicle");
+			find("Surfer").GetComponent<Surfer>().myWake = find("SurferWake").GetComponent<WakeWaves>();
+			find("Surfer").GetComponent<Surfer>().boatWake = find("BoatWake").GetComponent<WakeWaves>();
+			find("Tutorial").GetComponent<TutorialPopups>().psm = pause;
+			var grid = find("Puzzle").GetComponent<PuzzleRenderer>();
+			if (grid.gridMatchRenderer.GetComponent<SetMaterialRenderQueue>() == null) grid.gridMatchRenderer.gameObject.AddComponent<SetMaterialRenderQueue>();
+			var row = grid.prefabPuzzleRow;
+			if (row.GetComponent<AttachToHighway_ManualUpdate>() == null) row.AddComponent<AttachToHighway_ManualUpdate>();
+		}
+
+		// Fills the inspector fields a scene file would have set and that are still empty: references to the scene's
+		// components by type (arrays: all of them), blank placeholders for art (objects, materials, meshes, textures).
+		static void Wire(MonoBehaviour c)
+		{
+			var scene = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().ToList();
+			for (var t = c.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsDefined(typeof(HideInInspector), false) || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+					var v = f.GetValue(c);
+					if (v is UnityEngine.Object o ? o : v != null) continue;
+					var ft = f.FieldType;
+					if (ft.IsArray && ft.GetArrayRank() != 1) continue;
+					var et = ft.IsArray ? ft.GetElementType() : ft;
+					object value = null;
+					if (typeof(Component).IsAssignableFrom(et))
+					{
+						var all = et == typeof(Transform) ? new Component[0] : scene.Where(x => et.IsInstanceOfType(x)).ToArray();
+						if (ft.IsArray) { var a = Array.CreateInstance(et, all.Length); Array.Copy(all, a, all.Length); value = a; }
+						else value = all.FirstOrDefault() ?? (et.Assembly == typeof(SceneManager).Assembly ? null : et == typeof(Transform) ? Placeholder(f.Name, c.gameObject).transform : Placeholder(f.Name, c.gameObject).GetComponent(et) ?? Placeholder(f.Name, c.gameObject).AddComponent(et));
+					}
+					else if (et == typeof(GameObject)) value = ft.IsArray ? (object)new GameObject[0] : Placeholder(f.Name, c.gameObject);
+					else if (et == typeof(Material)) value = ft.IsArray ? (object)new[] { Blank() } : Blank();
+					else if (ft == typeof(Mesh)) value = new Mesh();
+					else if (ft == typeof(Texture) || ft == typeof(Texture2D)) value = new Texture2D(2, 2);
+					else if (ft.IsArray) value = Array.CreateInstance(et, 0);
+					else if (ft == typeof(System.Collections.Generic.List<GameObject>)) value = new System.Collections.Generic.List<GameObject> { Placeholder(f.Name, c.gameObject) };
+					if (value != null) f.SetValue(c, value);
+				}
+		}
+
+		static GameObject Placeholder(string name, GameObject parent)
+		{
+			var old = parent.transform.Find(name);
+			if (old != null) return old.gameObject;
+			var go = Go(name, parent, typeof(MeshFilter));
+			go.GetComponent<MeshFilter>().mesh = new Mesh();
+			Add<MeshRenderer>(go, r => r.material = Blank());
+			return go;
+		}
+
+		static void RestartGameplay()
+		{
+			Obj<RestartGameplay>("RestartGameplay");
+		}
+
+		static void RideSummary()
+		{
+			var bs = MenuScene();
+			var root = bs.gameObject;
+			var summary = Obj<RideSummaryManager>("RideSummary", null, r => r.summaryText = Text("Summary", r.gameObject));
+			Column(true, Button(root, "Continue", summary, "CloseMe", "BACK"));
+		}
+	}
+}
