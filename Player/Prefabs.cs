@@ -59,7 +59,7 @@ namespace Player
 			return go;
 		}
 
-		// A tile of the mode and skin lists: name, tooltip, picture, upload button.
+		// A tile of the mode and skin lists: name, tooltip, picture, upload button, the preview video shown while hovered.
 		static GameObject ListItem()
 		{
 			var b = Obj<UIListButton>("Tile");
@@ -74,6 +74,10 @@ namespace Player
 			Add<MeshRenderer>(pic, r => r.material = Blank());
 			Add<RingDesignMaterialPointer>(pic);
 			Go("selectbutton", go);
+			var vid = Go("video", go, typeof(MeshFilter), typeof(AudioSource));
+			Add<MeshRenderer>(vid, r => { r.material = Blank(); r.enabled = false; });
+			vid.audio.loop = true;
+			Add<VideoSurface>(vid);
 			return go;
 		}
 	}

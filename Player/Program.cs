@@ -38,11 +38,12 @@ namespace Player
 		}
 
 		// The game's files (settings.bin, scores) are written beside the program's data, as the engine's player does.
+		// The intro movie plays first when the data folder holds it.
 		public static void Start()
 		{
 			Directory.SetCurrentDirectory(Application.persistentDataPath);
 			Scenes.RegisterAll();
-			Application.LoadLevel("TitleScreen");
+			Application.LoadLevel(File.Exists(Application.dataPath + "/Intro.ogv") ? "Intro" : "TitleScreen");
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Player
 		public int interval = 20;
 		public readonly List<string> report = new List<string>();
 
-		// Queues comma-separated presses: up, down, left, right, return, escape, space, backspace, or wait.
+		// Queues comma-separated presses: up, down, left, right, return, escape, space, backspace, backquote, or wait.
 		public void Queue(string list)
 		{
 			foreach (var k in (list ?? "").Split(',').Select(s => s.Trim().ToLowerInvariant()).Where(s => s.Length > 0)) keys.Enqueue(k);
@@ -66,6 +66,7 @@ namespace Player
 				case "escape": case "back": Buttons(down, "BACK", "Cancel"); Input.SetKey(KeyCode.Escape, down); break;
 				case "space": Buttons(down, "Button 1", "Jump"); Input.SetKey(KeyCode.Space, down); break;
 				case "backspace": Buttons(down, "Fire2"); Input.SetKey(KeyCode.Backspace, down); break;
+				case "backquote": Input.SetKey(KeyCode.BackQuote, down); break;
 			}
 		}
 
@@ -85,6 +86,7 @@ namespace Player
 				case ConsoleKey.Escape: return "escape";
 				case ConsoleKey.Spacebar: return "space";
 				case ConsoleKey.Backspace: return "backspace";
+				case ConsoleKey.Oem3: return "backquote";
 			}
 			return null;
 		}

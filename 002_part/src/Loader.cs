@@ -101,10 +101,10 @@ public class Loader : MonoBehaviour
 		}
 	}
 
-	// The first load of a file starts its hot-reload watch (Loader_Hotload reloads it while the code editor is open).
+	// The first load of a file into a material or object starts its hot-reload watch (Loader_Hotload reloads it while the code editor is open).
 	void Watch(string path, string property, GameObject go, Material material, string message)
 	{
-		if (!watched.Add(path)) return;
+		if (!watched.Add(path + "|" + (material != null ? material.GetInstanceID() : go != null ? go.GetInstanceID() : 0))) return;
 		Loader_Hotload hotload = GetComponent<Loader_Hotload>();
 		if (hotload == null) hotload = gameObject.AddComponent<Loader_Hotload>();
 		hotload.WatchFileChanges(path, property, go, material, message);

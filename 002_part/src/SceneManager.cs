@@ -38,10 +38,10 @@ public class SceneManager : MonoBehaviour
 		}
 	}
 
-	IEnumerator Start()
+	// The scene holds this manager last, so every other Start has run (and every listener of the build is in)
+	// and the track exists before the first Update.
+	void Start()
 	{
-		// One frame later every Start of the scene has run, so all listeners of the build are in.
-		yield return null;
 		Game.Instance.LaunchGame(true);
 	}
 

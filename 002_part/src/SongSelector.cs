@@ -72,9 +72,14 @@ public class SongSelector : MonoBehaviour
 			item.AddValueChangedDelegate(UIGlobals.Instance.ListItemClickedDelegate);
 		}
 		// The rows are linked in a ring for the gamepad and keyboard; the first row takes the focus.
+		// Sideways moves go through the list's own compass, whose first child is the first row.
+		UIGamepadCompass listCompass = scrollList.GetComponent<UIGamepadCompass>();
+		if (listCompass != null) listCompass.ClearChildren();
 		for (int i = 0; i < entries.Count; i++)
 		{
 			UIGamepadCompass c = scrollList.GetItem(i).gameObject.GetComponent<UIGamepadCompass>();
+			c.parentCompass = listCompass;
+			if (listCompass != null) listCompass.AddChild(c);
 			c.nextUp = scrollList.GetItem((i + entries.Count - 1) % entries.Count).gameObject.GetComponent<UIGamepadCompass>();
 			c.nextDown = scrollList.GetItem((i + 1) % entries.Count).gameObject.GetComponent<UIGamepadCompass>();
 		}

@@ -82,7 +82,7 @@ public class SoundCloud
 	}
 
 	/// <summary>
-	/// Any earlier view and catcher are destroyed first so the camera holds one LansaNixView, which
+	/// Any earlier view and catcher are destroyed at once so the camera holds one LansaNixView, which
 	/// the new login catcher then finds.
 	/// </summary>
 	public void login(System.Action loggedInCallback, System.Action failedLogInCallback)	
@@ -91,10 +91,10 @@ public class SoundCloud
 
 		LansaNixView view = webViewCamera.GetComponent<LansaNixView>();
 		if (view != null)
-			UnityEngine.Object.Destroy(view);
+			UnityEngine.Object.DestroyImmediate(view);
 		SoundCloudLoginCatcher loginCatcher = webViewCamera.GetComponent<SoundCloudLoginCatcher>();
 		if (loginCatcher != null)
-			UnityEngine.Object.Destroy(loginCatcher);
+			UnityEngine.Object.DestroyImmediate(loginCatcher);
 
 		view = webViewCamera.AddComponent<LansaNixView> ();
 		loginCatcher = webViewCamera.AddComponent<SoundCloudLoginCatcher> ();

@@ -29,6 +29,18 @@ namespace Player
 			WebPage("HomePage", SolrovioWebAddressSetter.WebAddressType.home);
 		}
 
+		// The intro: the movie Data/Intro.ogv and its sound on a surface; its VideoPlayer goes on to the title when the clip ends.
+		static void Intro()
+		{
+			var movie = new WWW(new System.Uri(Application.dataPath + "/Intro.ogv").AbsoluteUri).movie;
+			while (!movie.isReadyToPlay) System.Threading.Thread.Sleep(1);
+			Camera();
+			var go = Go("IntroMovie", null, typeof(MeshFilter), typeof(AudioSource));
+			Add<MeshRenderer>(go, r => r.material = new Material(Shader.Find("Diffuse")) { mainTexture = movie });
+			go.audio.clip = movie.audioClip;
+			Add<VideoPlayer>(go, v => { v.nextSceneOnVideoEnd = true; v.nextScene = Add<NextScene>(go, n => n.nextSceneName = "TitleScreen"); });
+		}
+
 		static void WebPage(string name, SolrovioWebAddressSetter.WebAddressType type)
 		{
 			var go = Go(name);

@@ -13,23 +13,24 @@ namespace Player
 		// Each object of the gameplay scene and the components it holds (components that find each other by GetComponent share one).
 		static readonly (string name, Type[] components)[] rideRigs =
 		{
-			("SceneManager", new[] { typeof(SceneManager), typeof(ScoreManager), typeof(LuaController), typeof(CodeEditor), typeof(SongLoader), typeof(TrickHUD_Manager), typeof(SoundEffectManager), typeof(LiveScoreboard), typeof(Flyups), typeof(BeatFlashes), typeof(VisualizerScreens), typeof(RideStatsRecorder) }),
 			("Rider/Surfer", new[] { typeof(Surfer), typeof(SurferTricks), typeof(AttachToHighway), typeof(SurferCollision), typeof(SurferAnimator), typeof(SurferCharacter), typeof(ArmMover), typeof(LegMover), typeof(SpecialPurpose), typeof(Toggle_OnJumpLand) }),
-			("Rider/Vehicle", new[] { typeof(Vehicle), typeof(AttachToHighway), typeof(Rooster), typeof(Thruster), typeof(TronTrail) }),
+			("Rider/Vehicle", new[] { typeof(Vehicle), typeof(AudioSource), typeof(AttachToHighway), typeof(Rooster), typeof(Thruster), typeof(TronTrail) }),
 			("SurferWake", new[] { typeof(WakeWaves) }),
 			("Boat", new[] { typeof(Boat), typeof(AttachToHighway_ManualUpdate), typeof(Rope_SpheresSlack) }),
 			("BoatWake", new[] { typeof(WakeWaves) }),
-			("Camera", new[] { typeof(Camera), typeof(CameraTricky), typeof(AttachToHighway_NoRotation), typeof(MotionBlurAmountSetter) }),
-			("Puzzle", new[] { typeof(Puzzle), typeof(PuzzleRenderer), typeof(PuzzleTransitionBlocks), typeof(BlockStash), typeof(SetMaterialRenderQueue) }),
-			("Traffic", new[] { typeof(TrafficManager), typeof(TrafficXInARow) }),
+			("CameraRig", new[] { typeof(AttachToHighway_NoRotation) }),
+			("CameraRig/Camera", new[] { typeof(Camera), typeof(CameraTricky), typeof(MotionBlur), typeof(MotionBlurAmountSetter) }),
+			("Camera/FarCam", new[] { typeof(Camera) }), ("Camera/NearCam", new[] { typeof(Camera) }), ("Camera/HudCam", new[] { typeof(Camera) }),
+			("SkyCam", new[] { typeof(UniskyCamera) }), ("SkyCamInverted", new[] { typeof(UniskyCamera) }),
+			("Puzzle", new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(Puzzle), typeof(PuzzleRenderer), typeof(PuzzleTransitionBlocks), typeof(BlockStash), typeof(SetMaterialRenderQueue) }),
+			("Traffic", new[] { typeof(TrafficManager) }), ("TrafficXInARow", new[] { typeof(TrafficXInARow) }),
 			("TrickHUD", new[] { typeof(TrickHUD) }),
 			("FlightPlan", new[] { typeof(FlightPlan), typeof(FlightTargets) }),
-			("Water", new[] { typeof(WaterSurface), typeof(WavingWaterHeightEarlyCaller) }),
-			("WaterCubes", new[] { typeof(WaterSurfaceCubes) }),
+			("Water", new[] { typeof(WaterSurface), typeof(WavingWaterHeightEarlyCaller), typeof(Enable_OnGameplayStart) }),
+			("WaterCubes", new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(CubeCacheWaterSurfacePreBuilt), typeof(WaterSurfaceCubes) }),
 			("WaterRolling", new[] { typeof(WaterSurfaceRolling), typeof(WaterSurfaceRollingColorShift) }),
 			("Rail", new[] { typeof(Rail) }),
 			("RailRepeater", new[] { typeof(Rail_MeshRepeater) }),
-			("RailScripted", new[] { typeof(Rail_Scripted) }),
 			("RailWavingWater", new[] { typeof(Rail_WavingWater) }),
 			("RailJump", new[] { typeof(RailJump) }),
 			("JumpRamps", new[] { typeof(JumpRamps), typeof(JumpCloud) }),
@@ -39,31 +40,50 @@ namespace Player
 			("Forest", new[] { typeof(Forest) }),
 			("Mountains", new[] { typeof(MountainManager) }),
 			("AirDebris", new[] { typeof(AirDebris) }),
-			("Tunnel", new[] { typeof(TunnelSprites) }),
+			("Tunnel", new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(TunnelSprites) }),
 			("Pinatas", new[] { typeof(Pinatas) }),
 			("Yardsticks", new[] { typeof(YardstickManager), typeof(WavetopMarkers) }),
 			("TrackEnd", new[] { typeof(LookAtTrackEnd), typeof(MoveToTrackEnd) }),
-			("Track3D", new[] { typeof(Track_3DModelMaker) }),
-			("Minimap", new[] { typeof(MinimapTexture), typeof(MinimapJumpMarkers), typeof(MinimapHistory) }),
+			("Track3D", new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(Track_3DModelMaker) }),
+			("Minimap", new[] { typeof(MinimapTexture), typeof(MinimapJumpMarkers) }), ("MinimapHistory", new[] { typeof(GUITexture), typeof(MinimapHistory) }),
 			("MinimapMarker", new[] { typeof(MinimapMarker) }),
 			("Light", new[] { typeof(Light), typeof(LightColorSetter) }),
-			("RenderSettings", new[] { typeof(RenderSettingsSetter), typeof(SkyboxColorSetter) }),
+			("RenderSettings", new[] { typeof(Skybox), typeof(RenderSettingsSetter), typeof(SkyboxColorSetter) }),
 			("SongName", new[] { typeof(GUIText), typeof(PutSongNameInText) }),
 			("Tutorial", new[] { typeof(TutorialPopups) }),
+			("Flyups", new[] { typeof(Flyups), typeof(MeshFilter), typeof(MeshRenderer) }),
+			// Last, so the ride is launched from its Start after every other object of the scene has started.
+			("SceneManager", new[] { typeof(ScoreManager), typeof(LuaController), typeof(CodeEditor), typeof(SongLoader), typeof(TrickHUD_Manager), typeof(SoundEffectManager), typeof(AudioSource), typeof(LiveScoreboard), typeof(BeatFlashes), typeof(VisualizerScreens), typeof(RideStatsRecorder), typeof(SceneManager) }),
 		};
 
 		static void GameplayTricky()
 		{
 			var ui = Ui();
-			var rider = Go("Rider");
-			var rigs = rideRigs.Select(r => Go(r.name.Replace("Rider/", ""), r.name.StartsWith("Rider/") ? rider : null, r.components)).ToList();
+			var made = new System.Collections.Generic.Dictionary<string, GameObject>();
+			foreach (var (name, components) in rideRigs)
+			{
+				var path = name.Split('/');
+				var parent = path.Length < 2 ? null : made.TryGetValue(path[0], out var p) ? p : made[path[0]] = Go(path[0]);
+				made[path[path.Length - 1]] = Go(path[path.Length - 1], parent, components);
+			}
+			var rigs = rideRigs.Select(r => made[r.name.Split('/').Last()]).ToList();
 			var pause = Obj<PauseScreenManager>("Pause", null, p => p.backgroundPrefab = Prefab("PauseBackground"));
 			Add<ControllerDisconnect>(pause.gameObject, c => c.pauser = pause);
 			Button(ui.gameObject, "Pause", pause, "TogglePauseMenu", "BACK");
 			foreach (var c in rigs.Concat(new[] { pause.gameObject }).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList()) Wire(c);
 			var find = (Func<string, GameObject>)(n => rigs.First(g => g.name == n));
+			foreach (var r in rigs.SelectMany(g => g.GetComponents<Renderer>())) if (r.sharedMaterial == null) r.material = Blank();
+			find("RenderSettings").GetComponent<Skybox>().material = Blank();
 			find("Camera").tag = "MainCamera";
-			find("Camera").GetComponent<CameraTricky>().followedPlayerNum = 1;
+			var cam = find("Camera").GetComponent<CameraTricky>();
+			cam.followedPlayerNum = 1;
+			cam.root = find("CameraRig");
+			cam.uniCam2 = find("SkyCamInverted").GetComponent<UniskyCamera>();
+			cam.uniCam2.isInverted = true;
+			Set<WaterSurface>(find("Water"), w => { w.numRows = 60; w.rowsPerRing = 2; w.fallRate = 0.95f; w.startHeightScaler = 1f; w.minRenderedHeight = 0.05f; });
+			Set<YardstickManager>(find("Yardsticks"), y => y.offsets = new[] { new Vector3(-14, 0, 0), new Vector3(14, 0, 0) });
+			Set<Forest>(find("Forest"), f => f.offsetPairs = new System.Collections.Generic.List<V3Pair> { new V3Pair { v1 = new Vector3(-60, 0, 0), v2 = new Vector3(-30, 0, 0) }, new V3Pair { v1 = new Vector3(30, 0, 0), v2 = new Vector3(60, 0, 0) } });
+			find("WaterCubes").GetComponent<WaterSurfaceCubes>().exampleMaterial.SetTexture("_PosTex", new Texture2D(32, 256));
 			find("SceneManager").GetComponent<SceneManager>().vehicle = find("Vehicle");
 			find("Surfer").GetComponent<Surfer>().myWake = find("SurferWake").GetComponent<WakeWaves>();
 			find("Surfer").GetComponent<Surfer>().boatWake = find("BoatWake").GetComponent<WakeWaves>();
@@ -95,6 +115,7 @@ namespace Player
 						if (ft.IsArray) { var a = Array.CreateInstance(et, all.Length); Array.Copy(all, a, all.Length); value = a; }
 						else value = all.FirstOrDefault() ?? (et.Assembly == typeof(SceneManager).Assembly ? null : et == typeof(Transform) ? Placeholder(f.Name, c.gameObject).transform : Placeholder(f.Name, c.gameObject).GetComponent(et) ?? Placeholder(f.Name, c.gameObject).AddComponent(et));
 					}
+					else if (ft == typeof(UnityEngine.Object)) value = Placeholder(f.Name, c.gameObject);
 					else if (et == typeof(GameObject)) value = ft.IsArray ? (object)new GameObject[0] : Placeholder(f.Name, c.gameObject);
 					else if (et == typeof(Material)) value = ft.IsArray ? (object)new[] { Blank() } : Blank();
 					else if (ft == typeof(Mesh)) value = new Mesh();
@@ -104,6 +125,8 @@ namespace Player
 					if (value != null) f.SetValue(c, value);
 				}
 		}
+
+		static void Set<T>(GameObject go, Action<T> set) where T : Component { set(go.GetComponent<T>()); }
 
 		static GameObject Placeholder(string name, GameObject parent)
 		{

@@ -8,6 +8,7 @@ namespace Player
 		public static void RegisterAll()
 		{
 			Prefabs.RegisterAll();
+			Engine.RegisterScene("Intro", Intro);
 			Engine.RegisterScene("TitleScreen", TitleScreen);
 			Engine.RegisterScene("CharacterSelector_Jump", ModeBrowser);
 			Engine.RegisterScene("CharacterSelector_Puzzle", CharacterButtons);

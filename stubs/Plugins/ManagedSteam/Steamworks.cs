@@ -7,7 +7,7 @@ public class Steamworks : MonoBehaviour
 	static Steam steam;
 	static Steamworks pump;
 
-	// The client, with its pump on an object kept across scene loads.
+	// The client, with its pump on an object kept across scene loads; a new run of the engine (the pump gone) starts a new client.
 	public static Steam SteamInterface
 	{
 		get
@@ -17,9 +17,6 @@ public class Steamworks : MonoBehaviour
 				GameObject go = new GameObject("Steamworks");
 				DontDestroyOnLoad(go);
 				pump = go.AddComponent<Steamworks>();
-			}
-			if (steam == null)
-			{
 				steam = new Steam();
 			}
 			return steam;

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// Jobs 7 and 8 from the start: a song file is picked by keys in the song browser, analysed with its progress shown,
+// cached in an ash file; a file that is not audio is refused.
+[Collection("Engine")]
+public class SongTests
+{
+	const string ToSongs = "wait,return,wait,return,wait,return,wait";
+
+	// A new start of the program whose music folder holds the given files (a folder per test: SQLite pools its files).
+	static Player.Runner Boot(string test, params (string name, byte[] data)[] files)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "song_tests", test);
+		if (Directory.Exists(dir)) Directory.Delete(dir, true);
+		Directory.CreateDirectory(dir + "/Music");
+		foreach (var f in files) File.WriteAllBytes(dir + "/Music/" + f.name, f.data);
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", dir);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		// The song library stays open for a process's life; a new start opens it afresh.
+		var db = typeof(ASDatabase).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+		(db.GetValue(null) as ASDatabase)?.Shutdown();
+		db.SetValue(null, null);
+		Engine.Reset();
+		Player.Program.Start();
+		return new Player.Runner();
+	}
+
+	static List<float> Run(Player.Runner r, string keys, int frames, Func<float> watch = null)
+	{
+		var seen = new List<float>();
+		r.Queue(keys);
+		for (int i = 0; i < frames; i++) { r.Frame(); if (watch != null) seen.Add(watch()); }
+		return seen;
+	}
+
+	static byte[] A(string s) { return Encoding.ASCII.GetBytes(s); }
+
+	static byte[] Chunk(string id, params byte[][] parts)
+	{
+		var body = parts.SelectMany(p => p).ToArray();
+		return A(id).Concat(BitConverter.GetBytes(body.Length)).Concat(body).Concat(new byte[body.Length % 2]).ToArray();
+	}
+
+	// Mono 8-bit PCM at 4 kHz, a tone growing louder; the title goes in the RIFF INFO tag.
+	static byte[] Wav(double seconds, string title = null)
+	{
+		var data = new byte[(int)(seconds * 4000)];
+		for (int i = 0; i < data.Length; i++) data[i] = (byte)(128 + 100 * Math.Sin(i * 0.3) * i / data.Length);
+		var fmt = new byte[] { 1, 0, 1, 0, 0xA0, 0x0F, 0, 0, 0xA0, 0x0F, 0, 0, 1, 0, 8, 0 };
+		return Chunk("RIFF", A("WAVE"), Chunk("fmt ", fmt), Chunk("data", data), title == null ? new byte[0] : Chunk("LIST", A("INFO"), Chunk("INAM", A(title + "\0"))));
+	}
+
+	[Fact]
+	public void KeysPickATaggedSongFromTheMusicFolderIntoTheLibraryAndPlaylist()
+	{
+		var r = Boot("pick", ("one.wav", Wav(1, "Tagged Title")), ("two.wav", Wav(1)));
+		Run(r, ToSongs + ",down,down,return,wait", 400);
+		Assert.Contains("scene: SongAndScoresBrowser_overlay", r.report);
+		Assert.Contains("focus: one.wav", r.report);
+		string music = Application.persistentDataPath + "/Music/";
+		Song song = Music.Instance.GetCurrentSong();
+		Assert.Equal("Tagged Title", song.Name);
+		Assert.Equal(music + "one.wav", song.Path);
+		Assert.Equal(music + "one.wav", ASDatabase.instance.GetRandomSong().Path);
+		Assert.Equal(music + "two.wav", Playlist.AdvanceToNextSong().Path);
+	}
+
+	[Fact]
+	public void APickIsDecodedWithProgressThenReadFromItsAshAndANonAudioFileIsRefused()
+	{
+		var r = Boot("ash", ("bad.ogg", A("not audio")), ("long.wav", Wav(40)));
+		Run(r, ToSongs + ",down,down,return,wait", 400);
+		Assert.Contains(Engine.Log, l => l.EndsWith("bad.ogg is missing or not a playable song file"));
+		Assert.Null(Music.Instance.GetCurrentSong());
+
+		var loader = SongLoader.instance;
+		var seen = Run(r, "down,return,wait", 60, () => loader.decodeProgressSlider.Value);
+		Assert.True(seen.Where(v => v > 0f && v < 0.99f).Distinct().Count() >= 2);
+		Assert.Equal(1f, loader.decodeProgressSlider.Value);
+		Assert.True(loader.launchButton.activeSelf);
+		string ash = Directory.GetFiles(Application.persistentDataPath + "/ash").Single();
+		var written = File.GetLastWriteTimeUtc(ash);
+
+		Run(r, "return,wait,right", 60);
+		Assert.Equal(1, Engine.Log.Count(l => l == "ash NOT found"));
+		Assert.Equal(1, Engine.Log.Count(l => l == "ash found"));
+		Assert.Equal(written, File.GetLastWriteTimeUtc(ash));
+		Assert.Equal("focus: Ride", r.report.Last());
+	}
+}
