@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Servers
@@ -38,7 +39,8 @@ namespace Servers
 				TcpClient client;
 				try { client = await listener.AcceptTcpClientAsync(); }
 				catch (Exception) { return; }
-				_ = Task.Run(() => Serve(client));
+				// A thread of its own for each client's blocking reads, so many clients do not starve the thread pool.
+				new Thread(() => Serve(client)) { IsBackground = true }.Start();
 			}
 		}
 

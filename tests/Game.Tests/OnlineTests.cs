@@ -1,0 +1,247 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using LansaNix;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+// The online jobs (issues 14, 15): Steam sign-in, the workshop, web views and the music service, from the start.
+[Collection("Engine")]
+public class OnlineTests : IDisposable
+{
+	readonly string data = Environment.GetEnvironmentVariable("GAME_DATA_PATH"), persistent = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
+	string root;
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistent);
+		if (root != null) Directory.Delete(root, true);
+	}
+
+	// A private copy of the program's folders (Data, mods, skins), the given addresses put before the shipped ones; returns its root.
+	string Folders(string addresses)
+	{
+		string bin = AppContext.BaseDirectory;
+		root = Path.Combine(Path.GetTempPath(), "online_" + Guid.NewGuid().ToString("N"));
+		foreach (string dir in new[] { "Data", "mods", "skins" })
+			foreach (string f in Directory.GetFiles(Path.Combine(bin, dir), "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(root, Path.GetRelativePath(bin, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+		File.WriteAllText(Path.Combine(root, "Data", "addresses.txt"), addresses + "\n" + File.ReadAllText(Path.Combine(bin, "Data", "addresses.txt")));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(root, "Data"));
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(root, "Data"));
+		SongSelector.soundCloud = new SoundCloud();
+		UIGamepadManager.somethingElseHasFocus = false;
+		return root;
+	}
+
+	// Starts the program at its title and presses the keys.
+	static Player.Runner Boot(string keys = "", int frames = 100)
+	{
+		Engine.Reset();
+		Player.Program.Start();
+		var r = new Player.Runner();
+		r.Queue(keys);
+		Frames(r, frames);
+		return r;
+	}
+
+	static void Frames(Player.Runner r, int n, Func<bool> until = null)
+	{
+		for (int i = 0; i < n && (until == null || !until()); i++) r.Frame();
+	}
+
+	// Runs the jobs behind the UI engine's licence check (the test-only entry), then drops the UI system it made.
+	static void BehindCheck(Action job)
+	{
+		LansaNix_NativePINVOKE.TestAllowSystem = true;
+		try { job(); }
+		finally
+		{
+			LansaNix_NativePINVOKE.TestAllowSystem = false;
+			typeof(LansaNixView).GetField("system", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+	}
+
+	// The page the named object's web view shows.
+	static string Shown(string name)
+	{
+		var view = (View)typeof(LansaNixView).GetField("view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameObject.Find(name).GetComponent<LansaNixView>());
+		return view.GetCurentViewPath();
+	}
+
+	static void Tap(Component c)
+	{
+		var p = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		((AutoSpriteControlBase)c).OnInput(p);
+	}
+
+	[Fact]
+	public void UploadFromTheModeScreenPublishesThenUpdatesAndASubscriptionIsListed()
+	{
+		string mod = Path.Combine(Folders(""), "mods", "My Wake");
+		Directory.CreateDirectory(mod);
+		File.Copy(Path.Combine(root, "mods", "wakeboard", "wakeboard.lua"), Path.Combine(mod, "My Wake.lua"));
+		var r = Boot("wait,return", 200);
+		Assert.Equal("CharacterSelector_Jump", Application.loadedLevelName);
+		Func<string, UIButton> upload = name => UnityEngine.Object.FindObjectsOfType<UIButton>().First(b => b.name == "UPLOAD Button" && b.transform.parent.FindChild("name").GetComponent<GUIText>().text.Trim() == name);
+		Tap(upload("My Wake"));
+		Frames(r, 300, () => Engine.Log.Contains("no new workshop subscriptions found."));
+		string id = Engine.Log.Single(l => l.StartsWith("CallbackPublishFileResult")).Split(':').Last(), item = Path.Combine(root, "Data", "steam_stub", "workshop", id);
+		Assert.Contains("CallbackPublishFileResult. ioFailure:False result:OK publishedFileID:" + id, Engine.Log);
+		Assert.True(File.Exists(Path.Combine(item, "my wake.zip")));
+		// The player subscribes on the item's page, changes the mod and uploads it again: the item is updated, and when the
+		// overlay closes the new subscription is downloaded into mods/<creator>/<name>, where the reloaded mode screen lists it.
+		Steamworks.SteamInterface.Cloud.SubscribePublishedFile(new ManagedSteam.SteamTypes.PublishedFileId(ulong.Parse(id)));
+		File.WriteAllText(Path.Combine(mod, "tooltip_EN.txt"), "Mine.");
+		Engine.Log.Clear();
+		Tap(upload("My Wake"));
+		Frames(r, 600, () => Engine.Log.Contains("ugc download complete. Reloading scene to reflect changes") && r.report.Count(l => l == "scene: CharacterSelector_Jump") == 2);
+		Frames(r, 10);
+		Assert.Contains("Existing UGC of mine found with file name:my wake.zip", Engine.Log);
+		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("CallbackPublishFileResult"));
+		Assert.Single(Directory.GetDirectories(Path.Combine(root, "Data", "steam_stub", "workshop")));
+		string owner = Steamworks.SteamInterface.User.GetSteamID().AsUInt64.ToString();
+		Assert.Equal("Mine.", File.ReadAllText(Path.Combine(root, "mods", owner, "my wake", "tooltip_EN.txt")));
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<GUITextCoach>(), t => t.name == "name" && t.GetComponent<GUIText>().text.Trim() == "my wake");
+	}
+
+	static void Pick(string row)
+	{
+		var list = UnityEngine.Object.FindObjectOfType<SongSelector>().scrollList;
+		Tap((Component)Enumerable.Range(0, 99).Select(i => list.GetItem(i)).First(i => i.Text == row));
+		Engine.RunFrame();
+	}
+
+	static List<string> Rows()
+	{
+		var list = UnityEngine.Object.FindObjectOfType<SongSelector>().scrollList;
+		var rows = new List<string>();
+		for (int i = 0; list.GetItem(i) != null; i++) rows.Add(list.GetItem(i).Text);
+		return rows;
+	}
+
+	[Fact]
+	public void MusicServiceLoginListsItsFoldersAndAPickedTrackIsDownloadedAndAnalysed()
+	{
+		var service = MusicService.Start(0, Path.Combine(AppContext.BaseDirectory, "MusicService", "sample"));
+		Folders("https://api.soundcloud.com/ " + service.BaseUrl + "\nhttps://soundcloud.com/ " + service.BaseUrl);
+		try
+		{
+			BehindCheck(() =>
+			{
+				var r = Boot("wait,down,down,down,return,wait,down,return", 200);
+				// A second click opens a new login window in place of the first.
+				Pick("SoundCloud/");
+				// The service's sign-in page would redirect the window to qq://...#access_token=...: the view is sent there.
+				Assert.Single(GameObject.Find("WebViewCamera").GetComponents<SoundCloudLoginCatcher>());
+				var view = GameObject.Find("WebViewCamera").GetComponent<LansaNixView>();
+				using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+					view.Page = http.GetAsync(view.Page).Result.Headers.Location.OriginalString;
+				Frames(r, 5);
+				Assert.Equal(new[] { "Following/", "Groups/", "Tracks/", "Beat Tone", "Loved Tone" }, Rows());
+				Pick("Following/");
+				Pick("beatmaker/");
+				Assert.Equal(new[] { "Beat Tone" }, Rows());
+				Tap(GameObject.Find("Up a folder").GetComponent<UIButton>());
+				Tap(GameObject.Find("Up a folder").GetComponent<UIButton>());
+				Pick("Tracks/");
+				Pick("My Tone");
+				Frames(r, 3000, () => { System.Threading.Thread.Sleep(1); return GameObject.Find("Ride") != null; });
+				string got = Path.Combine(root, "Data");
+				Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "MusicService", "sample", "tone.wav")), File.ReadAllBytes(Directory.GetFiles(Path.Combine(got, "songs")).Single()));
+				Assert.Single(Directory.GetFiles(Path.Combine(got, "ash")));
+				Assert.NotEmpty(AshBank.Instance.ashSums);
+				Assert.Equal("My Tone", Music.Instance.GetCurrentSong().Name);
+			});
+		}
+		finally
+		{
+			service.Stop();
+		}
+	}
+
+	[Fact]
+	public void HomeAndHowToPagesShowTheFilesBesideTheDataAndInTheMode()
+	{
+		string mod = Path.Combine(Folders(""), "mods", "My Wake");
+		Directory.CreateDirectory(mod);
+		File.Copy(Path.Combine(root, "mods", "wakeboard", "wakeboard.lua"), Path.Combine(mod, "My Wake.lua"));
+		File.WriteAllText(Path.Combine(mod, "howtoplay_EN.html"), "<html><body>Cut the wake.</body></html>");
+		File.WriteAllText(Path.Combine(root, "index.html"), "<html><body>News.</body></html>");
+		BehindCheck(() =>
+		{
+			var r = Boot("", 20);
+			Assert.Equal("file://" + root + "/index.html", Shown("HomePage"));
+			// The player picks My Wake on the mode screen, goes back to it from the skins, and its how-to page is shown.
+			r.Queue("return,wait,right,return,wait,escape,wait");
+			Frames(r, 300, () => r.Idle);
+			Assert.Equal("scene: CharacterSelector_Jump", r.report.Last(l => l.StartsWith("scene:")));
+			Assert.Equal("file://" + mod + "/howtoplay_EN.html", Shown("HowToPlay"));
+		});
+	}
+
+	[Fact]
+	public void InTheProgramThePagesAndTheLoginWindowAreRefused()
+	{
+		Folders("");
+		var r = Boot("wait,down,down,down,return,wait,down,return,wait", 300);
+		Assert.Equal(2, Engine.Log.Count(l => l == "Error: LansaNix: UI system not started: SE_InvalidKey invalid licence key"));
+		Assert.Equal(new[] { "Random song from your library", "SoundCloud/" }, Rows());
+		UIGamepadManager.somethingElseHasFocus = false;
+	}
+
+	[Fact]
+	public void SignsInWithFriendsLogsInToTheBackendAndOpensOverlayLinks()
+	{
+		var backend = BackendServer.Start(0);
+		Folders("https://game-backend.example/ " + backend.BaseUrl);
+		Directory.CreateDirectory(Path.Combine(root, "Data", "steam_stub"));
+		File.WriteAllText(Path.Combine(root, "Data", "steam_stub", "friends.txt"), "76561197960265729 Pal\n");
+		try
+		{
+			var r = Boot("wait,return", 100);
+			var user = SteamUserFriends.instance;
+			Frames(r, 3000, () => { System.Threading.Thread.Sleep(1); return user.sessionToken != ""; });
+			Assert.Equal(Environment.UserName, user.username);
+			Assert.Equal("76561197960265729", user.GetFriendsCSV());
+			Assert.Equal(48, user.hexTicket.Length);
+			Assert.Equal(user.steamid.ToString(), backend.SteamIdOf(user.sessionToken));
+			// The mode screen's workshop link opens in the overlay; when it closes, new subscriptions are looked for.
+			Tap(GameObject.Find("Browse the Workshop").GetComponent<UIButton>());
+			Frames(r, 5);
+			Assert.Equal(new[] { "Steam overlay (stand-in) not opening: http://steamcommunity.com/workshop/browse/?appid=YOUR_APP_ID", "Steam Overlay activated", "Steam Overlay de-activated", "checking for new workshop subscriptions" },
+				Engine.Log.SkipWhile(l => !l.StartsWith("Steam overlay")).Take(4));
+		}
+		finally { backend.Stop(); }
+	}
+
+	[Fact]
+	public void LoadTesterClientsEachGetEveryPostThroughTheChannel()
+	{
+		var server = ChannelServer.Start(0);
+		Folders("tcp://203.0.113.8:8124 tcp://127.0.0.1:" + server.Port);
+		try
+		{
+			Engine.Reset();
+			Engine.RegisterPrefab("SocketClient", () => new GameObject("SocketClient", typeof(SocketUser)));
+			var tester = new GameObject("load").AddComponent<SocketLoadTester>();
+			tester.client = (GameObject)Resources.Load("SocketClient");
+			tester.nm = 3;
+			const string got = "SOCKET--Receive: We jumped out of a building!";
+			for (int i = 0; i < 3000 && Engine.Log.Count(l => l == got) < 9; i++) { Engine.RunFrame(); System.Threading.Thread.Sleep(1); }
+			Assert.Equal(3, Engine.Log.Count(l => l == "Socket connection attempt result: Connection Succeeded"));
+			Assert.Equal(9, Engine.Log.Count(l => l == got));
+		}
+		finally { server.Stop(); }
+	}
+}
