@@ -1,4 +1,4 @@
-// Stand-in for the game engine's WWW (UnityEngine API): a real request (file:// read from disk, http(s) through HttpClient) finishing on a background task.
+// Stand-in for the game engine's WWW (UnityEngine API): a real request (file:// read from disk at once, http(s) through HttpClient on a background task).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,13 +20,15 @@ namespace UnityEngine
 		WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
-			task = Task.Run(() => Fetch(url, postData, headers));
+			// A file is read at once, so runs that read files take the same frames every time.
+			Uri uri = new Uri(url);
+			if (!uri.IsFile) task = Task.Run(() => Fetch(url, postData, headers));
+			else try { task = Task.FromResult(File.ReadAllBytes(uri.LocalPath)); } catch (Exception e) { task = Task.FromException<byte[]>(e); }
 		}
 
 		static async Task<byte[]> Fetch(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			Uri uri = new Uri(url);
-			if (uri.IsFile) return File.ReadAllBytes(uri.LocalPath);
 			HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
 			if (postData != null) req.Content = new ByteArrayContent(postData);
 			if (headers != null)
