@@ -25,7 +25,7 @@ namespace Player
 			var clock = Stopwatch.StartNew();
 			for (int n = 0; !Engine.QuitRequested && (frames <= 0 || n < frames); n++)
 			{
-				while (interactive && Console.KeyAvailable) runner.Queue(Runner.KeyName(Console.ReadKey(true).Key));
+				while (interactive && Console.KeyAvailable) { var k = Console.ReadKey(true); runner.Queue(k.KeyChar == '`' ? "backquote" : Runner.KeyName(k.Key)); }
 				runner.Frame();
 				if (frames <= 0)
 				{

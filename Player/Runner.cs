@@ -86,7 +86,6 @@ namespace Player
 				case ConsoleKey.Escape: return "escape";
 				case ConsoleKey.Spacebar: return "space";
 				case ConsoleKey.Backspace: return "backspace";
-				case ConsoleKey.Oem3: return "backquote";
 			}
 			return null;
 		}

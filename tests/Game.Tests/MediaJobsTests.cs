@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+// Jobs 21 (a mod's files reload while the code editor is open) and 24 (intro and preview videos), from the start.
+[Collection("Engine")]
+public class MediaJobsTests : IDisposable
+{
+	// Runs the start on a private data folder holding the shipped data, modes and skins; files(root) adds the test's own.
+	static Player.Runner Boot(string name, Action<string> files, string keys, int frames)
+	{
+		var root = Path.Combine(Path.GetTempPath(), name);
+		if (Directory.Exists(root)) Directory.Delete(root, true);
+		var shipped = new[] { "mods", "skins", "Data/StreamingAssets" }.SelectMany(d => Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, d), "*", SearchOption.AllDirectories));
+		foreach (var f in shipped.Append(Path.Combine(AppContext.BaseDirectory, "Data/addresses.txt")))
+		{
+			var to = root + f.Substring(AppContext.BaseDirectory.TrimEnd('/').Length);
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		Directory.CreateDirectory(root + "/Data/Music");
+		files(root);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", root + "/Data");
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", root + "/Data");
+		// The song library stays open for a process's life; a new start opens it afresh.
+		var db = typeof(ASDatabase).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		(db.GetValue(null) as ASDatabase)?.Shutdown();
+		db.SetValue(null, null);
+		Engine.Reset();
+		Player.Program.Start();
+		var r = new Player.Runner();
+		Frames(r, keys, frames);
+		return r;
+	}
+
+	// Leaves the scene as a scene change does, so its objects stop listening to the game's messages (tests outside the
+	// engine collection broadcast them).
+	public void Dispose()
+	{
+		Application.LoadLevel("TitleScreen");
+		Engine.RunFrame();
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+	}
+
+	static void Frames(Player.Runner r, string keys, int frames)
+	{
+		r.Queue(keys);
+		for (int i = 0; i < frames && !Engine.QuitRequested; i++) r.Frame();
+	}
+
+	static string[] Scenes(Player.Runner r) { return r.report.Where(l => l.StartsWith("scene:")).ToArray(); }
+
+	// A tiny Ogg movie: the Theora (16x16, 10 fps) and Vorbis (22050 Hz mono) identification headers, then each stream's
+	// last page with its end granule.
+	static byte[] Ogv(int seconds)
+	{
+		var s = new MemoryStream();
+		var th = new byte[42];
+		Encoding.Latin1.GetBytes("\x80theora\x03\x02\x01").CopyTo(th, 0);
+		th[11] = th[13] = 1; th[16] = th[19] = 16; th[25] = 10; th[29] = 1; th[32] = th[35] = 1; th[41] = 6 << 5;
+		var vo = new byte[30];
+		Encoding.ASCII.GetBytes("\x01vorbis").CopyTo(vo, 0);
+		vo[11] = 1; BitConverter.GetBytes(22050).CopyTo(vo, 12); vo[28] = 0xB8; vo[29] = 1;
+		Page(s, 1, 2, 0, 0, th);
+		Page(s, 2, 2, 0, 0, vo);
+		Page(s, 1, 4, (long)seconds * 10 << 6, 1, new byte[0]);
+		Page(s, 2, 4, seconds * 22050L, 1, new byte[0]);
+		return s.ToArray();
+	}
+
+	static void Page(Stream s, int serial, byte flags, long granule, int seq, byte[] data)
+	{
+		var p = new byte[28 + data.Length];
+		Encoding.ASCII.GetBytes("OggS").CopyTo(p, 0);
+		p[5] = flags;
+		BitConverter.GetBytes(granule).CopyTo(p, 6);
+		BitConverter.GetBytes(serial).CopyTo(p, 14);
+		BitConverter.GetBytes(seq).CopyTo(p, 18);
+		p[26] = 1; p[27] = (byte)data.Length;
+		data.CopyTo(p, 28);
+		uint crc = 0;
+		foreach (var b in p) { crc ^= (uint)b << 24; for (int k = 0; k < 8; k++) crc = (crc & 0x80000000) != 0 ? crc << 1 ^ 0x04C11DB7 : crc << 1; }
+		BitConverter.GetBytes(crc).CopyTo(p, 22);
+		s.Write(p, 0, p.Length);
+	}
+
+	static byte[] Png(int size)
+	{
+		var t = new Texture2D(size, size);
+		t.SetPixels(Enumerable.Repeat(Color.red, size * size).ToArray());
+		return t.EncodeToPNG();
+	}
+
+	// A 5 s mono tone that swells and fades, as a song to ride.
+	static byte[] Wav()
+	{
+		var s = new MemoryStream();
+		var w = new BinaryWriter(s);
+		int n = 5 * 22050;
+		w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n * 2); w.Write(Encoding.ASCII.GetBytes("WAVEfmt ")); w.Write(16);
+		w.Write((short)1); w.Write((short)1); w.Write(22050); w.Write(44100); w.Write((short)2); w.Write((short)16);
+		w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
+		for (int i = 0; i < n; i++) w.Write((short)(8000 * (1 + Math.Sin(i / 7000.0)) * Math.Sin(i * 0.125)));
+		return s.ToArray();
+	}
+
+	[Fact]
+	public void AModesPictureReloadsIntoItsMaterialWhenTheFileChangesWhileTheEditorIsOpen()
+	{
+		string pic = null;
+		var r = Boot("media_hotload", root => { File.WriteAllBytes(pic = root + "/mods/wakeboard/uigraphic.jpg", Png(2)); File.WriteAllBytes(root + "/Data/Music/tone.wav", Wav()); }, "wait,return,wait", 60);
+		var material = UIGamepadManager.instance.activeControl.GetComponentInChildren<RingDesignMaterialPointer>().renderer.material;
+		Assert.Equal(2, material.mainTexture.width);
+		Frames(r, "return,wait,return,wait,down,down,return,wait,wait,wait,right,wait,return,wait,backquote,wait", 400);
+		Assert.Equal("GameplayTricky", Application.loadedLevelName);
+		Assert.True(CodeEditor.editorOpen);
+		File.WriteAllBytes(pic, Png(4));
+		File.SetLastWriteTime(pic, DateTime.Now.AddMinutes(1));
+		Frames(r, "", 200);
+		Assert.Equal(4, material.mainTexture.width);
+		Frames(r, "backquote,wait", 30);
+		Assert.False(CodeEditor.editorOpen);
+	}
+
+	[Fact]
+	public void TheIntroMovieGoesOnToTheTitleWhenItEndsAndAModesPreviewPlaysWhileHovered()
+	{
+		// An intro movie in the data folder, a preview movie in the default mode, and a second mode to move the focus to.
+		var r = Boot("media_videos", root => { File.WriteAllBytes(root + "/Data/Intro.ogv", Ogv(2)); File.WriteAllBytes(root + "/mods/wakeboard/uivid.ogv", Ogv(1)); Directory.CreateDirectory(root + "/mods/extra"); File.Copy(root + "/mods/wakeboard/wakeboard.lua", root + "/mods/extra/extra.lua"); }, "", 110);
+		Assert.Equal(new[] { "scene: Intro" }, Scenes(r));
+		var intro = GameObject.Find("IntroMovie");
+		Assert.True(((MovieTexture)intro.renderer.material.mainTexture).isPlaying && intro.audio.isPlaying);
+		Frames(r, "", 20);
+		Assert.Equal(new[] { "scene: Intro", "scene: TitleScreen" }, Scenes(r));
+		Frames(r, "wait,return,wait", 100);
+		Assert.Contains("focus: wakeboard", r.report);
+		var preview = UIGamepadManager.instance.activeControl.GetComponentInChildren<VideoSurface>();
+		Assert.True(preview.renderer.enabled && ((MovieTexture)preview.renderer.material.mainTexture).isPlaying && preview.audio.isPlaying);
+		Frames(r, "right,wait", 60);
+		Assert.False(preview.renderer.enabled || preview.audio.isPlaying);
+	}
+}
