@@ -63,7 +63,8 @@ namespace Player
 				case "left": Axis(-v, "UI Horizontal", "Horizontal"); Input.SetKey(KeyCode.LeftArrow, down); break;
 				case "right": Axis(v, "UI Horizontal", "Horizontal"); Input.SetKey(KeyCode.RightArrow, down); break;
 				case "return": case "enter": Buttons(down, "UI OK", "Fire1", "Submit"); Input.SetKey(KeyCode.Return, down); break;
-				case "escape": case "back": Buttons(down, "BACK", "Cancel"); Input.SetKey(KeyCode.Escape, down); break;
+				// Once the game takes the keyboard for a pad (steering), its BACK hotkeys listen to the pad's BACK button.
+				case "escape": case "back": Buttons(down, "BACK", "Cancel"); Input.SetKey(KeyCode.Escape, down); Input.SetKey(KeyCode.JoystickButton6, down); break;
 				case "space": Buttons(down, "Button 1", "Jump"); Input.SetKey(KeyCode.Space, down); break;
 				case "backspace": Buttons(down, "Fire2"); Input.SetKey(KeyCode.Backspace, down); break;
 				case "backquote": Input.SetKey(KeyCode.BackQuote, down); break;

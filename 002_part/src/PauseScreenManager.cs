@@ -17,6 +17,8 @@ public class PauseScreenManager : Menu {
 
 	void ToTitle()
 	{
+		// Leaves the pause's near-zero time scale behind, or the next scene's timed waits never end.
+		Time.timeScale = 1f;
 		Application.LoadLevel("TitleScreen");
 	}
 
@@ -27,6 +29,8 @@ public class PauseScreenManager : Menu {
 
 	void Restart()
 	{
+		// Leaves the pause's near-zero time scale behind, or the next scene's timed waits never end.
+		Time.timeScale = 1f;
 		Application.LoadLevel("RestartGameplay");
 	}
 

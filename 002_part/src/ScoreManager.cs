@@ -33,6 +33,7 @@ public class ScoreManager : MonoBehaviour
 		Messenger<float>.AddListener("PlayerJumpedWithMultiplier", OnPlayerJumpedWithMultiplier);
 		Messenger<int, int>.AddListener("TrickDone", OnTrickDone);
 		Messenger<int, int>.AddListener("PlayerLandedWithPoints", OnPlayerLandedWithPoints);
+		Messenger<int, bool>.AddListener("SetScoreFromMod", OnSetScoreFromMod);
 	}
 
 	void OnDisable()
@@ -45,6 +46,7 @@ public class ScoreManager : MonoBehaviour
 		Messenger<float>.RemoveListener("PlayerJumpedWithMultiplier", OnPlayerJumpedWithMultiplier);
 		Messenger<int, int>.RemoveListener("TrickDone", OnTrickDone);
 		Messenger<int, int>.RemoveListener("PlayerLandedWithPoints", OnPlayerLandedWithPoints);
+		Messenger<int, bool>.RemoveListener("SetScoreFromMod", OnSetScoreFromMod);
 	}
 
 	void OnGameplayStart()
@@ -61,6 +63,12 @@ public class ScoreManager : MonoBehaviour
 	void OnAddPoints(int points, bool showFlyup, double seconds)
 	{
 		ScorecardFinal.runningScore += points;
+	}
+
+	// A mod's SetGlobalScore sets the player's own score outright; no display here shows the delta.
+	void OnSetScoreFromMod(int score, bool showDelta)
+	{
+		ScorecardFinal.runningScore = score;
 	}
 
 	/// <summary>

@@ -458,6 +458,7 @@ public class TrafficManager : MonoBehaviour
 		else
 		{
 			activeTraffic[blockID].bVisible = false;
+			activeTraffic[blockID].bCollisionTested = true;
 		}
 	}
 

@@ -481,6 +481,7 @@ public class TutorialPopups : MonoBehaviour {
         // Saved as level 2 before the scene reloads, so Start resumes with
         // WakeboardTutorial_PostRewind(true).
         Game.Instance.settings.trainingLevel = 2;
+        Game.Instance.settings.save();
         Application.LoadLevel("RestartGameplay");
     }
 

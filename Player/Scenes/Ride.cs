@@ -13,7 +13,8 @@ namespace Player
 		// Each object of the gameplay scene and the components it holds (components that find each other by GetComponent share one).
 		static readonly (string name, Type[] components)[] rideRigs =
 		{
-			("Rider/Surfer", new[] { typeof(Surfer), typeof(SurferTricks), typeof(AttachToHighway), typeof(SurferCollision), typeof(SurferAnimator), typeof(SurferCharacter), typeof(ArmMover), typeof(LegMover), typeof(SpecialPurpose), typeof(Toggle_OnJumpLand) }),
+			("Rider/Surfer", new[] { typeof(Surfer), typeof(SurferTricks), typeof(AttachToHighway), typeof(SurferCollision), typeof(SurferAnimator), typeof(SurferCharacter), typeof(ArmMover), typeof(LegMover), typeof(SpecialPurpose) }),
+			("Rider/GroundSpray", new[] { typeof(MeshFilter), typeof(MeshRenderer), typeof(Toggle_OnJumpLand) }),
 			("Rider/Vehicle", new[] { typeof(Vehicle), typeof(AudioSource), typeof(AttachToHighway), typeof(Rooster), typeof(Thruster), typeof(TronTrail) }),
 			("SurferWake", new[] { typeof(WakeWaves) }),
 			("Boat", new[] { typeof(Boat), typeof(AttachToHighway_ManualUpdate), typeof(Rope_SpheresSlack) }),
@@ -51,6 +52,7 @@ namespace Player
 			("RenderSettings", new[] { typeof(Skybox), typeof(RenderSettingsSetter), typeof(SkyboxColorSetter) }),
 			("SongName", new[] { typeof(GUIText), typeof(PutSongNameInText) }),
 			("Tutorial", new[] { typeof(TutorialPopups) }),
+			("Trial", new[] { typeof(TrialTimoutChecker) }),
 			("Flyups", new[] { typeof(Flyups), typeof(MeshFilter), typeof(MeshRenderer) }),
 			// Last, so the ride is launched from its Start after every other object of the scene has started.
 			("SceneManager", new[] { typeof(ScoreManager), typeof(LuaController), typeof(CodeEditor), typeof(SongLoader), typeof(TrickHUD_Manager), typeof(SoundEffectManager), typeof(AudioSource), typeof(LiveScoreboard), typeof(BeatFlashes), typeof(VisualizerScreens), typeof(RideStatsRecorder), typeof(SceneManager) }),
@@ -83,12 +85,20 @@ namespace Player
 			Set<WaterSurface>(find("Water"), w => { w.numRows = 60; w.rowsPerRing = 2; w.fallRate = 0.95f; w.startHeightScaler = 1f; w.minRenderedHeight = 0.05f; });
 			Set<YardstickManager>(find("Yardsticks"), y => y.offsets = new[] { new Vector3(-14, 0, 0), new Vector3(14, 0, 0) });
 			Set<Forest>(find("Forest"), f => f.offsetPairs = new System.Collections.Generic.List<V3Pair> { new V3Pair { v1 = new Vector3(-60, 0, 0), v2 = new Vector3(-30, 0, 0) }, new V3Pair { v1 = new Vector3(30, 0, 0), v2 = new Vector3(60, 0, 0) } });
+			Set<SoundEffectManager>(find("SceneManager"), m => { m.hitColor = Obj<AudioSource>("HitColor", m.gameObject); m.jumpLoop = Obj<AudioSource>("JumpLoop", m.gameObject).gameObject; });
 			find("WaterCubes").GetComponent<WaterSurfaceCubes>().exampleMaterial.SetTexture("_PosTex", new Texture2D(32, 256));
 			find("SceneManager").GetComponent<SceneManager>().vehicle = find("Vehicle");
 			find("Surfer").GetComponent<Surfer>().myWake = find("SurferWake").GetComponent<WakeWaves>();
 			find("Surfer").GetComponent<Surfer>().boatWake = find("BoatWake").GetComponent<WakeWaves>();
 			find("Tutorial").GetComponent<TutorialPopups>().psm = pause;
+			Add<TextSetter>(Add<TextMesh>(find("Tutorial").GetComponent<TutorialPopups>().popup).gameObject, t => t.staticMessage = "");
+			var editor = find("SceneManager").GetComponent<CodeEditor>();
+			foreach (var o in new[] { editor.outputText, editor.outputTextMod }) o.AddComponent<GUIText>();
+			var marks = find("Minimap").GetComponent<MinimapJumpMarkers>();
+			marks.headingText = Text("Heading", marks.gameObject).gameObject;
+			Obj<SpriteText>("Text", marks.airTimeTextPrefab);
 			var grid = find("Puzzle").GetComponent<PuzzleRenderer>();
+			grid.laneSpacing = 1f;
 			if (grid.gridMatchRenderer.GetComponent<SetMaterialRenderQueue>() == null) grid.gridMatchRenderer.gameObject.AddComponent<SetMaterialRenderQueue>();
 			var row = grid.prefabPuzzleRow;
 			if (row.GetComponent<AttachToHighway_ManualUpdate>() == null) row.AddComponent<AttachToHighway_ManualUpdate>();

@@ -12,7 +12,8 @@ namespace UnityEngine
 			{
 				if (isEnabled == value) return;
 				isEnabled = value;
-				if (go != null && go.activeInHierarchy && awoken) Engine.Call(this, value ? "OnEnable" : "OnDisable");
+				// Disabling itself in Awake comes before its OnEnable, so no OnDisable follows, as in the engine.
+				if (go != null && go.activeInHierarchy && awoken && !waking) Engine.Call(this, value ? "OnEnable" : "OnDisable");
 			}
 		}
 		internal bool started;

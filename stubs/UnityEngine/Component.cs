@@ -6,7 +6,7 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject go;
-		internal bool awoken;
+		internal bool awoken, waking;
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }

@@ -157,7 +157,7 @@ namespace UnityEngine
 		internal static void Wake(Component c)
 		{
 			if (suspend > 0 || c.destroyed) return;
-			if (!c.awoken) { c.awoken = true; if (c is MonoBehaviour m) unstarted.Add(m); Call(c, "Awake"); }
+			if (!c.awoken) { c.awoken = c.waking = true; if (c is MonoBehaviour m) unstarted.Add(m); Call(c, "Awake"); c.waking = false; }
 			if (!c.destroyed && c.go.activeInHierarchy && (!(c is Behaviour b) || b.isEnabled)) Call(c, "OnEnable");
 		}
 
@@ -278,10 +278,10 @@ namespace UnityEngine
 				if (Runs(b) && FindMethod(b.GetType(), "OnLevelWasLoaded") != null) CallMessage(b, "OnLevelWasLoaded", SceneIndex(name), false);
 		}
 
-		/// <summary>Destroys every object and clears time, input, prefs, log and pending work (for tests).</summary>
+		/// <summary>Destroys every object (their OnDisable and OnDestroy run) and clears time, input, prefs, log and pending work (for tests).</summary>
 		public static void Reset()
 		{
-			foreach (var g in objects.ToList()) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
+			foreach (var g in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
 			objects.Clear(); pendingDestroy.Clear(); invokes.Clear(); routines.Clear(); unstarted.Clear(); prefabCache.Clear();
 			pendingLevel = null; quitting = false; assetMode = suspend = 0;
 			Application.loadedLevelName = "";

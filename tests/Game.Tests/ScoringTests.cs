@@ -14,6 +14,7 @@ public class ScoringTests : IDisposable
 
 	static ScoreManager StartRide(float noGreysMultiplier)
 	{
+		Engine.Reset();
 		CharacterManager.Instance.startingscore = 100f;
 		CharacterManager.Instance.pointspercolor = 10f;
 		CharacterManager.Instance.pointspergrey = -50f;

@@ -1,0 +1,186 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 10, 14, 15 and 22 from the start: a mode (mod folder) and skin written by hand, picked by keys, ridden to the
+// summary; what the scripts asked for is read back from the ride, the log and the files the game wrote.
+[Collection("Engine")]
+public class ModJobsTests
+{
+	// Title, mode screen (the hand-written mod sits right of "wakeboard"), skin, song (waits while it is analysed), ride.
+	static string Keys(string mode = "right,", int waits = 5) { return "wait,return,wait," + mode + "return,wait,return,wait,down,down,return," + string.Concat(Enumerable.Repeat("wait,", waits)) + "return,wait,right,return"; }
+	static readonly string ToRide = Keys();
+
+	// A start of the program on its folder (fresh: a new one): Data with a song, mods/<mod>/<mod>.lua and skins/neon beside it.
+	static Player.Runner Boot(string test, string mod, string modLua, string skinLua = null, bool fresh = true, double seconds = 8)
+	{
+		string root = Path.Combine(Path.GetTempPath(), "mod_tests", test);
+		if (fresh && Directory.Exists(root)) Directory.Delete(root, true);
+		foreach (var f in new[] { "Data", "mods", "skins" }.SelectMany(d => Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, d), "*", SearchOption.AllDirectories)))
+		{
+			string to = Path.Combine(root, Path.GetRelativePath(AppContext.BaseDirectory, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			if (fresh) File.Copy(f, to);
+		}
+		foreach (var d in new[] { "Data/Music", "mods/" + mod }) Directory.CreateDirectory(Path.Combine(root, d));
+		if (modLua != null) File.WriteAllText(Path.Combine(root, "mods", mod, mod + ".lua"), modLua);
+		if (skinLua != null) File.WriteAllText(Path.Combine(root, "skins/neon/neon.lua"), skinLua);
+		File.WriteAllBytes(Path.Combine(root, "Data/Music/song.wav"), Wav(seconds));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", root + "/Data");
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", root + "/Data");
+		var db = typeof(ASDatabase).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		(db.GetValue(null) as ASDatabase)?.Shutdown();
+		db.SetValue(null, null);
+		Engine.Reset();
+		Game.Instance.settings.reset(); // a new program's settings, until settings.bin is read
+		Player.Program.Start();
+		return new Player.Runner();
+	}
+
+	static void Run(Player.Runner r, string keys, int frames, Func<bool> until = null)
+	{
+		r.Queue(keys);
+		for (int i = 0; i < frames && !(until != null && until()); i++) r.Frame();
+	}
+
+	// Mono 8-bit PCM at 4 kHz whose loudness swells and falls, so the track has hills.
+	static byte[] Wav(double seconds)
+	{
+		var data = new byte[(int)(seconds * 4000)];
+		for (int i = 0; i < data.Length; i++) data[i] = (byte)(128 + 120 * Math.Sin(i * 0.3) * (0.5 + 0.5 * Math.Sin(i / 2000.0)));
+		var head = new System.Collections.Generic.List<byte>();
+		void Put(string s) { head.AddRange(System.Text.Encoding.ASCII.GetBytes(s)); }
+		Put("RIFF"); head.AddRange(BitConverter.GetBytes(36 + data.Length)); Put("WAVEfmt ");
+		head.AddRange(BitConverter.GetBytes(16)); head.AddRange(new byte[] { 1, 0, 1, 0, 0xA0, 0x0F, 0, 0, 0xA0, 0x0F, 0, 0, 1, 0, 8, 0 });
+		Put("data"); head.AddRange(BitConverter.GetBytes(data.Length));
+		return head.Concat(data).ToArray();
+	}
+
+	[Fact]
+	public void AHandWrittenModChangesTheRideAsItsScriptSays()
+	{
+		var r = Boot("mod", "testmod", @"
+GameplaySettings{ usetraffic = true, usepuzzlegrid = true, jumpheightscaler = 0.5 }
+function OnTrackCreated(track)
+	print('first ring y ' .. track[1].pos.y)
+	for i = 1, #track do track[i].pos.y = track[i].pos.y + 100 end
+	return track
+end
+function OnTrafficCreated(blocks)
+	for i = 1, #blocks do blocks[i].type = 2 end
+	return blocks
+end
+local frames = 0
+function Update(dt, loc)
+	frames = frames + 1
+	if frames == 30 then print('update at ' .. loc) SetLocalScore{ name = 'rival', score = 5000 } SetGlobalScore{ score = 777 } end
+end
+function OnRequestFinalScoring()
+	return { rawscore = frames, finalscore = 456, bonuses = { 'mod bonus' } }
+end");
+		Run(r, ToRide, 3000, () => Application.loadedLevelName == "GameplayTricky" && ScorecardFinal.runningScore == 777);
+		Assert.Equal(0.5f, CharacterManager.Instance.postPhysicsJumpHeightScaler);
+		float y0 = float.Parse(Engine.Log.Single(l => l.StartsWith("Lua:first ring y ")).Substring(17), System.Globalization.CultureInfo.InvariantCulture);
+		Assert.Equal(y0 + 100, Highway.Instance.rings[0].pos.y, 3);
+		var blocks = ((TrafficManager)UnityEngine.Object.FindObjectOfType(typeof(TrafficManager))).GetAllTraffic();
+		Assert.True(blocks.Length > 0 && blocks.All(b => b.iType == 2));
+		Assert.Contains(Engine.Log, l => l.StartsWith("Lua:update at "));
+		Run(r, "", 40);
+		Assert.Equal(5000u, LiveScoreboard.instance.liveScoreboardPlayers.Single(p => p.name == "rival").score);
+		Run(r, "", 2000, () => Application.loadedLevelName == "RideSummary");
+		Assert.Equal(456f, ScorecardFinal.finalScore);
+		Assert.Equal(new[] { "mod bonus" }, ScorecardFinal.mod_BonusLines);
+		Assert.True(ScorecardFinal.mod_RawScore > 300);
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception") || l.Contains("LuaMod error"));
+	}
+
+	// The mode's and the skin's errors are shown by the code editor (first error of each), and the ride goes on to its end.
+	[Fact]
+	public void LuaErrorsAreShownInTheGameNotCrashedOn()
+	{
+		foreach (var (mod, skin, modSays, skinSays) in new[] {
+			("GameplaySettings{ usetraffic = true\nfunction OnTrackCreated(", "print('skin ran') local x = nil + 1", "unexpected symbol", "attempt to perform arithmetic on a nil value"),
+			("function OnTrafficCreated(blocks) return blocks.nope.x end", "function (", "attempt to index a nil value", "unexpected symbol near '('") })
+		{
+			var r = Boot("errors", "badmod", mod, skin);
+			Run(r, ToRide, 3000, () => Engine.Log.Any(l => l.StartsWith("Lua:")) || Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+			Run(r, "", 5);
+			var editor = (CodeEditor)UnityEngine.Object.FindObjectOfType(typeof(CodeEditor));
+			Assert.Contains(modSays, editor.outputTextMod.guiText.text);
+			Assert.Contains(skinSays, editor.outputText.guiText.text);
+			Assert.True(editor.outputTextMod.activeSelf && editor.outputText.activeSelf);
+			Run(r, "", 2000, () => Application.loadedLevelName == "RideSummary");
+			Assert.Equal("RideSummary", Application.loadedLevelName);
+			Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
+		}
+	}
+
+	// Job 22: viewports the mod defines become screens of the gameplay scene's visualizer.
+	[Fact]
+	public void ViewportsDefinedByAModBecomeVisualizerScreens()
+	{
+		var r = Boot("viewports", "screens", "SetRenderViewports{ { pos = { 1, 2, 3 }, rot = { 0, 90, 0 }, scale = { 2, 2, 2 } }, { pos = { x = -4, y = 0, z = 5 } } }");
+		Run(r, ToRide, 3000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+		Run(r, "", 5);
+		var screens = ((VisualizerScreens)UnityEngine.Object.FindObjectOfType(typeof(VisualizerScreens))).transform.Cast<Transform>().Where(t => t.name.EndsWith("(Clone)")).ToList();
+		Assert.Equal(2, screens.Count);
+		Assert.Equal(new Vector3(1, 2, 3), screens[0].localPosition);
+		Assert.Equal(new Vector3(2, 2, 2), screens[0].localScale);
+		Assert.Equal(90f, screens[0].localRotation.eulerAngles.y, 3);
+		Assert.Equal(new Vector3(-4, 0, 5), screens[1].localPosition);
+		Assert.True(Game.Instance.renderGameCamerasToTexture);
+	}
+
+	// Job 14: the ride's final score goes to the board under its own song and mode; only a better one replaces it,
+	// and the next start reads the board back; the same song in another mode has its own best.
+	[Fact]
+	public void TheLeaderboardKeepsTheBestRideOfEachSongAndMode()
+	{
+		foreach (var score in new[] { 500, 300 })
+		{
+			var r = Boot("board", "scored", "function OnRequestFinalScoring() return { rawscore = 1, finalscore = " + score + ", bonuses = {} } end", null, score == 500);
+			Run(r, ToRide, 3000, () => Application.loadedLevelName == "RideSummary");
+			Run(r, "", 60);
+			Assert.Equal(score, (int)ScorecardFinal.finalScore);
+		}
+		Boot("board", "scored", null, null, false);
+		Run(new Player.Runner(), "", 300);
+		var board = LeaderboardData.instance;
+		board.setSong(ScorecardFinal.artistName, "song", 8000);
+		Assert.Equal(1, board.data.data.Count);
+		Assert.Equal(500, board.data.data.Values.Single().score);
+		Assert.Equal(1, board.getNmEntries("scored".Aggregate(0, (h, c) => h * 31 + c)));
+		Assert.Equal(0, board.getNmEntries("wakeboard".Aggregate(0, (h, c) => h * 31 + c)));
+		Assert.Equal(0, LeaderboardContents.instance.GetSongID());
+	}
+
+	// Job 15: a first ride of "wakeboard" runs the training: its popups come, the level-0 challenges are passed by
+	// wake-jumping and flipping (the jump button held, steering hard side to side, re-pressed in the air), the double
+	// flip of level 1 too, and the song rewinds with the level saved for the next start.
+	[Fact]
+	public void TheTrainingTutorialIsPassedByJumpingAndItsLevelSaved()
+	{
+		var r = Boot("training", "wakeboard", null, null, true, 90);
+		Run(r, Keys("", 15), 4000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+		var popup = ((TutorialPopups)UnityEngine.Object.FindObjectOfType(typeof(TutorialPopups))).popup.GetComponent<TextMesh>();
+		var seen = new System.Collections.Generic.List<string>();
+		for (int i = 0; i < 6000 && Application.loadedLevelName == "GameplayTricky"; i++)
+		{
+			Input.SetButton("Button 1", i % 20 > 2);
+			Input.SetAxis("Horizontal", i / 30 % 2 == 0 ? 1 : -1);
+			r.Frame();
+			if (popup && !seen.Contains(popup.text)) seen.Add(popup.text);
+		}
+		Input.SetButton("Button 1", false);
+		Assert.Equal(new[] { "Wake-Jump: HOLD A and turn sharp.", "Good.", "Jump Challenge: wakejump, and catch 2.0 seconds of air off a white wavetop.", "Good!",
+			"Trick challenge: wakejump, then press A while in the air to flip.", "Great!" }, seen.SkipWhile(t => !t.StartsWith("Wake-Jump")).Take(6));
+		Assert.Contains("You did it! Each flip scores 300 points!", seen);
+		Assert.Equal("RestartGameplay", Application.loadedLevelName);
+		Run(r, "", 150);
+		Boot("training", "wakeboard", null, null, false);
+		Run(new Player.Runner(), "", 150);
+		Assert.Equal(2, Game.Instance.settings.trainingLevel);
+	}
+}
