@@ -278,7 +278,7 @@ namespace UnityEngine
 				if (Runs(b) && FindMethod(b.GetType(), "OnLevelWasLoaded") != null) CallMessage(b, "OnLevelWasLoaded", SceneIndex(name), false);
 		}
 
-		/// <summary>Destroys every object (their OnDisable and OnDestroy run) and clears time, input, prefs, log and pending work (for tests).</summary>
+		/// <summary>Destroys every object (their OnDisable and OnDestroy run) and clears time, input, prefs, log, random state, screen, fog and pending work (for tests).</summary>
 		public static void Reset()
 		{
 			foreach (var g in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
@@ -286,6 +286,8 @@ namespace UnityEngine
 			pendingLevel = null; quitting = false; assetMode = suspend = 0;
 			Application.loadedLevelName = "";
 			Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); Log.Clear();
+			Random.seed = 1; Screen.SetResolution(1280, 720, false); Screen.lockCursor = false;
+			RenderSettings.fog = false; RenderSettings.fogColor = new Color(0.5f, 0.5f, 0.5f, 1f); RenderSettings.fogMode = FogMode.ExponentialSquared;
 		}
 	}
 }

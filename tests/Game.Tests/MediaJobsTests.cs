@@ -7,42 +7,16 @@ using Xunit;
 
 // Jobs 21 (a mod's files reload while the code editor is open) and 24 (intro and preview videos), from the start.
 [Collection("Engine")]
-public class MediaJobsTests : IDisposable
+public class MediaJobsTests
 {
 	// Runs the start on a private data folder holding the shipped data, modes and skins; files(root) adds the test's own.
 	static Player.Runner Boot(string name, Action<string> files, string keys, int frames)
 	{
-		var root = Path.Combine(Path.GetTempPath(), name);
-		if (Directory.Exists(root)) Directory.Delete(root, true);
-		var shipped = new[] { "mods", "skins", "Data/StreamingAssets" }.SelectMany(d => Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, d), "*", SearchOption.AllDirectories));
-		foreach (var f in shipped.Append(Path.Combine(AppContext.BaseDirectory, "Data/addresses.txt")))
-		{
-			var to = root + f.Substring(AppContext.BaseDirectory.TrimEnd('/').Length);
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(f, to);
-		}
+		Fresh.Reset();
+		var root = Fresh.Folder(name, true, true);
 		Directory.CreateDirectory(root + "/Data/Music");
 		files(root);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", root + "/Data");
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", root + "/Data");
-		// The song library stays open for a process's life; a new start opens it afresh.
-		var db = typeof(ASDatabase).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		(db.GetValue(null) as ASDatabase)?.Shutdown();
-		db.SetValue(null, null);
-		Engine.Reset();
-		Player.Program.Start();
-		var r = new Player.Runner();
-		Frames(r, keys, frames);
-		return r;
-	}
-
-	// Leaves the scene as a scene change does, so its objects stop listening to the game's messages (tests outside the
-	// engine collection broadcast them).
-	public void Dispose()
-	{
-		Application.LoadLevel("TitleScreen");
-		Engine.RunFrame();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		return Fresh.Start(root + "/Data", root + "/Data", keys, frames);
 	}
 
 	static void Frames(Player.Runner r, string keys, int frames)

@@ -8,20 +8,12 @@ using Xunit;
 [Collection("Engine")]
 public class MenuJobsTests
 {
-	static readonly string saves = Path.Combine(Path.GetTempPath(), "menu_jobs");
-
-	// A start of the program (the game's statics kept from before, as the test host keeps them); fresh clears the saves.
-	static Player.Runner Boot(string keys, int frames, bool fresh = false, string data = null)
+	// A start of the program (setup runs just before it); fresh clears the saves.
+	static Player.Runner Boot(string keys, int frames, bool fresh = false, string data = null, Action setup = null)
 	{
-		if (fresh && Directory.Exists(saves)) Directory.Delete(saves, true);
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", saves);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
-		Engine.Reset();
-		Player.Program.Start();
-		var r = new Player.Runner();
-		r.Queue(keys);
-		for (int i = 0; i < frames && !Engine.QuitRequested; i++) r.Frame();
-		return r;
+		Fresh.Reset();
+		setup?.Invoke();
+		return Fresh.Start(data, Fresh.Folder("menu_jobs", fresh), keys, frames);
 	}
 
 	static string[] Scenes(Player.Runner r) { return r.report.Where(l => l.StartsWith("scene: ")).Select(l => l.Substring(7)).ToArray(); }
@@ -39,10 +31,8 @@ public class MenuJobsTests
 	[Fact]
 	public void SettingsMenuSavesVolumesAndVibrationForTheNextStart()
 	{
-		Game.Instance.settings.reset();
 		var r = Boot("wait,down,down,down,down,down,down,return,wait,left,left,left,down,left,down,return,wait,escape,wait", 600, true);
 		Assert.Equal(new[] { "TitleScreen", "Options", "TitleScreen" }, Scenes(r));
-		Game.Instance.settings.reset();
 		Boot("", 60);
 		Assert.Equal(0.7f, Game.Instance.settings.musicVolume, 3);
 		Assert.Equal(0.9f, Game.Instance.settings.sfxVolume, 3);
@@ -54,7 +44,6 @@ public class MenuJobsTests
 	[Fact]
 	public void LeagueAndCharacterButtonsSetTheRulesAndProWaitsForItsUnlock()
 	{
-		Game.Instance.settings.reset();
 		var r = Boot("wait,down,return,wait,down,down,down,down,down,down,return,wait,up,up,up,up,return,wait", 400, true);
 		Assert.Contains("Greyed Button Pressed", Engine.Log);
 		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Puzzle", "Unlocks" }, Scenes(r));
@@ -64,7 +53,6 @@ public class MenuJobsTests
 		Game.Instance.settings.unlockedPro = true;
 		Game.Instance.settings.save();
 		for (int i = 0; i < 300; i++) Engine.RunFrame();
-		Game.Instance.settings.reset();
 		r = Boot("wait,down,return,wait,down,down,down,down,down,down,return,wait", 300);
 		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Puzzle", "Unlocks" }, Scenes(r));
 		Assert.Equal(Game.Leagues.Pro, Game.Instance.GetLeague());
@@ -76,7 +64,6 @@ public class MenuJobsTests
 	[Fact]
 	public void ModeScreenListsTheShippedModsLocksByTrainingAndRemembersThePick()
 	{
-		Game.Instance.settings.reset();
 		var r = Boot("wait,return,wait", 120, true);
 		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Jump" }, Scenes(r));
 		Assert.Equal(new[] { "wakeboard", "wakeboard grid" }, Tiles().Select(g => g.text).OrderBy(n => n));
@@ -86,7 +73,6 @@ public class MenuJobsTests
 		Game.Instance.settings.trainingLevel = 50;
 		Game.Instance.settings.save();
 		for (int i = 0; i < 300; i++) Engine.RunFrame();
-		Game.Instance.settings.reset();
 		Boot("wait,return,wait", 120);
 		Click("wakeboard grid");
 		Assert.Equal("Unlocks", Application.loadedLevelName);
@@ -94,8 +80,6 @@ public class MenuJobsTests
 		Assert.Equal(lua, ModeSelect.liveCode);
 		Application.Quit();
 		Engine.RunFrame();
-		ModeSelect.liveCode = null;
-		ModeSelect.selectedModeScript = default;
 		Boot("", 30);
 		Assert.Equal("wakeboard grid", ModeSelect.selectedModeScript.dir.Name);
 		Assert.Equal(lua, ModeSelect.liveCode);
@@ -105,15 +89,7 @@ public class MenuJobsTests
 	public void SkinScreenListsTheSkinsAndRemembersTheChoice()
 	{
 		// The program's folders with a second skin beside the shipped one.
-		var root = Path.Combine(Path.GetTempPath(), "menu_jobs_skins");
-		if (Directory.Exists(root)) Directory.Delete(root, true);
-		foreach (var d in new[] { "Data", "mods", "skins" })
-			foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, d), "*", SearchOption.AllDirectories))
-			{
-				var to = Path.Combine(root, Path.GetRelativePath(AppContext.BaseDirectory, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
+		var root = Fresh.Folder("menu_skins", true, true);
 		Directory.CreateDirectory(root + "/skins/chrome");
 		File.WriteAllText(root + "/skins/chrome/chrome.lua", "print('chrome')");
 		var r = Boot("wait,down,down,return,wait", 150, true, root + "/Data");
@@ -124,18 +100,15 @@ public class MenuJobsTests
 		Assert.Equal("mod:wakeboard / skin:chrome", NavFrame.instance.bottomBarModeText.GetComponent<GUIText>().text);
 		Application.Quit();
 		Engine.RunFrame();
-		RingDesignManager.selectedSkinRelativePath = null;
 		Boot("", 30, false, root + "/Data");
 		Assert.Equal("/skins/chrome", RingDesignManager.selectedSkinRelativePath);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 	}
 
 	[Fact]
 	public void TrialChecksRunPastTheTrialTimeAndTheTitleKeepsItsFullLayout()
 	{
 		// Past the trial time (1 s here) the trial checks still find a full game.
-		TrialManager.Instance.trialTime = 1f;
-		var r = Boot("wait,down,down,down,down,down,return,wait,escape,wait,down,down,down,down,down,down,down,down,down,wait", 500, true);
+		var r = Boot("wait,down,down,down,down,down,return,wait,escape,wait,down,down,down,down,down,down,down,down,down,wait", 500, true, null, () => TrialManager.Instance.trialTime = 1f);
 		Assert.False(TrialManager.Instance.isTrial);
 		Assert.Equal(new[] { "TitleScreen", "Help", "TitleScreen" }, Scenes(r));
 		Assert.True(Time.realtimeSinceStartup > 5f);
@@ -144,6 +117,5 @@ public class MenuJobsTests
 		Assert.DoesNotContain("Unlock Full Game", focus);
 		var unlock = UnityEngine.Object.FindObjectsOfType<UIButton>().Single(b => Player.Runner.Label(b) == "Unlock Full Game");
 		Assert.False(unlock.enabled);
-		TrialManager.Instance.trialTime = 1200f;
 	}
 }

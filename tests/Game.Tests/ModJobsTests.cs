@@ -16,27 +16,13 @@ public class ModJobsTests
 	// A start of the program on its folder (fresh: a new one): Data with a song, mods/<mod>/<mod>.lua and skins/neon beside it.
 	static Player.Runner Boot(string test, string mod, string modLua, string skinLua = null, bool fresh = true, double seconds = 8)
 	{
-		string root = Path.Combine(Path.GetTempPath(), "mod_tests", test);
-		if (fresh && Directory.Exists(root)) Directory.Delete(root, true);
-		foreach (var f in new[] { "Data", "mods", "skins" }.SelectMany(d => Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, d), "*", SearchOption.AllDirectories)))
-		{
-			string to = Path.Combine(root, Path.GetRelativePath(AppContext.BaseDirectory, f));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			if (fresh) File.Copy(f, to);
-		}
+		Fresh.Reset();
+		string root = Fresh.Folder("mod_" + test, fresh, true);
 		foreach (var d in new[] { "Data/Music", "mods/" + mod }) Directory.CreateDirectory(Path.Combine(root, d));
 		if (modLua != null) File.WriteAllText(Path.Combine(root, "mods", mod, mod + ".lua"), modLua);
 		if (skinLua != null) File.WriteAllText(Path.Combine(root, "skins/neon/neon.lua"), skinLua);
 		File.WriteAllBytes(Path.Combine(root, "Data/Music/song.wav"), Wav(seconds));
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", root + "/Data");
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", root + "/Data");
-		var db = typeof(ASDatabase).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		(db.GetValue(null) as ASDatabase)?.Shutdown();
-		db.SetValue(null, null);
-		Engine.Reset();
-		Game.Instance.settings.reset(); // a new program's settings, until settings.bin is read
-		Player.Program.Start();
-		return new Player.Runner();
+		return Fresh.Start(root + "/Data", root + "/Data");
 	}
 
 	static void Run(Player.Runner r, string keys, int frames, Func<bool> until = null)
@@ -145,10 +131,11 @@ end");
 			Run(r, "", 60);
 			Assert.Equal(score, (int)ScorecardFinal.finalScore);
 		}
+		string artist = ScorecardFinal.artistName;
 		Boot("board", "scored", null, null, false);
 		Run(new Player.Runner(), "", 300);
 		var board = LeaderboardData.instance;
-		board.setSong(ScorecardFinal.artistName, "song", 8000);
+		board.setSong(artist, "song", 8000);
 		Assert.Equal(1, board.data.data.Count);
 		Assert.Equal(500, board.data.data.Values.Single().score);
 		Assert.Equal(1, board.getNmEntries("scored".Aggregate(0, (h, c) => h * 31 + c)));

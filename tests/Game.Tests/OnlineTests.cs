@@ -11,48 +11,25 @@ using Xunit;
 
 // The online jobs (issues 14, 15): Steam sign-in, the workshop, web views and the music service, from the start.
 [Collection("Engine")]
-public class OnlineTests : IDisposable
+public class OnlineTests
 {
-	readonly string data = Environment.GetEnvironmentVariable("GAME_DATA_PATH"), persistent = Environment.GetEnvironmentVariable("GAME_PERSISTENT_PATH");
 	string root;
 
-	public void Dispose()
-	{
-		Engine.Reset();
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistent);
-		if (root != null) Directory.Delete(root, true);
-	}
-
-	// A private copy of the program's folders (Data, mods, skins), the given addresses put before the shipped ones; returns its root.
+	// After the last program ended, a private copy of the program's folders (Data, mods, skins), the given addresses put
+	// before the shipped ones, as the data folders; returns its root.
 	string Folders(string addresses)
 	{
-		string bin = AppContext.BaseDirectory;
-		root = Path.Combine(Path.GetTempPath(), "online_" + Guid.NewGuid().ToString("N"));
-		foreach (string dir in new[] { "Data", "mods", "skins" })
-			foreach (string f in Directory.GetFiles(Path.Combine(bin, dir), "*", SearchOption.AllDirectories))
-			{
-				string to = Path.Combine(root, Path.GetRelativePath(bin, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-		File.WriteAllText(Path.Combine(root, "Data", "addresses.txt"), addresses + "\n" + File.ReadAllText(Path.Combine(bin, "Data", "addresses.txt")));
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(root, "Data"));
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(root, "Data"));
-		SongSelector.soundCloud = new SoundCloud();
-		UIGamepadManager.somethingElseHasFocus = false;
+		Fresh.Reset();
+		root = Fresh.Folder("online", true, true);
+		File.WriteAllText(Path.Combine(root, "Data", "addresses.txt"), addresses + "\n" + File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "addresses.txt")));
+		Fresh.Paths(root + "/Data", root + "/Data");
 		return root;
 	}
 
 	// Starts the program at its title and presses the keys.
-	static Player.Runner Boot(string keys = "", int frames = 100)
+	Player.Runner Boot(string keys = "", int frames = 100)
 	{
-		Engine.Reset();
-		Player.Program.Start();
-		var r = new Player.Runner();
-		r.Queue(keys);
-		Frames(r, frames);
-		return r;
+		return Fresh.Start(root + "/Data", root + "/Data", keys, frames);
 	}
 
 	static void Frames(Player.Runner r, int n, Func<bool> until = null)
@@ -60,16 +37,12 @@ public class OnlineTests : IDisposable
 		for (int i = 0; i < n && (until == null || !until()); i++) r.Frame();
 	}
 
-	// Runs the jobs behind the UI engine's licence check (the test-only entry), then drops the UI system it made.
+	// Runs the jobs behind the UI engine's licence check (the test-only entry).
 	static void BehindCheck(Action job)
 	{
 		LansaNix_NativePINVOKE.TestAllowSystem = true;
 		try { job(); }
-		finally
-		{
-			LansaNix_NativePINVOKE.TestAllowSystem = false;
-			typeof(LansaNixView).GetField("system", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
+		finally { LansaNix_NativePINVOKE.TestAllowSystem = false; }
 	}
 
 	// The page the named object's web view shows.
@@ -197,7 +170,6 @@ public class OnlineTests : IDisposable
 		var r = Boot("wait,down,down,down,return,wait,down,return,wait", 300);
 		Assert.Equal(2, Engine.Log.Count(l => l == "Error: LansaNix: UI system not started: SE_InvalidKey invalid licence key"));
 		Assert.Equal(new[] { "Random song from your library", "SoundCloud/" }, Rows());
-		UIGamepadManager.somethingElseHasFocus = false;
 	}
 
 	[Fact]
@@ -232,7 +204,6 @@ public class OnlineTests : IDisposable
 		Folders("tcp://203.0.113.8:8124 tcp://127.0.0.1:" + server.Port);
 		try
 		{
-			Engine.Reset();
 			Engine.RegisterPrefab("SocketClient", () => new GameObject("SocketClient", typeof(SocketUser)));
 			var tester = new GameObject("load").AddComponent<SocketLoadTester>();
 			tester.client = (GameObject)Resources.Load("SocketClient");

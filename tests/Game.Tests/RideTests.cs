@@ -6,27 +6,23 @@ using Xunit;
 
 // The ride jobs of issues 9, 10 and 11 (track building, the ride, blocks and the grid, scoring) from the start.
 [Collection("Engine")]
-public class RideTests : IDisposable
+public class RideTests
 {
-	static readonly string saves = Path.Combine(Path.GetTempPath(), "ride_tests");
+	static readonly string saves = Fresh.Folder("ride", false);
 	int hits, misses, landings, matches;
 
-	public RideTests()
+	// A start of the program (fresh: with no saves), the ride's messages counted.
+	Player.Runner Boot(bool fresh)
 	{
+		Fresh.Reset();
 		Messenger<int, int, Vector3>.AddListener("TrafficCollected", Hit);
 		Messenger<int, int, Vector3>.AddListener("TrafficMissed", Miss);
 		Messenger.AddListener("PlayerLanded", Landed);
 		Messenger.AddListener("PlayerCrashLanded", Landed);
 		Messenger<float>.AddListener("PuzzleMatchesCollected", Matched);
-	}
-
-	public void Dispose()
-	{
-		Messenger<int, int, Vector3>.RemoveListener("TrafficCollected", Hit);
-		Messenger<int, int, Vector3>.RemoveListener("TrafficMissed", Miss);
-		Messenger.RemoveListener("PlayerLanded", Landed);
-		Messenger.RemoveListener("PlayerCrashLanded", Landed);
-		Messenger<float>.RemoveListener("PuzzleMatchesCollected", Matched);
+		var r = Fresh.Start(null, Fresh.Folder("ride", fresh));
+		Run(r, 30);
+		return r;
 	}
 
 	void Hit(int type, int lane, Vector3 pos) { hits++; }
@@ -49,18 +45,6 @@ public class RideTests : IDisposable
 		}
 	}
 
-	// A start of the program; fresh clears the saved scores.
-	static Player.Runner Boot(bool fresh)
-	{
-		if (fresh) File.Delete(Path.Combine(saves, "scores.bin"));
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", saves);
-		Engine.Reset();
-		Player.Program.Start();
-		var r = new Player.Runner();
-		Run(r, 30);
-		return r;
-	}
-
 	static void Run(Player.Runner r, int frames, Func<bool> until = null)
 	{
 		for (int i = 0; i < frames && (until == null || !until()); i++) r.Frame();
@@ -74,7 +58,7 @@ public class RideTests : IDisposable
 		return tile != null ? tile.transform.parent.gameObject : c != null ? c.gameObject : null;
 	}
 
-	// From the title as a player goes: Play, the "wakeboard grid" mode (its training done), the skin, the song, Ride.
+	// From the title as a player goes: Play, the "wakeboard grid" mode (its training and first play done), the skin, the song, Ride.
 	static void ToRide(Player.Runner r, string song)
 	{
 		ToSongs(r);
@@ -84,6 +68,7 @@ public class RideTests : IDisposable
 	static void ToSongs(Player.Runner r)
 	{
 		Game.Instance.settings.trainingLevel = 101;
+		Game.Instance.settings.finishedFirstPlay = true;
 		r.Queue("return");
 		Run(r, 100);
 		UIGamepadManager.instance.ClickOn(Control("wakeboard grid"));
@@ -220,33 +205,25 @@ public class RideTests : IDisposable
 	[Fact]
 	public void TheBuilderFollowsTheCurvesLoudness()
 	{
+		Fresh.Reset();
 		var cm = CharacterManager.Instance;
-		bool downhillOnly = cm.bDownhillOnly, averaged = cm.useAveragedFlatSlopes;
-		try
+		cm.useAveragedFlatSlopes = false;
+		float[] curve = Enumerable.Range(0, 430).Select(i => i < 215 ? 0.2f : i % 20 == 0 ? 3f : 1f).ToArray();
+		foreach (bool downhill in new[] { false, true })
 		{
-			cm.useAveragedFlatSlopes = false;
-			float[] curve = Enumerable.Range(0, 430).Select(i => i < 215 ? 0.2f : i % 20 == 0 ? 3f : 1f).ToArray();
-			foreach (bool downhill in new[] { false, true })
-			{
-				cm.bDownhillOnly = downhill;
-				var rings = TrackServer.Instance.BuildAll(curve, 10.0);
-				Assert.Equal(0f, rings[0].seconds);
-				Assert.Equal(10f, rings[^1].seconds, 3);
-				var quiet = rings.Where(n => n.seconds > 1 && n.seconds < 4.5f).ToArray();
-				var loud = rings.Where(n => n.seconds > 6).ToArray();
-				Assert.True(loud.Average(n => n.rotVector.y) > quiet.Average(n => n.rotVector.y) + 5);
-				if (downhill) Assert.All(rings.Skip(1).Zip(rings), p => Assert.True(p.First.rotVector.y >= 0 && p.First.pos.y <= p.Second.pos.y + 1e-3f));
-				else Assert.Contains(quiet, n => n.rotVector.y < 0);
-				var blocks = Enumerable.Range(0, rings.Length).Where(i => rings[i].hasBlock).ToArray();
-				Assert.NotEmpty(blocks);
-				Assert.All(blocks, i => Assert.True(rings[i].seconds > 5 && rings[i].trafficChainStart == i && rings[i].trafficChainEnd >= i && rings[i].trafficChainEnd < rings.Length));
-				Assert.All(blocks.Skip(1).Zip(blocks), p => Assert.True(rings[p.Second].trafficChainEnd < p.First));
-			}
-		}
-		finally
-		{
-			cm.bDownhillOnly = downhillOnly;
-			cm.useAveragedFlatSlopes = averaged;
+			cm.bDownhillOnly = downhill;
+			var rings = TrackServer.Instance.BuildAll(curve, 10.0);
+			Assert.Equal(0f, rings[0].seconds);
+			Assert.Equal(10f, rings[^1].seconds, 3);
+			var quiet = rings.Where(n => n.seconds > 1 && n.seconds < 4.5f).ToArray();
+			var loud = rings.Where(n => n.seconds > 6).ToArray();
+			Assert.True(loud.Average(n => n.rotVector.y) > quiet.Average(n => n.rotVector.y) + 5);
+			if (downhill) Assert.All(rings.Skip(1).Zip(rings), p => Assert.True(p.First.rotVector.y >= 0 && p.First.pos.y <= p.Second.pos.y + 1e-3f));
+			else Assert.Contains(quiet, n => n.rotVector.y < 0);
+			var blocks = Enumerable.Range(0, rings.Length).Where(i => rings[i].hasBlock).ToArray();
+			Assert.NotEmpty(blocks);
+			Assert.All(blocks, i => Assert.True(rings[i].seconds > 5 && rings[i].trafficChainStart == i && rings[i].trafficChainEnd >= i && rings[i].trafficChainEnd < rings.Length));
+			Assert.All(blocks.Skip(1).Zip(blocks), p => Assert.True(rings[p.Second].trafficChainEnd < p.First));
 		}
 	}
 }

@@ -2,19 +2,12 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class ScoringTests : IDisposable
+public class ScoringTests
 {
-	public void Dispose()
-	{
-		CharacterManager.Instance.startingscore = 0f;
-		CharacterManager.Instance.pointspercolor = 0f;
-		CharacterManager.Instance.pointspergrey = 0f;
-		CharacterManager.Instance.noGreysHit_MultiplierToFinalScore = 1f;
-	}
-
 	static ScoreManager StartRide(float noGreysMultiplier)
 	{
-		Engine.Reset();
+		Fresh.Reset();
+		Fresh.Paths(null, Fresh.Folder("scoring"));
 		CharacterManager.Instance.startingscore = 100f;
 		CharacterManager.Instance.pointspercolor = 10f;
 		CharacterManager.Instance.pointspergrey = -50f;
@@ -102,6 +95,8 @@ public class ScoringTests : IDisposable
 	[Fact]
 	public void OnlyABetterScoreReplacesTheStoredBestOfItsOwnSong()
 	{
+		Fresh.Reset();
+		Fresh.Paths(null, Fresh.Folder("scoring"));
 		StorageManager.instance = new GameObject("StorageManager").AddComponent<StorageManager>();
 		LeaderboardContents.instance = new GameObject("LeaderboardContents").AddComponent<LeaderboardContents>();
 		LeaderboardData board = LeaderboardData.instance = new LeaderboardData();

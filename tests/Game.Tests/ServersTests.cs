@@ -11,27 +11,18 @@ public class ServersTests
 	// Runs frames with a data folder whose addresses.txt sends the fixed address to the stand-in; returns the log.
 	static List<string> WithAddresses(string line, Func<bool> done)
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "servers_test_" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
+		Fresh.Reset();
+		string folder = Fresh.Folder("servers");
 		File.WriteAllText(Path.Combine(folder, "addresses.txt"), line + "\n");
-		string old = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
-		try
+		Fresh.Paths(folder, folder);
+		for (int i = 0; i < 3000 && !done(); i++)
 		{
-			Engine.Reset();
-			for (int i = 0; i < 3000 && !done(); i++)
-			{
-				Engine.RunFrame();
-				Thread.Sleep(1);
-			}
-			return new List<string>(Engine.Log);
+			Engine.RunFrame();
+			Thread.Sleep(1);
 		}
-		finally
-		{
-			Engine.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", old);
-			Directory.Delete(folder, true);
-		}
+		var log = new List<string>(Engine.Log);
+		Engine.Reset();
+		return log;
 	}
 
 	[Fact]

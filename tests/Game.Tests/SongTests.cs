@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -14,22 +13,14 @@ public class SongTests
 {
 	const string ToSongs = "wait,return,wait,return,wait,return,wait";
 
-	// A new start of the program whose music folder holds the given files (a folder per test: SQLite pools its files).
+	// A new start of the program whose music folder holds the given files.
 	static Player.Runner Boot(string test, params (string name, byte[] data)[] files)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "song_tests", test);
-		if (Directory.Exists(dir)) Directory.Delete(dir, true);
+		Fresh.Reset();
+		string dir = Fresh.Folder("song_" + test);
 		Directory.CreateDirectory(dir + "/Music");
 		foreach (var f in files) File.WriteAllBytes(dir + "/Music/" + f.name, f.data);
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", dir);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-		// The song library stays open for a process's life; a new start opens it afresh.
-		var db = typeof(ASDatabase).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-		(db.GetValue(null) as ASDatabase)?.Shutdown();
-		db.SetValue(null, null);
-		Engine.Reset();
-		Player.Program.Start();
-		return new Player.Runner();
+		return Fresh.Start(null, dir);
 	}
 
 	static List<float> Run(Player.Runner r, string keys, int frames, Func<float> watch = null)

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,28 +5,22 @@ using Xunit;
 [Collection("Engine")]
 public class StartTests
 {
-	static Player.Runner Boot(string keys, int frames)
+	static Player.Runner Boot(string keys, int frames, bool fresh = false)
 	{
-		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", Path.Combine(Path.GetTempPath(), "start_tests"));
-		Engine.Reset();
-		Player.Program.Start();
-		var r = new Player.Runner();
-		r.Queue(keys);
-		for (int i = 0; i < frames && !Engine.QuitRequested; i++) r.Frame();
-		return r;
+		Fresh.Reset();
+		return Fresh.Start(null, Fresh.Folder("start", fresh), keys, frames);
 	}
 
 	[Fact]
 	public void StartUpMakesTheServicesAndReadsSavedSettingsBack()
 	{
-		var r = Boot("", 150);
+		var r = Boot("", 150, true);
 		Assert.Contains("scene: TitleScreen", r.report);
 		Assert.Contains("focus: Play", r.report);
 		Assert.True(StorageManager.instance && LeaderboardContents.instance && GameSocket.Instance && Loader.instance && LuaMods.instance && ObjReader.instance && NavFrame.instance && AudioPlayer_CrossScene.instance);
 		Game.Instance.settings.musicVolume = 0.25f;
 		Game.Instance.settings.save();
 		for (int i = 0; i < 400; i++) Engine.RunFrame();
-		Game.Instance.settings.musicVolume = 1f;
 		Boot("", 150);
 		Assert.Equal(0.25f, Game.Instance.settings.musicVolume);
 	}
@@ -36,7 +28,7 @@ public class StartTests
 	[Fact]
 	public void KeysWalkFromTheTitleToTheSongBrowserAndHelpGoesBack()
 	{
-		var r = Boot("wait,return,wait,return,wait,return,wait", 300);
+		var r = Boot("wait,return,wait,return,wait,return,wait", 300, true);
 		Assert.Equal(new[] { "scene: TitleScreen", "scene: CharacterSelector_Jump", "scene: Unlocks", "scene: SongAndScoresBrowser_overlay" }, r.report.FindAll(l => l.StartsWith("scene:")).ToArray());
 		r = Boot("wait,down,down,down,down,return,wait,escape,wait", 300);
 		Assert.Equal(new[] { "scene: TitleScreen", "scene: HelpOptions", "scene: TitleScreen" }, r.report.FindAll(l => l.StartsWith("scene:")).ToArray());

@@ -7,7 +7,7 @@ public class SQLiteDB
 
 	public void Open(string path)
 	{
-		connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path }.ToString());
+		connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString());
 		connection.Open();
 	}
 
