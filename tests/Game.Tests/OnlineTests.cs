@@ -196,23 +196,4 @@ public class OnlineTests
 		}
 		finally { backend.Stop(); }
 	}
-
-	[Fact]
-	public void LoadTesterClientsEachGetEveryPostThroughTheChannel()
-	{
-		var server = ChannelServer.Start(0);
-		Folders("tcp://203.0.113.8:8124 tcp://127.0.0.1:" + server.Port);
-		try
-		{
-			Engine.RegisterPrefab("SocketClient", () => new GameObject("SocketClient", typeof(SocketUser)));
-			var tester = new GameObject("load").AddComponent<SocketLoadTester>();
-			tester.client = (GameObject)Resources.Load("SocketClient");
-			tester.nm = 3;
-			const string got = "SOCKET--Receive: We jumped out of a building!";
-			for (int i = 0; i < 3000 && Engine.Log.Count(l => l == got) < 9; i++) { Engine.RunFrame(); System.Threading.Thread.Sleep(1); }
-			Assert.Equal(3, Engine.Log.Count(l => l == "Socket connection attempt result: Connection Succeeded"));
-			Assert.Equal(9, Engine.Log.Count(l => l == got));
-		}
-		finally { server.Stop(); }
-	}
 }

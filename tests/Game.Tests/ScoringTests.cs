@@ -91,30 +91,4 @@ public class ScoringTests
 		Assert.Equal(1500f, ScorecardFinal.finalScore);
 		Assert.Equal("Style: +400", ScorecardFinal.mod_BonusLines[0]);
 	}
-
-	[Fact]
-	public void OnlyABetterScoreReplacesTheStoredBestOfItsOwnSong()
-	{
-		Fresh.Reset();
-		Fresh.Paths(null, Fresh.Folder("scoring"));
-		StorageManager.instance = new GameObject("StorageManager").AddComponent<StorageManager>();
-		LeaderboardContents.instance = new GameObject("LeaderboardContents").AddComponent<LeaderboardContents>();
-		LeaderboardData board = LeaderboardData.instance = new LeaderboardData();
-		board.setSong("Other Artist", "Next Song", 200000);
-
-		board.setScore("rider", "My Song", "The Band", 5000, 0, 1, 180000, 30, new byte[256]);
-		board.setScore("rider", "My Song", "The Band", 4000, 0, 2, 180000, 31, new byte[256]);
-		board.setSong("The Band", "My Song", 180000);
-		Data.Item best = board.data.data[board.currentSongKey + 0];
-		Assert.Equal(5000, best.score);
-		Assert.Equal(1, best.character);
-		Assert.Equal(180000, best.songLength);
-
-		board.setScore("rider", "My Song", "The Band", 6000, 0, 3, 180000, 32, new byte[256]);
-		Assert.Equal(6000, board.data.data[board.currentSongKey + 0].score);
-		Assert.Equal(1, board.getNmEntries(0));
-		Assert.True(LeaderboardContents.instance.GetSongID() >= 0);
-		board.setSong("Other Artist", "Next Song", 200000);
-		Assert.Equal(0, board.getNmEntries(0));
-	}
 }

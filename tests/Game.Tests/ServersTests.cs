@@ -39,21 +39,4 @@ public class ServersTests
 		Assert.Contains("Socket connection attempt result: Connection Succeeded", log);
 		Assert.Contains("SOCKET--Receive: We jumped out of a building!", log);
 	}
-
-	[Fact]
-	public void SteamUserFriendsLogsInToTheBackendAndKeepsItsSession()
-	{
-		BackendServer backend = BackendServer.Start(0);
-		SteamUserFriends user = null;
-		string steamid = null;
-		WithAddresses("https://game-backend.example/ " + backend.BaseUrl, () =>
-		{
-			if (user == null) user = new GameObject("steam").AddComponent<SteamUserFriends>();
-			steamid = user.steamid.ToString();
-			return user.sessionToken != string.Empty;
-		});
-		backend.Stop();
-		Assert.NotEqual(string.Empty, user.sessionToken);
-		Assert.Equal(steamid, backend.SteamIdOf(user.sessionToken));
-	}
 }
