@@ -4,11 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
 using UnityEngine;
 
 // A new start of the program as a new process would have it, for tests that start it many times in one test host: the
 // previous run ended (its song library closed, its objects destroyed), the engine reset, the game's and plug-ins' statics
-// back to their first values, the current directory and data folders set, each test's folders unique to this test run.
+// back to their first values, the current directory and data folders set, each test's folders unique to this test run;
+// and the small helpers the tests share.
 static class Fresh
 {
 	static readonly string root = Path.Combine(Path.GetTempPath(), "game_tests_" + Guid.NewGuid().ToString("N")), cwd = Directory.GetCurrentDirectory();
@@ -56,8 +58,46 @@ static class Fresh
 		Player.Program.Start();
 		var r = new Player.Runner();
 		r.Queue(keys);
-		for (int i = 0; i < frames && !Engine.QuitRequested; i++) r.Frame();
+		Run(r, frames);
 		return r;
+	}
+
+	// Runs frames until that many ran, the condition holds or the program quit.
+	public static void Run(Player.Runner r, int frames, Func<bool> until = null)
+	{
+		for (int i = 0; i < frames && !Engine.QuitRequested && (until == null || !until()); i++) r.Frame();
+	}
+
+	// The scenes the start reported, in order.
+	public static string[] Scenes(Player.Runner r) { return r.report.Where(l => l.StartsWith("scene: ")).Select(l => l.Substring(7)).ToArray(); }
+
+	// The control (button, song row or list tile) showing that label, or null.
+	public static GameObject Control(string label)
+	{
+		var tile = UnityEngine.Object.FindObjectsOfType<GUIText>().FirstOrDefault(g => g.name == "name" && g.text == label);
+		var c = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>().FirstOrDefault(b => Player.Runner.Label(b) == label);
+		return tile != null ? tile.transform.parent.gameObject : c != null ? c.gameObject : null;
+	}
+
+	// Clicks the control showing that label as a pointer would, then runs frames.
+	public static void Click(Player.Runner r, string label, int frames, Func<bool> until = null)
+	{
+		UIGamepadManager.instance.ClickOn(Control(label));
+		Run(r, frames, until);
+	}
+
+	// A mono PCM WAV file of that length and rate, 16 or 8 bits, sample(i) the i-th sample's value; a title goes in a RIFF INFO tag.
+	public static byte[] Wav(double seconds, int rate, Func<int, double> sample, int bits = 16, string title = null)
+	{
+		var name = title == null ? null : Encoding.ASCII.GetBytes(title + "\0");
+		int n = (int)(seconds * rate), size = n * bits / 8, tag = name == null ? 0 : 20 + (name.Length + 1) / 2 * 2;
+		var s = new MemoryStream();
+		var w = new BinaryWriter(s);
+		w.Write("RIFF"u8); w.Write(36 + size + tag); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+		w.Write(rate); w.Write(rate * bits / 8); w.Write((short)(bits / 8)); w.Write((short)bits); w.Write("data"u8); w.Write(size);
+		for (int i = 0; i < n; i++) if (bits == 8) w.Write((byte)(128 + sample(i))); else w.Write((short)sample(i));
+		if (name != null) { w.Write("LIST"u8); w.Write(tag - 8); w.Write("INFOINAM"u8); w.Write(name.Length); w.Write(name); w.Write(new byte[name.Length % 2]); }
+		return s.ToArray();
 	}
 
 	// This test run's folder of that name (emptied when clear), with a copy of the program's shipped folders when asked.

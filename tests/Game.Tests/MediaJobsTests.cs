@@ -19,14 +19,6 @@ public class MediaJobsTests
 		return Fresh.Start(root + "/Data", root + "/Data", keys, frames);
 	}
 
-	static void Frames(Player.Runner r, string keys, int frames)
-	{
-		r.Queue(keys);
-		for (int i = 0; i < frames && !Engine.QuitRequested; i++) r.Frame();
-	}
-
-	static string[] Scenes(Player.Runner r) { return r.report.Where(l => l.StartsWith("scene:")).ToArray(); }
-
 	// A tiny Ogg movie: the Theora (16x16, 10 fps) and Vorbis (22050 Hz mono) identification headers, then each stream's
 	// last page with its end granule.
 	static byte[] Ogv(int seconds)
@@ -68,34 +60,23 @@ public class MediaJobsTests
 		return t.EncodeToPNG();
 	}
 
-	// A 5 s mono tone that swells and fades, as a song to ride.
-	static byte[] Wav()
-	{
-		var s = new MemoryStream();
-		var w = new BinaryWriter(s);
-		int n = 5 * 22050;
-		w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n * 2); w.Write(Encoding.ASCII.GetBytes("WAVEfmt ")); w.Write(16);
-		w.Write((short)1); w.Write((short)1); w.Write(22050); w.Write(44100); w.Write((short)2); w.Write((short)16);
-		w.Write(Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
-		for (int i = 0; i < n; i++) w.Write((short)(8000 * (1 + Math.Sin(i / 7000.0)) * Math.Sin(i * 0.125)));
-		return s.ToArray();
-	}
-
 	[Fact]
 	public void AModesPictureReloadsIntoItsMaterialWhenTheFileChangesWhileTheEditorIsOpen()
 	{
 		string pic = null;
-		var r = Boot("media_hotload", root => { File.WriteAllBytes(pic = root + "/mods/wakeboard/uigraphic.jpg", Png(2)); File.WriteAllBytes(root + "/Data/Music/tone.wav", Wav()); }, "wait,return,wait", 60);
+		var r = Boot("media_hotload", root => { File.WriteAllBytes(pic = root + "/mods/wakeboard/uigraphic.jpg", Png(2)); File.WriteAllBytes(root + "/Data/Music/tone.wav", Fresh.Wav(5, 22050, i => 8000 * (1 + Math.Sin(i / 7000.0)) * Math.Sin(i * 0.125))); }, "wait,return,wait", 60);
 		var material = UIGamepadManager.instance.activeControl.GetComponentInChildren<RingDesignMaterialPointer>().renderer.material;
 		Assert.Equal(2, material.mainTexture.width);
-		Frames(r, "return,wait,return,wait,down,down,return,wait,wait,wait,right,wait,return,wait,backquote,wait", 400);
+		r.Queue("return,wait,return,wait,down,down,return,wait,wait,wait,right,wait,return,wait,backquote,wait");
+		Fresh.Run(r, 400);
 		Assert.Equal("GameplayTricky", Application.loadedLevelName);
 		Assert.True(CodeEditor.editorOpen);
 		File.WriteAllBytes(pic, Png(4));
 		File.SetLastWriteTime(pic, DateTime.Now.AddMinutes(1));
-		Frames(r, "", 200);
+		Fresh.Run(r, 200);
 		Assert.Equal(4, material.mainTexture.width);
-		Frames(r, "backquote,wait", 30);
+		r.Queue("backquote,wait");
+		Fresh.Run(r, 30);
 		Assert.False(CodeEditor.editorOpen);
 	}
 
@@ -104,16 +85,18 @@ public class MediaJobsTests
 	{
 		// An intro movie in the data folder, a preview movie in the default mode, and a second mode to move the focus to.
 		var r = Boot("media_videos", root => { File.WriteAllBytes(root + "/Data/Intro.ogv", Ogv(2)); File.WriteAllBytes(root + "/mods/wakeboard/uivid.ogv", Ogv(1)); Directory.CreateDirectory(root + "/mods/extra"); File.Copy(root + "/mods/wakeboard/wakeboard.lua", root + "/mods/extra/extra.lua"); }, "", 110);
-		Assert.Equal(new[] { "scene: Intro" }, Scenes(r));
+		Assert.Equal(new[] { "Intro" }, Fresh.Scenes(r));
 		var intro = GameObject.Find("IntroMovie");
 		Assert.True(((MovieTexture)intro.renderer.material.mainTexture).isPlaying && intro.audio.isPlaying);
-		Frames(r, "", 20);
-		Assert.Equal(new[] { "scene: Intro", "scene: TitleScreen" }, Scenes(r));
-		Frames(r, "wait,return,wait", 100);
+		Fresh.Run(r, 20);
+		Assert.Equal(new[] { "Intro", "TitleScreen" }, Fresh.Scenes(r));
+		r.Queue("wait,return,wait");
+		Fresh.Run(r, 100);
 		Assert.Contains("focus: wakeboard", r.report);
 		var preview = UIGamepadManager.instance.activeControl.GetComponentInChildren<VideoSurface>();
 		Assert.True(preview.renderer.enabled && ((MovieTexture)preview.renderer.material.mainTexture).isPlaying && preview.audio.isPlaying);
-		Frames(r, "right,wait", 60);
+		r.Queue("right,wait");
+		Fresh.Run(r, 60);
 		Assert.False(preview.renderer.enabled || preview.audio.isPlaying);
 	}
 }

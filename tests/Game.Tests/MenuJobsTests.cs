@@ -16,8 +16,6 @@ public class MenuJobsTests
 		return Fresh.Start(data, Fresh.Folder("menu_jobs", fresh), keys, frames);
 	}
 
-	static string[] Scenes(Player.Runner r) { return r.report.Where(l => l.StartsWith("scene: ")).Select(l => l.Substring(7)).ToArray(); }
-
 	// The names shown on the tiles of a mode or skin list.
 	static GUIText[] Tiles() { return UnityEngine.Object.FindObjectsOfType<GUIText>().Where(g => g.name == "name").ToArray(); }
 
@@ -32,7 +30,7 @@ public class MenuJobsTests
 	public void SettingsMenuSavesVolumesAndVibrationForTheNextStart()
 	{
 		var r = Boot("wait,down,down,down,down,down,down,return,wait,left,left,left,down,left,down,return,wait,escape,wait", 600, true);
-		Assert.Equal(new[] { "TitleScreen", "Options", "TitleScreen" }, Scenes(r));
+		Assert.Equal(new[] { "TitleScreen", "Options", "TitleScreen" }, Fresh.Scenes(r));
 		Boot("", 60);
 		Assert.Equal(0.7f, Game.Instance.settings.musicVolume, 3);
 		Assert.Equal(0.9f, Game.Instance.settings.sfxVolume, 3);
@@ -46,7 +44,7 @@ public class MenuJobsTests
 	{
 		var r = Boot("wait,down,return,wait,down,down,down,down,down,down,return,wait,up,up,up,up,return,wait", 400, true);
 		Assert.Contains("Greyed Button Pressed", Engine.Log);
-		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Puzzle", "Unlocks" }, Scenes(r));
+		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Puzzle", "Unlocks" }, Fresh.Scenes(r));
 		Assert.Equal(Game.Leagues.Casual, Game.Instance.GetLeague());
 		Assert.Equal(CharacterManager.CHARACTER.Newbie2, CharacterManager.Instance.GetCharacter());
 		Assert.True(CharacterManager.Instance.useTraffic && !CharacterManager.Instance.usePuzzleGrid);
@@ -54,7 +52,7 @@ public class MenuJobsTests
 		Game.Instance.settings.save();
 		for (int i = 0; i < 300; i++) Engine.RunFrame();
 		r = Boot("wait,down,return,wait,down,down,down,down,down,down,return,wait", 300);
-		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Puzzle", "Unlocks" }, Scenes(r));
+		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Puzzle", "Unlocks" }, Fresh.Scenes(r));
 		Assert.Equal(Game.Leagues.Pro, Game.Instance.GetLeague());
 		Assert.Equal(CharacterManager.CHARACTER.Wakeboarder3, CharacterManager.Instance.GetCharacter());
 		Assert.Equal(1.5f, CharacterManager.Instance.launchTrickMultiplier);
@@ -65,7 +63,7 @@ public class MenuJobsTests
 	public void ModeScreenListsTheShippedModsLocksByTrainingAndRemembersThePick()
 	{
 		var r = Boot("wait,return,wait", 120, true);
-		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Jump" }, Scenes(r));
+		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Jump" }, Fresh.Scenes(r));
 		Assert.Equal(new[] { "wakeboard", "wakeboard grid" }, Tiles().Select(g => g.text).OrderBy(n => n));
 		Click("wakeboard grid");
 		Assert.Equal("CharacterSelector_Jump", Application.loadedLevelName);
@@ -93,7 +91,7 @@ public class MenuJobsTests
 		Directory.CreateDirectory(root + "/skins/chrome");
 		File.WriteAllText(root + "/skins/chrome/chrome.lua", "print('chrome')");
 		var r = Boot("wait,down,down,return,wait", 150, true, root + "/Data");
-		Assert.Equal(new[] { "TitleScreen", "Unlocks" }, Scenes(r));
+		Assert.Equal(new[] { "TitleScreen", "Unlocks" }, Fresh.Scenes(r));
 		Assert.Equal(new[] { "chrome", "neon" }, Tiles().Select(g => g.text).OrderBy(n => n));
 		Click("chrome");
 		Assert.Equal("SongAndScoresBrowser_overlay", Application.loadedLevelName);
@@ -110,7 +108,7 @@ public class MenuJobsTests
 		// Past the trial time (1 s here) the trial checks still find a full game.
 		var r = Boot("wait,down,down,down,down,down,return,wait,escape,wait,down,down,down,down,down,down,down,down,down,wait", 500, true, null, () => TrialManager.Instance.trialTime = 1f);
 		Assert.False(TrialManager.Instance.isTrial);
-		Assert.Equal(new[] { "TitleScreen", "Help", "TitleScreen" }, Scenes(r));
+		Assert.Equal(new[] { "TitleScreen", "Help", "TitleScreen" }, Fresh.Scenes(r));
 		Assert.True(Time.realtimeSinceStartup > 5f);
 		var focus = r.report.Where(l => l.StartsWith("focus: ")).Select(l => l.Substring(7)).ToArray();
 		Assert.Equal(new[] { "Options", "Controller", "Exit", "Play" }, focus.Skip(focus.Length - 4));

@@ -13,7 +13,8 @@ public class ModJobsTests
 	static string Keys(string mode = "right,", int waits = 5) { return "wait,return,wait," + mode + "return,wait,return,wait,down,down,return," + string.Concat(Enumerable.Repeat("wait,", waits)) + "return,wait,right,return"; }
 	static readonly string ToRide = Keys();
 
-	// A start of the program on its folder (fresh: a new one): Data with a song, mods/<mod>/<mod>.lua and skins/neon beside it.
+	// A start of the program on its folder (fresh: a new one): Data with a song, mods/<mod>/<mod>.lua and skins/neon beside it;
+	// the song is mono 8-bit PCM at 4 kHz whose loudness swells and falls, so the track has hills.
 	static Player.Runner Boot(string test, string mod, string modLua, string skinLua = null, bool fresh = true, double seconds = 8)
 	{
 		Fresh.Reset();
@@ -21,27 +22,8 @@ public class ModJobsTests
 		foreach (var d in new[] { "Data/Music", "mods/" + mod }) Directory.CreateDirectory(Path.Combine(root, d));
 		if (modLua != null) File.WriteAllText(Path.Combine(root, "mods", mod, mod + ".lua"), modLua);
 		if (skinLua != null) File.WriteAllText(Path.Combine(root, "skins/neon/neon.lua"), skinLua);
-		File.WriteAllBytes(Path.Combine(root, "Data/Music/song.wav"), Wav(seconds));
+		File.WriteAllBytes(Path.Combine(root, "Data/Music/song.wav"), Fresh.Wav(seconds, 4000, i => 120 * Math.Sin(i * 0.3) * (0.5 + 0.5 * Math.Sin(i / 2000.0)), 8));
 		return Fresh.Start(root + "/Data", root + "/Data");
-	}
-
-	static void Run(Player.Runner r, string keys, int frames, Func<bool> until = null)
-	{
-		r.Queue(keys);
-		for (int i = 0; i < frames && !(until != null && until()); i++) r.Frame();
-	}
-
-	// Mono 8-bit PCM at 4 kHz whose loudness swells and falls, so the track has hills.
-	static byte[] Wav(double seconds)
-	{
-		var data = new byte[(int)(seconds * 4000)];
-		for (int i = 0; i < data.Length; i++) data[i] = (byte)(128 + 120 * Math.Sin(i * 0.3) * (0.5 + 0.5 * Math.Sin(i / 2000.0)));
-		var head = new System.Collections.Generic.List<byte>();
-		void Put(string s) { head.AddRange(System.Text.Encoding.ASCII.GetBytes(s)); }
-		Put("RIFF"); head.AddRange(BitConverter.GetBytes(36 + data.Length)); Put("WAVEfmt ");
-		head.AddRange(BitConverter.GetBytes(16)); head.AddRange(new byte[] { 1, 0, 1, 0, 0xA0, 0x0F, 0, 0, 0xA0, 0x0F, 0, 0, 1, 0, 8, 0 });
-		Put("data"); head.AddRange(BitConverter.GetBytes(data.Length));
-		return head.Concat(data).ToArray();
 	}
 
 	[Fact]
@@ -66,16 +48,17 @@ end
 function OnRequestFinalScoring()
 	return { rawscore = frames, finalscore = 456, bonuses = { 'mod bonus' } }
 end");
-		Run(r, ToRide, 3000, () => Application.loadedLevelName == "GameplayTricky" && ScorecardFinal.runningScore == 777);
+		r.Queue(ToRide);
+		Fresh.Run(r, 3000, () => Application.loadedLevelName == "GameplayTricky" && ScorecardFinal.runningScore == 777);
 		Assert.Equal(0.5f, CharacterManager.Instance.postPhysicsJumpHeightScaler);
 		float y0 = float.Parse(Engine.Log.Single(l => l.StartsWith("Lua:first ring y ")).Substring(17), System.Globalization.CultureInfo.InvariantCulture);
 		Assert.Equal(y0 + 100, Highway.Instance.rings[0].pos.y, 3);
 		var blocks = ((TrafficManager)UnityEngine.Object.FindObjectOfType(typeof(TrafficManager))).GetAllTraffic();
 		Assert.True(blocks.Length > 0 && blocks.All(b => b.iType == 2));
 		Assert.Contains(Engine.Log, l => l.StartsWith("Lua:update at "));
-		Run(r, "", 40);
+		Fresh.Run(r, 40);
 		Assert.Equal(5000u, LiveScoreboard.instance.liveScoreboardPlayers.Single(p => p.name == "rival").score);
-		Run(r, "", 2000, () => Application.loadedLevelName == "RideSummary");
+		Fresh.Run(r, 2000, () => Application.loadedLevelName == "RideSummary");
 		Assert.Equal(456f, ScorecardFinal.finalScore);
 		Assert.Equal(new[] { "mod bonus" }, ScorecardFinal.mod_BonusLines);
 		Assert.True(ScorecardFinal.mod_RawScore > 300);
@@ -91,13 +74,14 @@ end");
 			("function OnTrafficCreated(blocks) return blocks.nope.x end", "function (", "attempt to index a nil value", "unexpected symbol near '('") })
 		{
 			var r = Boot("errors", "badmod", mod, skin);
-			Run(r, ToRide, 3000, () => Engine.Log.Any(l => l.StartsWith("Lua:")) || Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
-			Run(r, "", 5);
+			r.Queue(ToRide);
+			Fresh.Run(r, 3000, () => Engine.Log.Any(l => l.StartsWith("Lua:")) || Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+			Fresh.Run(r, 5);
 			var editor = (CodeEditor)UnityEngine.Object.FindObjectOfType(typeof(CodeEditor));
 			Assert.Contains(modSays, editor.outputTextMod.guiText.text);
 			Assert.Contains(skinSays, editor.outputText.guiText.text);
 			Assert.True(editor.outputTextMod.activeSelf && editor.outputText.activeSelf);
-			Run(r, "", 2000, () => Application.loadedLevelName == "RideSummary");
+			Fresh.Run(r, 2000, () => Application.loadedLevelName == "RideSummary");
 			Assert.Equal("RideSummary", Application.loadedLevelName);
 			Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
 		}
@@ -108,8 +92,9 @@ end");
 	public void ViewportsDefinedByAModBecomeVisualizerScreens()
 	{
 		var r = Boot("viewports", "screens", "SetRenderViewports{ { pos = { 1, 2, 3 }, rot = { 0, 90, 0 }, scale = { 2, 2, 2 } }, { pos = { x = -4, y = 0, z = 5 } } }");
-		Run(r, ToRide, 3000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
-		Run(r, "", 5);
+		r.Queue(ToRide);
+		Fresh.Run(r, 3000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+		Fresh.Run(r, 5);
 		var screens = ((VisualizerScreens)UnityEngine.Object.FindObjectOfType(typeof(VisualizerScreens))).transform.Cast<Transform>().Where(t => t.name.EndsWith("(Clone)")).ToList();
 		Assert.Equal(2, screens.Count);
 		Assert.Equal(new Vector3(1, 2, 3), screens[0].localPosition);
@@ -127,13 +112,14 @@ end");
 		foreach (var score in new[] { 500, 300 })
 		{
 			var r = Boot("board", "scored", "function OnRequestFinalScoring() return { rawscore = 1, finalscore = " + score + ", bonuses = {} } end", null, score == 500);
-			Run(r, ToRide, 3000, () => Application.loadedLevelName == "RideSummary");
-			Run(r, "", 60);
+			r.Queue(ToRide);
+			Fresh.Run(r, 3000, () => Application.loadedLevelName == "RideSummary");
+			Fresh.Run(r, 60);
 			Assert.Equal(score, (int)ScorecardFinal.finalScore);
 		}
 		string artist = ScorecardFinal.artistName;
 		Boot("board", "scored", null, null, false);
-		Run(new Player.Runner(), "", 300);
+		Fresh.Run(new Player.Runner(), 300);
 		var board = LeaderboardData.instance;
 		board.setSong(artist, "song", 8000);
 		Assert.Equal(1, board.data.data.Count);
@@ -150,7 +136,8 @@ end");
 	public void TheTrainingTutorialIsPassedByJumpingAndItsLevelSaved()
 	{
 		var r = Boot("training", "wakeboard", null, null, true, 90);
-		Run(r, Keys("", 15), 4000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+		r.Queue(Keys("", 15));
+		Fresh.Run(r, 4000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
 		var popup = ((TutorialPopups)UnityEngine.Object.FindObjectOfType(typeof(TutorialPopups))).popup.GetComponent<TextMesh>();
 		var seen = new System.Collections.Generic.List<string>();
 		for (int i = 0; i < 6000 && Application.loadedLevelName == "GameplayTricky"; i++)
@@ -165,9 +152,9 @@ end");
 			"Trick challenge: wakejump, then press A while in the air to flip.", "Great!" }, seen.SkipWhile(t => !t.StartsWith("Wake-Jump")).Take(6));
 		Assert.Contains("You did it! Each flip scores 300 points!", seen);
 		Assert.Equal("RestartGameplay", Application.loadedLevelName);
-		Run(r, "", 150);
+		Fresh.Run(r, 150);
 		Boot("training", "wakeboard", null, null, false);
-		Run(new Player.Runner(), "", 150);
+		Fresh.Run(new Player.Runner(), 150);
 		Assert.Equal(2, Game.Instance.settings.trainingLevel);
 	}
 }

@@ -32,11 +32,6 @@ public class OnlineTests
 		return Fresh.Start(root + "/Data", root + "/Data", keys, frames);
 	}
 
-	static void Frames(Player.Runner r, int n, Func<bool> until = null)
-	{
-		for (int i = 0; i < n && (until == null || !until()); i++) r.Frame();
-	}
-
 	// Runs the jobs behind the UI engine's licence check (the test-only entry).
 	static void BehindCheck(Action job)
 	{
@@ -68,7 +63,7 @@ public class OnlineTests
 		Assert.Equal("CharacterSelector_Jump", Application.loadedLevelName);
 		Func<string, UIButton> upload = name => UnityEngine.Object.FindObjectsOfType<UIButton>().First(b => b.name == "UPLOAD Button" && b.transform.parent.FindChild("name").GetComponent<GUIText>().text.Trim() == name);
 		Tap(upload("My Wake"));
-		Frames(r, 300, () => Engine.Log.Contains("no new workshop subscriptions found."));
+		Fresh.Run(r, 300, () => Engine.Log.Contains("no new workshop subscriptions found."));
 		string id = Engine.Log.Single(l => l.StartsWith("CallbackPublishFileResult")).Split(':').Last(), item = Path.Combine(root, "Data", "steam_stub", "workshop", id);
 		Assert.Contains("CallbackPublishFileResult. ioFailure:False result:OK publishedFileID:" + id, Engine.Log);
 		Assert.True(File.Exists(Path.Combine(item, "my wake.zip")));
@@ -78,8 +73,8 @@ public class OnlineTests
 		File.WriteAllText(Path.Combine(mod, "tooltip_EN.txt"), "Mine.");
 		Engine.Log.Clear();
 		Tap(upload("My Wake"));
-		Frames(r, 600, () => Engine.Log.Contains("ugc download complete. Reloading scene to reflect changes") && r.report.Count(l => l == "scene: CharacterSelector_Jump") == 2);
-		Frames(r, 10);
+		Fresh.Run(r, 600, () => Engine.Log.Contains("ugc download complete. Reloading scene to reflect changes") && r.report.Count(l => l == "scene: CharacterSelector_Jump") == 2);
+		Fresh.Run(r, 10);
 		Assert.Contains("Existing UGC of mine found with file name:my wake.zip", Engine.Log);
 		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("CallbackPublishFileResult"));
 		Assert.Single(Directory.GetDirectories(Path.Combine(root, "Data", "steam_stub", "workshop")));
@@ -120,7 +115,7 @@ public class OnlineTests
 				var view = GameObject.Find("WebViewCamera").GetComponent<LansaNixView>();
 				using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
 					view.Page = http.GetAsync(view.Page).Result.Headers.Location.OriginalString;
-				Frames(r, 5);
+				Fresh.Run(r, 5);
 				Assert.Equal(new[] { "Following/", "Groups/", "Tracks/", "Beat Tone", "Loved Tone" }, Rows());
 				Pick("Following/");
 				Pick("beatmaker/");
@@ -129,7 +124,7 @@ public class OnlineTests
 				Tap(GameObject.Find("Up a folder").GetComponent<UIButton>());
 				Pick("Tracks/");
 				Pick("My Tone");
-				Frames(r, 3000, () => { System.Threading.Thread.Sleep(1); return GameObject.Find("Ride") != null; });
+				Fresh.Run(r, 3000, () => { System.Threading.Thread.Sleep(1); return GameObject.Find("Ride") != null; });
 				string got = Path.Combine(root, "Data");
 				Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "MusicService", "sample", "tone.wav")), File.ReadAllBytes(Directory.GetFiles(Path.Combine(got, "songs")).Single()));
 				Assert.Single(Directory.GetFiles(Path.Combine(got, "ash")));
@@ -157,8 +152,8 @@ public class OnlineTests
 			Assert.Equal("file://" + root + "/index.html", Shown("HomePage"));
 			// The player picks My Wake on the mode screen, goes back to it from the skins, and its how-to page is shown.
 			r.Queue("return,wait,right,return,wait,escape,wait");
-			Frames(r, 300, () => r.Idle);
-			Assert.Equal("scene: CharacterSelector_Jump", r.report.Last(l => l.StartsWith("scene:")));
+			Fresh.Run(r, 300, () => r.Idle);
+			Assert.Equal("CharacterSelector_Jump", Fresh.Scenes(r).Last());
 			Assert.Equal("file://" + mod + "/howtoplay_EN.html", Shown("HowToPlay"));
 		});
 	}
@@ -183,14 +178,14 @@ public class OnlineTests
 		{
 			var r = Boot("wait,return", 100);
 			var user = SteamUserFriends.instance;
-			Frames(r, 3000, () => { System.Threading.Thread.Sleep(1); return user.sessionToken != ""; });
+			Fresh.Run(r, 3000, () => { System.Threading.Thread.Sleep(1); return user.sessionToken != ""; });
 			Assert.Equal(Environment.UserName, user.username);
 			Assert.Equal("76561197960265729", user.GetFriendsCSV());
 			Assert.Equal(48, user.hexTicket.Length);
 			Assert.Equal(user.steamid.ToString(), backend.SteamIdOf(user.sessionToken));
 			// The mode screen's workshop link opens in the overlay; when it closes, new subscriptions are looked for.
 			Tap(GameObject.Find("Browse the Workshop").GetComponent<UIButton>());
-			Frames(r, 5);
+			Fresh.Run(r, 5);
 			Assert.Equal(new[] { "Steam overlay (stand-in) not opening: http://steamcommunity.com/workshop/browse/?appid=YOUR_APP_ID", "Steam Overlay activated", "Steam Overlay de-activated", "checking for new workshop subscriptions" },
 				Engine.Log.SkipWhile(l => !l.StartsWith("Steam overlay")).Take(4));
 		}

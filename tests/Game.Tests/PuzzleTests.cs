@@ -23,45 +23,21 @@ public class PuzzleTests
 		Fresh.Reset();
 		string saves = Fresh.Folder("puzzle");
 		Directory.CreateDirectory(Path.Combine(saves, "Music"));
-		int rate = 8000, n = 40 * rate;
-		using (var w = new BinaryWriter(File.Create(Path.Combine(saves, "Music", "hum.wav"))))
-		{
-			w.Write("RIFF"u8); w.Write(36 + 2 * n); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
-			w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(2 * n);
-			for (int i = 0; i < n; i++) w.Write((short)(3000 * Math.Sin(2 * Math.PI * 220 * i / rate)));
-		}
+		File.WriteAllBytes(Path.Combine(saves, "Music", "hum.wav"), Fresh.Wav(40, 8000, i => 3000 * Math.Sin(2 * Math.PI * 220 * i / 8000)));
 		r = Fresh.Start(null, saves, "", 30);
 		Game.Instance.settings.trainingLevel = 101;
 		Game.Instance.settings.finishedFirstPlay = true;
 		r.Queue("return");
-		Run(100);
-		Click("wakeboard grid", 60);
+		Fresh.Run(r, 100);
+		Fresh.Click(r, "wakeboard grid", 60);
 		r.Queue("return");
-		Run(100);
-		Click("hum.wav", 300, () => Control("Ride") != null);
-		Click("Ride", 60, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameplayStarted);
+		Fresh.Run(r, 100);
+		Fresh.Click(r, "hum.wav", 300, () => Fresh.Control("Ride") != null);
+		Fresh.Click(r, "Ride", 60, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameplayStarted);
 		Assert.True(Game.Instance.gameplayStarted && Highway.Instance.rings.All(n => !n.hasBlock));
 		Messenger.AddListener("PuzzleOverfill", () => overfills++);
 		Messenger<float>.AddListener("PuzzleMatchesCollected", shares.Add);
 		Messenger.AddListener("PuzzleCollectingMatches", () => { atCollection = Grid(); multiplierAtCollection = P.GetTrickMultiplier(); });
-	}
-
-	void Run(int frames, Func<bool> until = null)
-	{
-		for (int i = 0; i < frames && (until == null || !until()); i++) r.Frame();
-	}
-
-	void Click(string label, int frames, Func<bool> until = null)
-	{
-		UIGamepadManager.instance.ClickOn(Control(label));
-		Run(frames, until);
-	}
-
-	static GameObject Control(string label)
-	{
-		var tile = UnityEngine.Object.FindObjectsOfType<GUIText>().FirstOrDefault(g => g.name == "name" && g.text == label);
-		var c = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>().FirstOrDefault(b => Player.Runner.Label(b) == label);
-		return tile != null ? tile.transform.parent.gameObject : c != null ? c.gameObject : null;
 	}
 
 	// Blocks of these colours hit in the lane of that column, as TrafficManager sends them; run until they have landed.
@@ -69,14 +45,14 @@ public class PuzzleTests
 	{
 		int lane = Game.Instance.GetLaneFromPuzzleColumn(col);
 		foreach (int c in colours) P.GetComponent<PuzzleTransitionBlocks>().Launch(c, lane, lane, 0, Vector3.zero, false);
-		Run(10);
+		Fresh.Run(r, 10);
 	}
 
 	// Runs until the grid's next collection (1.5 s after it settled).
 	void Collect()
 	{
 		atCollection = null;
-		Run(400, () => atCollection != null);
+		Fresh.Run(r, 400, () => atCollection != null);
 	}
 
 	// Each column bottom up (colour, * when matched, . when empty), columns split by |.
@@ -100,7 +76,7 @@ public class PuzzleTests
 		Collect();
 		Assert.Equal("0* 1|0*|0*", atCollection);
 		Assert.Equal(1f + 3f / 14f, multiplierAtCollection, 4);
-		Run(100);
+		Fresh.Run(r, 100);
 		Assert.Equal("1||", Grid());
 		Assert.Equal(new[] { 3f / 21f }, shares);
 		Assert.Equal(3 * 3 * 2 * 3, ScorecardFinal.runningScore - score);
@@ -110,7 +86,7 @@ public class PuzzleTests
 		Assert.Equal("1||2* 2* 2* 2* 2* 2* 2*", Grid());
 		Assert.Equal(1f + 7f / 14f + 0.25f, P.GetTrickMultiplier(), 4);
 		Drop(2, 3);
-		Run(150);
+		Fresh.Run(r, 150);
 		Assert.Equal("1||3", Grid());
 		Assert.Equal(new[] { 3f / 21f, 7f / 21f }, shares);
 		Assert.Equal(54 + 7 * 7 * 2 * 3, ScorecardFinal.runningScore - score);
@@ -118,7 +94,7 @@ public class PuzzleTests
 		// An L of three across two columns: its cells know both columns, the block under it none.
 		Drop(0, 4);
 		Drop(1, 4, 4);
-		Run(100);
+		Fresh.Run(r, 100);
 		Assert.Equal("1 4*|4* 4*|3", Grid());
 		Assert.Equal(new[] { true, true, false }, P.cells[0, 1].colsTouched);
 		Assert.Equal(new[] { false, false, false }, P.cells[0, 0].colsTouched);
@@ -137,11 +113,11 @@ public class PuzzleTests
 		cm.greyBlockMode = CharacterManager.GREYBLOCKMODE.stayingrid;
 		Drop(0, 1, 2, 5);
 		Drop(1, 5);
-		Run(150);
+		Fresh.Run(r, 150);
 		Assert.Equal("1 2 5||", Grid());
 		// deletesingle: the stone takes the block under it with it; one reaching a full column's top deletes that block.
 		cm.greyBlockMode = CharacterManager.GREYBLOCKMODE.deletesingle;
-		Run(20);
+		Fresh.Run(r, 20);
 		Assert.Equal("1||", Grid());
 		Drop(1, 3, 4, 3, 4, 3, 4, 3);
 		Drop(1, 5);
@@ -150,7 +126,7 @@ public class PuzzleTests
 		cm.greyBlockMode = CharacterManager.GREYBLOCKMODE.deletecolumn;
 		Drop(2, 0, 1, 2);
 		Drop(2, 5);
-		Run(200);
+		Fresh.Run(r, 200);
 		Assert.Equal("1|3 4 3 4 3 4|", Grid());
 		// deleteall: a stone clears the grid.
 		cm.greyBlockMode = CharacterManager.GREYBLOCKMODE.deleteall;

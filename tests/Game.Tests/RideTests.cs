@@ -21,7 +21,7 @@ public class RideTests
 		Messenger.AddListener("PlayerCrashLanded", Landed);
 		Messenger<float>.AddListener("PuzzleMatchesCollected", Matched);
 		var r = Fresh.Start(null, Fresh.Folder("ride", fresh));
-		Run(r, 30);
+		Fresh.Run(r, 30);
 		return r;
 	}
 
@@ -34,28 +34,11 @@ public class RideTests
 	static void Song(string name, double seconds, double beat, double hum, double loudFrom = 99)
 	{
 		Directory.CreateDirectory(Path.Combine(saves, "Music"));
-		int rate = 44100, n = (int)(seconds * rate);
-		using var w = new BinaryWriter(File.Create(Path.Combine(saves, "Music", name)));
-		w.Write("RIFF"u8); w.Write(36 + 2 * n); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
-		w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(2 * n);
-		for (int i = 0; i < n; i++)
+		File.WriteAllBytes(Path.Combine(saves, "Music", name), Fresh.Wav(seconds, 44100, i =>
 		{
-			double t = (double)i / rate;
-			w.Write((short)(32000 * (t % beat < 0.06 || t > loudFrom ? 0.9 : hum) * Math.Sin(2 * Math.PI * 220 * t)));
-		}
-	}
-
-	static void Run(Player.Runner r, int frames, Func<bool> until = null)
-	{
-		for (int i = 0; i < frames && (until == null || !until()); i++) r.Frame();
-	}
-
-	// The control (button, song row or list tile) showing that label, or null.
-	static GameObject Control(string label)
-	{
-		var tile = UnityEngine.Object.FindObjectsOfType<GUIText>().FirstOrDefault(g => g.name == "name" && g.text == label);
-		var c = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>().FirstOrDefault(b => Player.Runner.Label(b) == label);
-		return tile != null ? tile.transform.parent.gameObject : c != null ? c.gameObject : null;
+			double t = (double)i / 44100;
+			return 32000 * (t % beat < 0.06 || t > loudFrom ? 0.9 : hum) * Math.Sin(2 * Math.PI * 220 * t);
+		}));
 	}
 
 	// From the title as a player goes: Play, the "wakeboard grid" mode (its training and first play done), the skin, the song, Ride.
@@ -70,20 +53,17 @@ public class RideTests
 		Game.Instance.settings.trainingLevel = 101;
 		Game.Instance.settings.finishedFirstPlay = true;
 		r.Queue("return");
-		Run(r, 100);
-		UIGamepadManager.instance.ClickOn(Control("wakeboard grid"));
-		Run(r, 60);
+		Fresh.Run(r, 100);
+		Fresh.Click(r, "wakeboard grid", 60);
 		r.Queue("return");
-		Run(r, 100);
+		Fresh.Run(r, 100);
 	}
 
 	// In the song browser: the song, then Ride once it is analysed.
 	static void Pick(Player.Runner r, string song)
 	{
-		UIGamepadManager.instance.ClickOn(Control(song));
-		Run(r, 300, () => Control("Ride") != null);
-		UIGamepadManager.instance.ClickOn(Control("Ride"));
-		Run(r, 60, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameplayStarted);
+		Fresh.Click(r, song, 300, () => Fresh.Control("Ride") != null);
+		Fresh.Click(r, "Ride", 60, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameplayStarted);
 	}
 
 	// Rides to the summary; plan(frame) gives the steering axis and whether the jump button is held.
@@ -98,7 +78,7 @@ public class RideTests
 		}
 		Input.SetAxis("Horizontal", 0);
 		Input.SetButton("Button 1", false);
-		Run(r, 5);
+		Fresh.Run(r, 5);
 	}
 
 	static (float, bool) Straight(int n) { return (0f, false); }
@@ -130,9 +110,9 @@ public class RideTests
 		Assert.InRange(blocks.Length, 12, 24);
 		Assert.All(blocks, b => Assert.InRange((b.seconds + 0.1f) % 0.25f, 0f, 0.2f));
 		r.Queue("escape,wait,down,down,return");
-		Run(r, 200, () => Application.loadedLevelName == "TitleScreen");
+		Fresh.Run(r, 200, () => Application.loadedLevelName == "TitleScreen");
 		Assert.Equal("TitleScreen", Application.loadedLevelName);
-		Run(r, 30);
+		Fresh.Run(r, 30);
 		ToRide(r, "swell.wav");
 		var swell = Highway.Instance.rings;
 		Assert.Equal(8f, swell[^1].seconds, 1);
@@ -149,18 +129,18 @@ public class RideTests
 		Song("beats.wav", 6, 0.25, 0.15);
 		ToRide(r, "beats.wav");
 		var music = Music.Instance.GetComponent<AudioSource>();
-		Run(r, 30);
+		Fresh.Run(r, 30);
 		var head = SongSync.Playhead;
 		Assert.True(music.isPlaying && music.time > 0.4f);
 		Assert.Equal(music.time, head.songPos);
 		Assert.InRange(head.songPos, Highway.Instance.rings[head.iCurrentRing].seconds, Highway.Instance.rings[head.iNextRing].seconds);
 		r.Queue("escape");
-		Run(r, 25);
+		Fresh.Run(r, 25);
 		float paused = music.time;
-		Run(r, 30);
+		Fresh.Run(r, 30);
 		Assert.True(Time.timeScale < 0.9f && paused == music.time && !music.isPlaying, paused + " " + music.time);
 		r.Queue("return");
-		Run(r, 25);
+		Fresh.Run(r, 25);
 		Assert.Equal(1f, Time.timeScale);
 		Ride(r, n => (n >= 100 && n < 125 ? 1f : 0f, n >= 100 && n < 125));
 		Assert.Equal("RideSummary", Application.loadedLevelName);
@@ -181,22 +161,22 @@ public class RideTests
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<GUIText>(), g => g.text.Contains("Final Score: " + plain));
 		Assert.Equal((int)plain, Stored());
 		r.Queue("return");
-		Run(r, 60);
+		Fresh.Run(r, 60);
 		Pick(r, "rise.wav");
 		r.Queue("escape,down,return");
-		Run(r, 100, () => Application.loadedLevelName == "RestartGameplay");
-		Run(r, 100, () => Application.loadedLevelName == "GameplayTricky");
+		Fresh.Run(r, 100, () => Application.loadedLevelName == "RestartGameplay");
+		Fresh.Run(r, 100, () => Application.loadedLevelName == "GameplayTricky");
 		Ride(r, Jumps);
 		float jumped = ScorecardFinal.finalScore;
 		Assert.True(jumped > plain && ScorecardFinal.numJumps > 1, jumped + " after jumps, " + plain + " straight");
 		Assert.Equal((int)jumped, Stored());
 		r.Queue("return");
-		Run(r, 60);
+		Fresh.Run(r, 60);
 		Pick(r, "rise.wav");
 		Ride(r, Straight);
 		Assert.Equal(plain, ScorecardFinal.finalScore);
 		Assert.Equal((int)jumped, Stored());
-		Run(Boot(false), 120);
+		Fresh.Run(Boot(false), 120);
 		Assert.Equal((int)jumped, LeaderboardData.instance.data.data.Values.Single().score);
 		NoExceptions();
 	}

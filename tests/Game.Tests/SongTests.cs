@@ -33,19 +33,11 @@ public class SongTests
 
 	static byte[] A(string s) { return Encoding.ASCII.GetBytes(s); }
 
-	static byte[] Chunk(string id, params byte[][] parts)
-	{
-		var body = parts.SelectMany(p => p).ToArray();
-		return A(id).Concat(BitConverter.GetBytes(body.Length)).Concat(body).Concat(new byte[body.Length % 2]).ToArray();
-	}
-
 	// Mono 8-bit PCM at 4 kHz, a tone growing louder; the title goes in the RIFF INFO tag.
 	static byte[] Wav(double seconds, string title = null)
 	{
-		var data = new byte[(int)(seconds * 4000)];
-		for (int i = 0; i < data.Length; i++) data[i] = (byte)(128 + 100 * Math.Sin(i * 0.3) * i / data.Length);
-		var fmt = new byte[] { 1, 0, 1, 0, 0xA0, 0x0F, 0, 0, 0xA0, 0x0F, 0, 0, 1, 0, 8, 0 };
-		return Chunk("RIFF", A("WAVE"), Chunk("fmt ", fmt), Chunk("data", data), title == null ? new byte[0] : Chunk("LIST", A("INFO"), Chunk("INAM", A(title + "\0"))));
+		int n = (int)(seconds * 4000);
+		return Fresh.Wav(seconds, 4000, i => 100 * Math.Sin(i * 0.3) * i / n, 8, title);
 	}
 
 	[Fact]

@@ -29,8 +29,8 @@ public class StartTests
 	public void KeysWalkFromTheTitleToTheSongBrowserAndHelpGoesBack()
 	{
 		var r = Boot("wait,return,wait,return,wait,return,wait", 300, true);
-		Assert.Equal(new[] { "scene: TitleScreen", "scene: CharacterSelector_Jump", "scene: Unlocks", "scene: SongAndScoresBrowser_overlay" }, r.report.FindAll(l => l.StartsWith("scene:")).ToArray());
+		Assert.Equal(new[] { "TitleScreen", "CharacterSelector_Jump", "Unlocks", "SongAndScoresBrowser_overlay" }, Fresh.Scenes(r));
 		r = Boot("wait,down,down,down,down,return,wait,escape,wait", 300);
-		Assert.Equal(new[] { "scene: TitleScreen", "scene: HelpOptions", "scene: TitleScreen" }, r.report.FindAll(l => l.StartsWith("scene:")).ToArray());
+		Assert.Equal(new[] { "TitleScreen", "HelpOptions", "TitleScreen" }, Fresh.Scenes(r));
 	}
 }
