@@ -3,7 +3,7 @@ namespace LansaNix {
   using System.Runtime.InteropServices;
 
 /// <summary>
-/// Receives the UI system's own events: SystemReady once the system runs, Error when it fails or
+/// Receives the UI system's own events: Error when it fails or
 /// refuses to start (for instance SE_InvalidKey). Subscribe to the events or override the On*
 /// methods; the director delegates below carry the native calls to them.
 /// </summary>
@@ -43,13 +43,6 @@ public class EventListener : IDisposable {
     }
   }
 
-  public delegate void LansaNix_OnSystemReady();
-  public event LansaNix_OnSystemReady SystemReady;
-
-  public virtual void OnSystemReady() {
-    if (SystemReady != null) SystemReady();
-  }
-
   /// <summary>
   /// The error record is borrowed for the duration of the call: copy what you need from it.
   /// </summary>
@@ -61,23 +54,16 @@ public class EventListener : IDisposable {
   }
 
   private void SwigDirectorConnect() {
-    swigDelegate0 = new SwigDelegateEventListener_0(SwigDirectorOnSystemReady);
     swigDelegate1 = new SwigDelegateEventListener_1(SwigDirectorOnError);
-    LansaNix_NativePINVOKE.EventListener_director_connect(swigCPtr, swigDelegate0, swigDelegate1);
-  }
-
-  private void SwigDirectorOnSystemReady() {
-    OnSystemReady();
+    LansaNix_NativePINVOKE.EventListener_director_connect(swigCPtr, swigDelegate1);
   }
 
   private void SwigDirectorOnError(IntPtr error) {
     OnError(new SystemError(error, false));
   }
 
-  internal delegate void SwigDelegateEventListener_0();
   internal delegate void SwigDelegateEventListener_1(IntPtr error);
 
-  private SwigDelegateEventListener_0 swigDelegate0;
   private SwigDelegateEventListener_1 swigDelegate1;
 }
 }

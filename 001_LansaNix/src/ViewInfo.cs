@@ -45,51 +45,6 @@ public class ViewInfo : IDisposable {
     }
   }
 
-  public bool SupportClickThrough {
-    set {
-      LansaNix_NativePINVOKE.ViewInfo_SupportClickThrough_set(swigCPtr, value);
-    }
-    get {
-      return LansaNix_NativePINVOKE.ViewInfo_SupportClickThrough_get(swigCPtr);
-    }
-  }
-
-  public float ClickThroughAlphaThreshold {
-    set {
-      LansaNix_NativePINVOKE.ViewInfo_ClickThroughAlphaThreshold_set(swigCPtr, value);
-    }
-    get {
-      return LansaNix_NativePINVOKE.ViewInfo_ClickThroughAlphaThreshold_get(swigCPtr);
-    }
-  }
-
-  public int TargetFrameRate {
-    set {
-      LansaNix_NativePINVOKE.ViewInfo_TargetFrameRate_set(swigCPtr, value);
-    }
-    get {
-      return LansaNix_NativePINVOKE.ViewInfo_TargetFrameRate_get(swigCPtr);
-    }
-  }
-
-  public bool UsesSharedMemory {
-    set {
-      LansaNix_NativePINVOKE.ViewInfo_UsesSharedMemory_set(swigCPtr, value);
-    }
-    get {
-      return LansaNix_NativePINVOKE.ViewInfo_UsesSharedMemory_get(swigCPtr);
-    }
-  }
-
-  public bool IsOnDemand {
-    set {
-      LansaNix_NativePINVOKE.ViewInfo_IsOnDemand_set(swigCPtr, value);
-    }
-    get {
-      return LansaNix_NativePINVOKE.ViewInfo_IsOnDemand_get(swigCPtr);
-    }
-  }
-
   internal static HandleRef getCPtr(ViewInfo obj) {
     return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
   }

@@ -33,11 +33,11 @@ public class Rail_WavingWater : MonoBehaviour {
 	
 	public float waveCompression = 0.65f;
 	
-	public Color color1 = new Color(0f/255f, 158f/255f, 190f/255f);
-	public Color color2 = new Color(18f/255f, 30f/255f, 181f/255f);
+	public Color color1 = new Color(0f/255f, 158/255f, 190/255f);
+	public Color color2 = new Color(18f/255f, 30f/255f, 181/255f);
 	
-	public Color color1Dark = new Color(0f/255f, 158f/255f, 190f/255f);
-	public Color color2Dark = new Color(18f/255f, 30f/255f, 181f/255f);
+	public Color color1Dark = new Color(0f/255f, 158/255f, 190/255f);
+	public Color color2Dark = new Color(18f/255f, 30f/255f, 181/255f);
 	
 	bool useJumpMarkers = true;
 	

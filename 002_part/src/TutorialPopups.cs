@@ -787,7 +787,7 @@ public class TutorialPopups : MonoBehaviour {
         Game.Instance.settings.trainingLevel = 101;
         Game.Instance.justUnlockedCharacters = true;
         Game.Instance.settings.basicTrainingDone = true;
-		// This is the only place in the shown course where settings are saved explicitly, and
+		// Saved explicitly here, as at the rewind (level 2);
 		// level 101 takes both modes out of the tutorial.
 		Game.Instance.settings.save();
 		

@@ -743,7 +743,7 @@ public class Game {
         int trafficDensityInt = (int) trafficDensity;
         int songLengthMS = (int) (theSong.DurationSeconds * 1000.0f);
         var runShape = ScorecardFinal.BuildRunShape256();
-        LeaderboardData.instance.setScore(username, ScorecardFinal.songName, ScorecardFinal.artistName, (int) ScorecardFinal.finalScore, ModeSelect.selectedModeScript.relativePath.Aggregate(0, (h, c) => h * 31 + c), CharacterManager.Instance.GetCharacterID(), songLengthMS, trafficDensityInt, runShape);
+        LeaderboardData.instance.setScore(username, ScorecardFinal.songName, ScorecardFinal.artistName, (int) ScorecardFinal.finalScore, 0, CharacterManager.Instance.GetCharacterID(), songLengthMS, trafficDensityInt, runShape);
 
         settings.save ();
 

@@ -76,7 +76,7 @@ internal class LansaNix_NativePINVOKE {
     if (!TestAllowSystem) {
       Log(logHandler.Handle, logSeverity, Severity.Error, "UI system refused: invalid licence key");
       IntPtr error = New(new Obj { { "ErrorCode", (int)SystemErrorType.SE_InvalidKey }, { "Error", "invalid licence key" } });
-      try { Call(listener.Handle, 1, error); } finally { Del(error); }
+      try { Call(listener.Handle, 0, error); } finally { Del(error); }
       return IntPtr.Zero;
     }
     return New(new Obj { { "listener", listener.Handle }, { "log", logHandler.Handle }, { "sev", logSeverity }, { "files", fileHandler.Handle }, { "views", new List<IntPtr>() } });
@@ -91,11 +91,10 @@ internal class LansaNix_NativePINVOKE {
   }
 
   /// <summary>
-  /// SystemReady on the first call; then each view runs the work queued before this call, in order.
+  /// Each view runs the work queued before this call, in order.
   /// </summary>
   internal static void UISystem_Update(HandleRef p) {
     Obj s = O(p.Handle);
-    if (!s.ContainsKey("ready")) { s["ready"] = true; Call((IntPtr)s["listener"], 0); }
     foreach (IntPtr v in ((List<IntPtr>)s["views"]).ToArray()) {
       Queue<Action> q = G<Queue<Action>>(v, "q");
       for (int n = q.Count; n > 0 && q.Count > 0; n--) q.Dequeue()();
@@ -290,7 +289,6 @@ internal class LansaNix_NativePINVOKE {
       try { G<Binding.ManagedCallback>(b, "cb")(args, G<int>(b, "id")); } finally { Del(args); }
     }
   }
-  internal static int CallbackArguments_Count(HandleRef p) => G<object[]>(p, "args").Length;
   internal static int CallbackArguments_GetType(HandleRef p, int i) {
     object v = G<object[]>(p, "args")[i];
     return (int)(v == null ? Binding.ValueType.Null : v is bool ? Binding.ValueType.Boolean : v is string ? Binding.ValueType.String : Binding.ValueType.Number);
@@ -335,16 +333,6 @@ internal class LansaNix_NativePINVOKE {
   internal static void ViewInfo_Height_set(HandleRef p, int v) => S(p, "Height", v);
   internal static bool ViewInfo_IsTransparent_get(HandleRef p) => G<bool>(p, "IsTransparent");
   internal static void ViewInfo_IsTransparent_set(HandleRef p, bool v) => S(p, "IsTransparent", v);
-  internal static bool ViewInfo_SupportClickThrough_get(HandleRef p) => G<bool>(p, "SupportClickThrough");
-  internal static void ViewInfo_SupportClickThrough_set(HandleRef p, bool v) => S(p, "SupportClickThrough", v);
-  internal static float ViewInfo_ClickThroughAlphaThreshold_get(HandleRef p) => G<float>(p, "ClickThroughAlphaThreshold");
-  internal static void ViewInfo_ClickThroughAlphaThreshold_set(HandleRef p, float v) => S(p, "ClickThroughAlphaThreshold", v);
-  internal static int ViewInfo_TargetFrameRate_get(HandleRef p) => G<int>(p, "TargetFrameRate");
-  internal static void ViewInfo_TargetFrameRate_set(HandleRef p, int v) => S(p, "TargetFrameRate", v);
-  internal static bool ViewInfo_UsesSharedMemory_get(HandleRef p) => G<bool>(p, "UsesSharedMemory");
-  internal static void ViewInfo_UsesSharedMemory_set(HandleRef p, bool v) => S(p, "UsesSharedMemory", v);
-  internal static bool ViewInfo_IsOnDemand_get(HandleRef p) => G<bool>(p, "IsOnDemand");
-  internal static void ViewInfo_IsOnDemand_set(HandleRef p, bool v) => S(p, "IsOnDemand", v);
 
   // System settings: stored; the string fields come back as wide strings.
   internal static IntPtr new_SystemSettingsBase() => New(new Obj { { "AllowCookies", true }, { "DebuggerPort", -1 } });

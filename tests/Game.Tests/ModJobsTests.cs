@@ -104,10 +104,10 @@ end");
 		Assert.True(Game.Instance.renderGameCamerasToTexture);
 	}
 
-	// Job 14: the ride's final score goes to the board under its own song and mode; only a better one replaces it,
-	// and the next start reads the board back; the same song in another mode has its own best.
+	// Job 14: the ride's final score goes to the board under its own song; only a better one replaces it,
+	// and the next start reads the board back.
 	[Fact]
-	public void TheLeaderboardKeepsTheBestRideOfEachSongAndMode()
+	public void TheLeaderboardKeepsTheBestRideOfEachSong()
 	{
 		foreach (var score in new[] { 500, 300 })
 		{
@@ -124,8 +124,7 @@ end");
 		board.setSong(artist, "song", 8000);
 		Assert.Equal(1, board.data.data.Count);
 		Assert.Equal(500, board.data.data.Values.Single().score);
-		Assert.Equal(1, board.getNmEntries("scored".Aggregate(0, (h, c) => h * 31 + c)));
-		Assert.Equal(0, board.getNmEntries("wakeboard".Aggregate(0, (h, c) => h * 31 + c)));
+		Assert.Equal(1, board.getNmEntries(0));
 		Assert.Equal(0, LeaderboardContents.instance.GetSongID());
 	}
 

@@ -16,11 +16,6 @@ namespace LansaNix.Binding
       swigCPtr = new HandleRef(this, cPtr);
     }
 
-    public int Count
-    {
-      get { return LansaNix_NativePINVOKE.CallbackArguments_Count(swigCPtr); }
-    }
-
     public object this[int index]
     {
       get
