@@ -59,7 +59,8 @@ namespace Player
 			return go;
 		}
 
-		// A tile of the mode and skin lists: name, tooltip, picture, upload button, the preview video shown while hovered.
+		// A tile of the mode and skin lists: name, tooltip, picture, upload button, the preview video shown while hovered;
+		// a locked tile's click punches it (OpenCloseEventManager.Punch).
 		static GameObject ListItem()
 		{
 			var b = Obj<UIListButton>("Tile");
@@ -78,6 +79,7 @@ namespace Player
 			Add<MeshRenderer>(vid, r => { r.material = Blank(); r.enabled = false; });
 			vid.audio.loop = true;
 			Add<VideoSurface>(vid);
+			Add<OpenCloseEventManager>(go);
 			return go;
 		}
 	}

@@ -17,7 +17,7 @@ namespace Player
 		public int interval = 20;
 		public readonly List<string> report = new List<string>();
 
-		// Queues comma-separated presses: up, down, left, right, return, escape, space, backspace, backquote, or wait.
+		// Queues comma-separated presses: up, down, left, right, return, escape, space, backspace, backquote, tab, or wait.
 		public void Queue(string list)
 		{
 			foreach (var k in (list ?? "").Split(',').Select(s => s.Trim().ToLowerInvariant()).Where(s => s.Length > 0)) keys.Enqueue(k);
@@ -47,7 +47,8 @@ namespace Player
 		public static string Label(Component c)
 		{
 			var b = c as UIButton;
-			var s = b != null && b.spriteText != null ? b.spriteText : c.GetComponentInChildren<SpriteText>();
+			// A mode or skin tile shows its name in its "name" text, not in its upload button's.
+			var s = b != null && b.spriteText != null ? b.spriteText : c.transform.Find("name") != null ? null : c.GetComponentInChildren<SpriteText>();
 			if (s != null && !string.IsNullOrEmpty(s.Text)) return s.Text;
 			var t = c.GetComponentsInChildren<GUIText>().FirstOrDefault(g => !string.IsNullOrEmpty(g.text));
 			return t != null ? t.text : c.name;
@@ -68,8 +69,19 @@ namespace Player
 				case "space": Buttons(down, "Button 1", "Jump"); Input.SetKey(KeyCode.Space, down); break;
 				case "backspace": Buttons(down, "Fire2"); Input.SetKey(KeyCode.Backspace, down); break;
 				case "backquote": Input.SetKey(KeyCode.BackQuote, down); break;
+				case "tab": if (down) Tab(); break;
 			}
 		}
+
+		// The pointer's part: the hover moves to the next enabled clickable control of the scene, in order.
+		static void Tab()
+		{
+			var m = UIGamepadManager.instance;
+			var all = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>().Where(x => x.enabled && Compass(x) != null && Compass(x).PassFocusIfWanted() == Compass(x)).ToList();
+			if (m != null && all.Count > 0) m.HoverFocusTo(all[(all.IndexOf(m.activeControl) + 1) % all.Count].gameObject);
+		}
+
+		static UIGamepadCompass Compass(Component c) { return c.GetComponent<UIGamepadCompass>(); }
 
 		static void Axis(float v, params string[] names) { foreach (var n in names) Input.SetAxis(n, v); }
 		static void Buttons(bool down, params string[] names) { foreach (var n in names) Input.SetButton(n, down); }
@@ -87,6 +99,7 @@ namespace Player
 				case ConsoleKey.Escape: return "escape";
 				case ConsoleKey.Spacebar: return "space";
 				case ConsoleKey.Backspace: return "backspace";
+				case ConsoleKey.Tab: return "tab";
 			}
 			return null;
 		}

@@ -8,7 +8,7 @@ using LansaNix;
 /// components can subscribe in their Start; the view is created in Start (or when Page is first set
 /// after that), OnViewCreated is raised with it, the system is updated every frame and the view is
 /// destroyed with this component. When the system refuses to start, the reason is logged and
-/// nothing more happens.
+/// Refused is raised.
 /// </summary>
 public class LansaNixView : MonoBehaviour
 {
@@ -19,6 +19,7 @@ public class LansaNixView : MonoBehaviour
 
 	public BrowserViewListener Listener { get; private set; }
 	public event BrowserViewListener.LansaNix_OnViewCreated OnViewCreated;
+	public event Action Refused;
 
 	// One UI system for the program, with the objects it holds on to.
 	static UISystem system;
@@ -79,14 +80,19 @@ public class LansaNixView : MonoBehaviour
 		CreateView();
 	}
 
-	// Once started, with a system and a page, and only once.
+	// Once started, with a page, and only once; without a system the view is refused.
 	void CreateView()
 	{
-		if (!started || system == null || page == null || requestedPage != null)
+		if (!started || page == null || requestedPage != null)
 		{
 			return;
 		}
 		requestedPage = page;
+		if (system == null)
+		{
+			if (Refused != null) Refused();
+			return;
+		}
 		ViewInfo info = new ViewInfo();
 		info.Width = width;
 		info.Height = height;

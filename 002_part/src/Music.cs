@@ -110,7 +110,9 @@ public class Music : MonoBehaviour
 			using (TagLib.File f = TagLib.File.Create(path))
 			{
 				if (!string.IsNullOrEmpty(f.Tag.Title)) song.Name = f.Tag.Title;
-				if (!string.IsNullOrEmpty(f.Tag.FirstPerformer)) song.artist.Name = f.Tag.FirstPerformer;
+				// A WAV's artist (RIFF INFO IART) is read as the album artist.
+				string artist = string.IsNullOrEmpty(f.Tag.FirstPerformer) ? f.Tag.FirstAlbumArtist : f.Tag.FirstPerformer;
+				if (!string.IsNullOrEmpty(artist)) song.artist.Name = artist;
 				song.DurationSeconds = (float)f.Properties.Duration.TotalSeconds;
 				song.durationMilliseconds = (uint)(song.DurationSeconds * 1000f);
 			}

@@ -83,7 +83,7 @@ public class SongSelector : MonoBehaviour
 			c.nextUp = scrollList.GetItem((i + entries.Count - 1) % entries.Count).gameObject.GetComponent<UIGamepadCompass>();
 			c.nextDown = scrollList.GetItem((i + 1) % entries.Count).gameObject.GetComponent<UIGamepadCompass>();
 		}
-		if (entries.Count > 0) Game.Instance.startingHover = scrollList.GetItem(0).gameObject;
+		if (entries.Count > 0) UIGamepadManager.instance.HoverFocusTo(scrollList.GetItem(0).gameObject);
 	}
 
 	/// <summary>

@@ -109,6 +109,7 @@ public class SoundCloud
 			loggedInCallback();
 		};
 		loginCatcher.failedLogInCallback = failedLogInCallback;
+		view.Refused += failedLogInCallback;
 	}
 
 	static void assert(bool condition)

@@ -50,7 +50,7 @@ namespace Player
 			("MinimapMarker", new[] { typeof(MinimapMarker) }),
 			("Light", new[] { typeof(Light), typeof(LightColorSetter) }),
 			("RenderSettings", new[] { typeof(Skybox), typeof(RenderSettingsSetter), typeof(SkyboxColorSetter) }),
-			("SongName", new[] { typeof(GUIText), typeof(PutSongNameInText) }),
+			("SongName", new[] { typeof(SpriteText), typeof(PutSongNameInText) }),
 			("Tutorial", new[] { typeof(TutorialPopups) }),
 			("Trial", new[] { typeof(TrialTimoutChecker) }),
 			("Flyups", new[] { typeof(Flyups), typeof(MeshFilter), typeof(MeshRenderer) }),

@@ -86,17 +86,23 @@ static class Fresh
 		Run(r, frames, until);
 	}
 
-	// A mono PCM WAV file of that length and rate, 16 or 8 bits, sample(i) the i-th sample's value; a title goes in a RIFF INFO tag.
-	public static byte[] Wav(double seconds, int rate, Func<int, double> sample, int bits = 16, string title = null)
+	// A mono PCM WAV file of that length and rate, 16 or 8 bits, sample(i) the i-th sample's value; a title and an artist go
+	// in a RIFF INFO tag.
+	public static byte[] Wav(double seconds, int rate, Func<int, double> sample, int bits = 16, string title = null, string artist = null)
 	{
-		var name = title == null ? null : Encoding.ASCII.GetBytes(title + "\0");
-		int n = (int)(seconds * rate), size = n * bits / 8, tag = name == null ? 0 : 20 + (name.Length + 1) / 2 * 2;
+		var info = new MemoryStream();
+		foreach (var (id, text) in new[] { ("INAM", title), ("IART", artist) }.Where(t => t.Item2 != null))
+		{
+			var b = Encoding.ASCII.GetBytes(text + "\0");
+			info.Write(Encoding.ASCII.GetBytes(id)); info.Write(BitConverter.GetBytes(b.Length)); info.Write(b); info.Write(new byte[b.Length % 2]);
+		}
+		int n = (int)(seconds * rate), size = n * bits / 8, tag = info.Length == 0 ? 0 : 12 + (int)info.Length;
 		var s = new MemoryStream();
 		var w = new BinaryWriter(s);
 		w.Write("RIFF"u8); w.Write(36 + size + tag); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
 		w.Write(rate); w.Write(rate * bits / 8); w.Write((short)(bits / 8)); w.Write((short)bits); w.Write("data"u8); w.Write(size);
 		for (int i = 0; i < n; i++) if (bits == 8) w.Write((byte)(128 + sample(i))); else w.Write((short)sample(i));
-		if (name != null) { w.Write("LIST"u8); w.Write(tag - 8); w.Write("INFOINAM"u8); w.Write(name.Length); w.Write(name); w.Write(new byte[name.Length % 2]); }
+		if (tag > 0) { w.Write("LIST"u8); w.Write(tag - 8); w.Write("INFO"u8); w.Write(info.ToArray()); }
 		return s.ToArray();
 	}
 

@@ -67,12 +67,13 @@ public class MenuJobsTests
 		Assert.Equal(new[] { "wakeboard", "wakeboard grid" }, Tiles().Select(g => g.text).OrderBy(n => n));
 		Click("wakeboard grid");
 		Assert.Equal("CharacterSelector_Jump", Application.loadedLevelName);
+		Assert.DoesNotContain("Error: BroadcastMessage Punch has no receiver!", Engine.Log);
 		Assert.Equal("wakeboard", ModeSelect.selectedModeScript.dir.Name);
 		Game.Instance.settings.trainingLevel = 50;
 		Game.Instance.settings.save();
 		for (int i = 0; i < 300; i++) Engine.RunFrame();
-		Boot("wait,return,wait", 120);
-		Click("wakeboard grid");
+		r = Boot("wait,return,wait,tab,return,wait", 200);
+		Assert.Contains("focus: wakeboard grid", r.report);
 		Assert.Equal("Unlocks", Application.loadedLevelName);
 		var lua = File.ReadAllText(ModeSelect.GetFullModPath("wakeboard grid") + "wakeboard grid.lua");
 		Assert.Equal(lua, ModeSelect.liveCode);
@@ -86,20 +87,18 @@ public class MenuJobsTests
 	[Fact]
 	public void SkinScreenListsTheSkinsAndRemembersTheChoice()
 	{
-		// The program's folders with a second skin beside the shipped one.
+		// The program's folders with a second skin beside the shipped one, picked by keys.
 		var root = Fresh.Folder("menu_skins", true, true);
-		Directory.CreateDirectory(root + "/skins/chrome");
-		File.WriteAllText(root + "/skins/chrome/chrome.lua", "print('chrome')");
-		var r = Boot("wait,down,down,return,wait", 150, true, root + "/Data");
-		Assert.Equal(new[] { "TitleScreen", "Unlocks" }, Fresh.Scenes(r));
-		Assert.Equal(new[] { "chrome", "neon" }, Tiles().Select(g => g.text).OrderBy(n => n));
-		Click("chrome");
-		Assert.Equal("SongAndScoresBrowser_overlay", Application.loadedLevelName);
-		Assert.Equal("mod:wakeboard / skin:chrome", NavFrame.instance.bottomBarModeText.GetComponent<GUIText>().text);
+		Directory.CreateDirectory(root + "/skins/plain");
+		File.WriteAllText(root + "/skins/plain/plain.lua", "print('plain')");
+		var r = Boot("wait,down,down,return,wait,tab,return,wait", 300, true, root + "/Data");
+		Assert.Equal(new[] { "TitleScreen", "Unlocks", "SongAndScoresBrowser_overlay" }, Fresh.Scenes(r));
+		Assert.Contains("focus: plain", r.report);
+		Assert.Equal("mod:wakeboard / skin:plain", NavFrame.instance.bottomBarModeText.GetComponent<GUIText>().text);
 		Application.Quit();
 		Engine.RunFrame();
 		Boot("", 30, false, root + "/Data");
-		Assert.Equal("/skins/chrome", RingDesignManager.selectedSkinRelativePath);
+		Assert.Equal("/skins/plain", RingDesignManager.selectedSkinRelativePath);
 	}
 
 	[Fact]

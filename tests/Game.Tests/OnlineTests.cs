@@ -59,10 +59,10 @@ public class OnlineTests
 		string mod = Path.Combine(Folders(""), "mods", "My Wake");
 		Directory.CreateDirectory(mod);
 		File.Copy(Path.Combine(root, "mods", "wakeboard", "wakeboard.lua"), Path.Combine(mod, "My Wake.lua"));
-		var r = Boot("wait,return", 200);
-		Assert.Equal("CharacterSelector_Jump", Application.loadedLevelName);
+		// By keys: tab moves the hover over the tiles to My Wake's upload button.
+		var r = Boot("wait,return,wait,tab,tab,tab,return", 200);
+		Assert.Equal(new[] { "focus: wakeboard grid", "focus: My Wake", "focus: UPLOAD Button" }, r.report.Skip(r.report.Count - 3));
 		Func<string, UIButton> upload = name => UnityEngine.Object.FindObjectsOfType<UIButton>().First(b => b.name == "UPLOAD Button" && b.transform.parent.FindChild("name").GetComponent<GUIText>().text.Trim() == name);
-		Tap(upload("My Wake"));
 		Fresh.Run(r, 300, () => Engine.Log.Contains("no new workshop subscriptions found."));
 		string id = Engine.Log.Single(l => l.StartsWith("CallbackPublishFileResult")).Split(':').Last(), item = Path.Combine(root, "Data", "steam_stub", "workshop", id);
 		Assert.Contains("CallbackPublishFileResult. ioFailure:False result:OK publishedFileID:" + id, Engine.Log);
@@ -164,7 +164,12 @@ public class OnlineTests
 		Folders("");
 		var r = Boot("wait,down,down,down,return,wait,down,return,wait", 300);
 		Assert.Equal(2, Engine.Log.Count(l => l == "Error: LansaNix: UI system not started: SE_InvalidKey invalid licence key"));
+		Assert.Contains("Error: SongSelector: SoundCloud login failed", Engine.Log);
 		Assert.Equal(new[] { "Random song from your library", "SoundCloud/" }, Rows());
+		// The refused login window gave the focus back: the browser answers keys.
+		r.Queue("up,return");
+		Fresh.Run(r, 60);
+		Assert.Contains("Error: SongSelector: the song library is empty", Engine.Log);
 	}
 
 	[Fact]

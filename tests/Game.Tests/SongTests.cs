@@ -6,8 +6,8 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7 and 8 from the start: a song file is picked by keys in the song browser, analysed with its progress shown,
-// cached in an ash file; a file that is not audio is refused.
+// Jobs 7 and 8 from the start: a song file is picked by keys in the song browser (in a folder of the music folder),
+// analysed with its progress shown, cached in an ash file, and its name shown on the ride; a file that is not audio is refused.
 [Collection("Engine")]
 public class SongTests
 {
@@ -19,7 +19,7 @@ public class SongTests
 		Fresh.Reset();
 		string dir = Fresh.Folder("song_" + test);
 		Directory.CreateDirectory(dir + "/Music");
-		foreach (var f in files) File.WriteAllBytes(dir + "/Music/" + f.name, f.data);
+		foreach (var f in files) { Directory.CreateDirectory(Path.GetDirectoryName(dir + "/Music/" + f.name)); File.WriteAllBytes(dir + "/Music/" + f.name, f.data); }
 		return Fresh.Start(null, dir);
 	}
 
@@ -33,26 +33,31 @@ public class SongTests
 
 	static byte[] A(string s) { return Encoding.ASCII.GetBytes(s); }
 
-	// Mono 8-bit PCM at 4 kHz, a tone growing louder; the title goes in the RIFF INFO tag.
-	static byte[] Wav(double seconds, string title = null)
+	// Mono 8-bit PCM at 4 kHz, a tone growing louder; the title and artist go in the RIFF INFO tag.
+	static byte[] Wav(double seconds, string title = null, string artist = null)
 	{
 		int n = (int)(seconds * 4000);
-		return Fresh.Wav(seconds, 4000, i => 100 * Math.Sin(i * 0.3) * i / n, 8, title);
+		return Fresh.Wav(seconds, 4000, i => 100 * Math.Sin(i * 0.3) * i / n, 8, title, artist);
 	}
 
 	[Fact]
 	public void KeysPickATaggedSongFromTheMusicFolderIntoTheLibraryAndPlaylist()
 	{
-		var r = Boot("pick", ("one.wav", Wav(1, "Tagged Title")), ("two.wav", Wav(1)));
-		Run(r, ToSongs + ",down,down,return,wait", 400);
+		var r = Boot("pick", ("album/one.wav", Wav(1, "Tagged Title", "Tagged Artist")), ("album/two.wav", Wav(1)));
+		Run(r, ToSongs + ",down,down,return,wait,return,wait", 400);
 		Assert.Contains("scene: SongAndScoresBrowser_overlay", r.report);
-		Assert.Contains("focus: one.wav", r.report);
-		string music = Application.persistentDataPath + "/Music/";
+		Assert.Equal(new[] { "focus: album/", "focus: one.wav" }, r.report.Skip(r.report.Count - 2));
+		string music = Application.persistentDataPath + "/Music/album/";
 		Song song = Music.Instance.GetCurrentSong();
 		Assert.Equal("Tagged Title", song.Name);
+		Assert.Equal("Tagged Artist", song.artist.Name);
 		Assert.Equal(music + "one.wav", song.Path);
 		Assert.Equal(music + "one.wav", ASDatabase.instance.GetRandomSong().Path);
 		Assert.Equal(music + "two.wav", Playlist.AdvanceToNextSong().Path);
+		// Ridden, the song shows its name and artist.
+		r.Queue("right,return");
+		Fresh.Run(r, 300, () => Game.Instance.gameplayStarted);
+		Assert.Equal("Tagged Title\nTagged Artist", GameObject.Find("SongName").GetComponent<SpriteText>().text);
 	}
 
 	[Fact]
