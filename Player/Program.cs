@@ -1,5 +1,6 @@
-// The start: the engine's part. Sets the data folders, registers the scenes and prefabs, loads the title and runs
-// frames until the game quits; keys come from the terminal (or --keys), --frames N runs N frames at full speed.
+// The start: the engine's part. Sets the data folders, registers the scenes and prefabs, loads the title (or the scene
+// --scene NAME names) and runs frames until the game quits; keys come from the terminal (or --keys), --frames N runs N
+// frames at full speed.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -13,13 +14,15 @@ namespace Player
 		public static int Main(string[] args)
 		{
 			int frames = 0;
+			string scene = null;
 			var runner = new Runner();
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--frames") frames = int.Parse(args[++i]);
 				else if (args[i] == "--keys") runner.Queue(args[++i]);
+				else if (args[i] == "--scene") scene = args[++i];
 			}
-			Start();
+			Start(scene);
 			bool interactive = frames <= 0 && !Console.IsInputRedirected;
 			if (interactive) runner.interval = 2;
 			var clock = Stopwatch.StartNew();
@@ -38,12 +41,12 @@ namespace Player
 		}
 
 		// The game's files (settings.bin, scores) are written beside the program's data, as the engine's player does.
-		// The intro movie plays first when the data folder holds it.
-		public static void Start()
+		// The intro movie plays first when the data folder holds it; a named scene starts in their place.
+		public static void Start(string scene = null)
 		{
 			Directory.SetCurrentDirectory(Application.persistentDataPath);
 			Scenes.RegisterAll();
-			Application.LoadLevel(File.Exists(Application.dataPath + "/Intro.ogv") ? "Intro" : "TitleScreen");
+			Application.LoadLevel(scene ?? (File.Exists(Application.dataPath + "/Intro.ogv") ? "Intro" : "TitleScreen"));
 		}
 	}
 }

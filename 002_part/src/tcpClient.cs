@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Plain client of the channel server: Start() connects, logs the result and subscribes to a channel;
+/// Plain client of the channel server: Start() connects (where Data/addresses.txt maps it), logs the result and subscribes to a channel;
 /// what arrives is queued in SocketMessages for the main thread.
 /// </summary>
 public class tcpClient
@@ -15,7 +15,8 @@ public class tcpClient
 	public void Start()
 	{
 		connector = new SocketConnector();
-		Debug.Log("tcpClient connection attempt result: " + connector.Connect(host, port));
+		System.Net.DnsEndPoint to = ServiceAddresses.MapHost(host, port);
+		Debug.Log("tcpClient connection attempt result: " + connector.Connect(to.Host, to.Port));
 		connector.Subscribe(channel);
 	}
 }

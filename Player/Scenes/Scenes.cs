@@ -1,5 +1,6 @@
 // The start's scene registry: a builder for each scene name the scripts load.
 using UnityEngine;
+using static Player.Build;
 
 namespace Player
 {
@@ -27,6 +28,9 @@ namespace Player
 			Engine.RegisterScene("Controller", () => Notice("Arrow keys move the focus, Return clicks, Escape goes back."));
 			Engine.RegisterScene("Upsell", () => Notice("The trial has ended."));
 			Engine.RegisterScene("alphadump", Alphadump);
+			Engine.RegisterScene("MainMenu", MainMenu);
+			Engine.RegisterScene("SocketTest", SocketTest);
+			Engine.RegisterPrefab("SocketClient", () => Obj<SocketUser>("SocketClient").gameObject);
 		}
 	}
 }

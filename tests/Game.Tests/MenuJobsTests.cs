@@ -60,6 +60,20 @@ public class MenuJobsTests
 	}
 
 	[Fact]
+	public void MainMenuPuzzleRowLeadsThroughTheCharacterSelectorColumnsToTheSongSelector()
+	{
+		Fresh.Reset();
+		Fresh.Paths(null, Fresh.Folder("menu_jobs"));
+		Player.Program.Start("MainMenu");
+		var r = new Player.Runner();
+		r.Queue("wait,down,return,wait,up,return,wait,return,wait,return,wait");
+		Fresh.Run(r, 300);
+		Assert.Equal(new[] { "MainMenu", "CharacterSelector", "SongSelector" }, Fresh.Scenes(r));
+		Assert.Equal(Game.Modes.Puzzle, Game.Instance.mode);
+		Assert.Equal(Game.Leagues.Pro, Game.Instance.GetLeague());
+	}
+
+	[Fact]
 	public void ModeScreenListsTheShippedModsLocksByTrainingAndRemembersThePick()
 	{
 		var r = Boot("wait,return,wait", 120, true);
