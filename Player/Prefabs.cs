@@ -1,4 +1,4 @@
-// The start's prefabs: the templates Resources.Load is asked for (services, the navigation frame, menu parts, list tiles).
+// The start's prefabs: the templates Resources.Load is asked for (services, the navigation frame, menu parts, list tiles, the socket test's client).
 using System;
 using UnityEngine;
 using static Player.Build;
@@ -27,6 +27,7 @@ namespace Player
 			Engine.RegisterPrefab("ModalDialog", () => Text("ModalDialog", null).gameObject);
 			Engine.RegisterPrefab("ListRowParent", () => { var go = Obj<UIListButton>("Row").gameObject; Add<UIGamepadCompass>(go); return go; });
 			Engine.RegisterPrefab("ListItem", ListItem);
+			Engine.RegisterPrefab("SocketClient", () => Obj<SocketUser>("SocketClient").gameObject);
 			Engine.RegisterPrefab("SongListItem", () => { var b = Obj<UIListButton>("Song"); b.spriteText = Obj<SpriteText>("Text", b.gameObject); Add<UIGamepadCompass>(b.gameObject); return b.gameObject; });
 		}
 

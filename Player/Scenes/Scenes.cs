@@ -1,6 +1,5 @@
 // The start's scene registry: a builder for each scene name the scripts load.
 using UnityEngine;
-using static Player.Build;
 
 namespace Player
 {
@@ -30,7 +29,6 @@ namespace Player
 			Engine.RegisterScene("alphadump", Alphadump);
 			Engine.RegisterScene("MainMenu", MainMenu);
 			Engine.RegisterScene("SocketTest", SocketTest);
-			Engine.RegisterPrefab("SocketClient", () => Obj<SocketUser>("SocketClient").gameObject);
 		}
 	}
 }

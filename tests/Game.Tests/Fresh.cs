@@ -51,11 +51,12 @@ static class Fresh
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", persistent);
 	}
 
-	// Starts the program (after Reset) on those folders and runs frames with the keys pressed, until it quits.
-	public static Player.Runner Start(string data, string persistent, string keys = "", int frames = 0)
+	// Starts the program (after Reset) on those folders, at its first scene or the named one, and runs frames with the
+	// keys pressed, until it quits.
+	public static Player.Runner Start(string data, string persistent, string keys = "", int frames = 0, string scene = null)
 	{
 		Paths(data, persistent);
-		Player.Program.Start();
+		Player.Program.Start(scene);
 		var r = new Player.Runner();
 		r.Queue(keys);
 		Run(r, frames);

@@ -63,11 +63,7 @@ public class MenuJobsTests
 	public void MainMenuPuzzleRowLeadsThroughTheCharacterSelectorColumnsToTheSongSelector()
 	{
 		Fresh.Reset();
-		Fresh.Paths(null, Fresh.Folder("menu_jobs"));
-		Player.Program.Start("MainMenu");
-		var r = new Player.Runner();
-		r.Queue("wait,down,return,wait,up,return,wait,return,wait,return,wait");
-		Fresh.Run(r, 300);
+		var r = Fresh.Start(null, Fresh.Folder("menu_jobs"), "wait,down,return,wait,up,return,wait,return,wait,return,wait", 300, "MainMenu");
 		Assert.Equal(new[] { "MainMenu", "CharacterSelector", "SongSelector" }, Fresh.Scenes(r));
 		Assert.Equal(Game.Modes.Puzzle, Game.Instance.mode);
 		Assert.Equal(Game.Leagues.Pro, Game.Instance.GetLeague());
