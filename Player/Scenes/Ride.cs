@@ -72,6 +72,13 @@ namespace Player
 			var pause = Obj<PauseScreenManager>("Pause", null, p => p.backgroundPrefab = Prefab("PauseBackground"));
 			Add<ControllerDisconnect>(pause.gameObject, c => c.pauser = pause);
 			Button(ui.gameObject, "Pause", pause, "TogglePauseMenu", "BACK");
+			// The tutorial popup's yes/no buttons, which it labels (SetText) and aims at its steps.
+			var tut = made["Tutorial"].GetComponent<TutorialPopups>();
+			tut.popup = Placeholder("popup", tut.gameObject);
+			var yesNo = Column(false, Button(tut.popup, "Yes", tut, ""), Button(tut.popup, "No", tut, ""));
+			foreach (var b in yesNo) Add<TextSetter>(b.gameObject, t => t.staticMessage = "");
+			tut.popup_YesButton = yesNo[0].gameObject;
+			tut.popup_NoButton = yesNo[1].gameObject;
 			foreach (var c in rigs.Concat(new[] { pause.gameObject }).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList()) Wire(c);
 			var find = (Func<string, GameObject>)(n => rigs.First(g => g.name == n));
 			foreach (var r in rigs.SelectMany(g => g.GetComponents<Renderer>())) if (r.sharedMaterial == null) r.material = Blank();
@@ -90,8 +97,9 @@ namespace Player
 			find("SceneManager").GetComponent<SceneManager>().vehicle = find("Vehicle");
 			find("Surfer").GetComponent<Surfer>().myWake = find("SurferWake").GetComponent<WakeWaves>();
 			find("Surfer").GetComponent<Surfer>().boatWake = find("BoatWake").GetComponent<WakeWaves>();
-			find("Tutorial").GetComponent<TutorialPopups>().psm = pause;
-			Add<TextSetter>(Add<TextMesh>(find("Tutorial").GetComponent<TutorialPopups>().popup).gameObject, t => t.staticMessage = "");
+			tut.psm = pause;
+			var said = Add<TextMesh>(tut.popup);
+			Add<TextSetter>(tut.popup, t => { t.staticMessage = ""; t.textMesh = said; });
 			var editor = find("SceneManager").GetComponent<CodeEditor>();
 			foreach (var o in new[] { editor.outputText, editor.outputTextMod }) o.AddComponent<GUIText>();
 			var marks = find("Minimap").GetComponent<MinimapJumpMarkers>();

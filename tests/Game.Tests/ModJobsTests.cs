@@ -14,15 +14,15 @@ public class ModJobsTests
 	static readonly string ToRide = Keys();
 
 	// A start of the program on its folder (fresh: a new one): Data with a song, mods/<mod>/<mod>.lua and skins/neon beside it;
-	// the song is mono 8-bit PCM at 4 kHz whose loudness swells and falls, so the track has hills.
-	static Player.Runner Boot(string test, string mod, string modLua, string skinLua = null, bool fresh = true, double seconds = 8)
+	// the song is mono 8-bit PCM at 4 kHz whose loudness (of sample i) swells and falls, so the track has hills.
+	static Player.Runner Boot(string test, string mod, string modLua, string skinLua = null, bool fresh = true, double seconds = 8, Func<int, double> loudness = null)
 	{
 		Fresh.Reset();
 		string root = Fresh.Folder("mod_" + test, fresh, true);
 		foreach (var d in new[] { "Data/Music", "mods/" + mod }) Directory.CreateDirectory(Path.Combine(root, d));
 		if (modLua != null) File.WriteAllText(Path.Combine(root, "mods", mod, mod + ".lua"), modLua);
 		if (skinLua != null) File.WriteAllText(Path.Combine(root, "skins/neon/neon.lua"), skinLua);
-		File.WriteAllBytes(Path.Combine(root, "Data/Music/song.wav"), Fresh.Wav(seconds, 4000, i => 120 * Math.Sin(i * 0.3) * (0.5 + 0.5 * Math.Sin(i / 2000.0)), 8));
+		File.WriteAllBytes(Path.Combine(root, "Data/Music/song.wav"), Fresh.Wav(seconds, 4000, i => 120 * Math.Sin(i * 0.3) * (loudness ?? (n => 0.5 + 0.5 * Math.Sin(n / 2000.0)))(i), 8));
 		return Fresh.Start(root + "/Data", root + "/Data");
 	}
 
@@ -155,5 +155,34 @@ end");
 		Boot("training", "wakeboard", null, null, false);
 		Fresh.Run(new Player.Runner(), 150);
 		Assert.Equal(2, Game.Instance.settings.trainingLevel);
+	}
+
+	// Job 15, its paused steps: from level 4 (a song quiet 10 s, loud 5 s, for long air), the backflip and the twist
+	// (X and B held in the air) lead to the popup's buttons, which Return takes on (OK, I will, Yes) until the ride resumes.
+	[Fact]
+	public void TheTutorialsPopupButtonsTakeItOnAfterTheTricks()
+	{
+		var r = Boot("buttons", "wakeboard", null, null, true, 50, i => i / 4000 % 15 < 10 ? 0.05 : 0.9);
+		Fresh.Run(r, 30);
+		Game.Instance.settings.trainingLevel = 4;
+		r.Queue(Keys("", 15));
+		Fresh.Run(r, 4000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+		var tutorial = (TutorialPopups)UnityEngine.Object.FindObjectOfType(typeof(TutorialPopups));
+		var surfer = (Surfer)UnityEngine.Object.FindObjectOfType(typeof(Surfer));
+		var clicked = new System.Collections.Generic.List<string>();
+		for (int i = 0, air = 0; i < 3000 && (clicked.Count < 3 || Time.timeScale < 1); i++)
+		{
+			air = surfer.isJumping ? air + 1 : 0;
+			Input.SetButton("Button 1", air == 0 && i % 20 > 2);
+			Input.SetButton("Button 2", air > 8 && air < 14);
+			Input.SetButton("Button 3", air > 200 && air < 206);
+			Input.SetAxis("Horizontal", i / 30 % 2 == 0 ? 1 : -1);
+			if (tutorial.popup_YesButton.activeSelf && r.Idle) { clicked.Add(Player.Runner.Label(tutorial.popup_YesButton.GetComponent<UIButton>())); r.Queue("return"); }
+			r.Frame();
+		}
+		Input.SetButton("Button 1", false);
+		Assert.Equal(new[] { "OK", "I will", "Yes" }, clicked);
+		Assert.True(Time.timeScale == 1 && Music.Instance.GetComponent<AudioSource>().isPlaying && Game.Instance.settings.unlockedAllTricks);
+		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
 	}
 }
