@@ -79,6 +79,26 @@ namespace Player
 			foreach (var b in yesNo) Add<TextSetter>(b.gameObject, t => t.staticMessage = "");
 			tut.popup_YesButton = yesNo[0].gameObject;
 			tut.popup_NoButton = yesNo[1].gameObject;
+			// The live scoreboard's row (name and score texts the script finds by their text) and the visualizer's screen, whose
+			// material shows the texture the cameras render into when a mod defines viewports.
+			var screen = new RenderTexture(512, 512, 24);
+			made["Camera"].GetComponent<CameraTricky>().visualizerModeRenderTexture = screen;
+			var board = made["SceneManager"].GetComponent<LiveScoreboard>();
+			board.rowSpacing = new Vector3(0, -1, 0);
+			board.scoreboardRow = Asset("ScoreboardRow", () =>
+			{
+				var row = Go("ScoreboardRow");
+				Add<TextMesh>(Go("name", row), t => t.text = "username");
+				Add<TextMesh>(Go("score", row), t => { t.text = "score"; t.transform.localPosition = new Vector3(4, 0, 0); });
+				return row;
+			});
+			made["SceneManager"].GetComponent<VisualizerScreens>().screenPrefab = Asset("VisualizerScreen", () =>
+			{
+				var go = Go("VisualizerScreen", null, typeof(MeshFilter));
+				go.GetComponent<MeshFilter>().mesh = new Mesh();
+				Add<MeshRenderer>(go, r => r.material = new Material(Shader.Find("Diffuse")) { mainTexture = screen });
+				return go;
+			});
 			foreach (var c in rigs.Concat(new[] { pause.gameObject }).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList()) Wire(c);
 			var find = (Func<string, GameObject>)(n => rigs.First(g => g.name == n));
 			foreach (var r in rigs.SelectMany(g => g.GetComponents<Renderer>())) if (r.sharedMaterial == null) r.material = Blank();
@@ -142,6 +162,13 @@ namespace Player
 					else if (ft == typeof(System.Collections.Generic.List<GameObject>)) value = new System.Collections.Generic.List<GameObject> { Placeholder(f.Name, c.gameObject) };
 					if (value != null) f.SetValue(c, value);
 				}
+		}
+
+		// A template the scene refers to, kept out of the scene as a prefab asset is.
+		static GameObject Asset(string name, Func<GameObject> build)
+		{
+			Engine.RegisterPrefab(name, build);
+			return Prefab(name);
 		}
 
 		static void Set<T>(GameObject go, Action<T> set) where T : Component { set(go.GetComponent<T>()); }

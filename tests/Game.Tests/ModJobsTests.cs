@@ -43,7 +43,7 @@ end
 local frames = 0
 function Update(dt, loc)
 	frames = frames + 1
-	if frames == 30 then print('update at ' .. loc) SetLocalScore{ name = 'rival', score = 5000 } SetGlobalScore{ score = 777 } end
+	if frames == 30 then print('update at ' .. loc) SetLocalScore{ name = 'rival', score = 5000 } SetLocalScore{ name = 'me', score = 7000 } SetGlobalScore{ score = 777 } end
 end
 function OnRequestFinalScoring()
 	return { rawscore = frames, finalscore = 456, bonuses = { 'mod bonus' } }
@@ -58,6 +58,8 @@ end");
 		Assert.Contains(Engine.Log, l => l.StartsWith("Lua:update at "));
 		Fresh.Run(r, 40);
 		Assert.Equal(5000u, LiveScoreboard.instance.liveScoreboardPlayers.Single(p => p.name == "rival").score);
+		var rows = LiveScoreboard.instance.transform.Cast<Transform>().Where(t => t.name.EndsWith("(Clone)"));
+		Assert.Equal(new[] { "me 7,000 0", "rival 5,000 -1" }, rows.Select(t => string.Join(" ", t.GetComponentsInChildren<TextMesh>().Select(m => m.text)) + " " + t.localPosition.y));
 		Fresh.Run(r, 2000, () => Application.loadedLevelName == "RideSummary");
 		Assert.Equal(456f, ScorecardFinal.finalScore);
 		Assert.Equal(new[] { "mod bonus" }, ScorecardFinal.mod_BonusLines);
@@ -102,6 +104,8 @@ end");
 		Assert.Equal(90f, screens[0].localRotation.eulerAngles.y, 3);
 		Assert.Equal(new Vector3(-4, 0, 5), screens[1].localPosition);
 		Assert.True(Game.Instance.renderGameCamerasToTexture);
+		var rendered = ((CameraTricky)UnityEngine.Object.FindObjectOfType(typeof(CameraTricky))).cameras.Select(c => c.targetTexture).Distinct().Single();
+		Assert.True(rendered is RenderTexture && screens.All(s => s.renderer.sharedMaterial.mainTexture == rendered));
 	}
 
 	// Job 14: the ride's final score goes to the board under its own song; only a better one replaces it,
