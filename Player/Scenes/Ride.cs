@@ -71,7 +71,7 @@ namespace Player
 			var rigs = rideRigs.Select(r => made[r.name.Split('/').Last()]).ToList();
 			var pause = Obj<PauseScreenManager>("Pause", null, p => p.backgroundPrefab = Prefab("PauseBackground"));
 			Add<ControllerDisconnect>(pause.gameObject, c => c.pauser = pause);
-			Button(ui.gameObject, "Pause", pause, "TogglePauseMenu", "BACK");
+			Add<PauseKey>(ui.gameObject, k => k.button = Button(ui.gameObject, "Pause", pause, "TogglePauseMenu", "BACK").gameObject);
 			// The tutorial popup's yes/no buttons, which it labels (SetText) and aims at its steps.
 			var tut = made["Tutorial"].GetComponent<TutorialPopups>();
 			tut.popup = Placeholder("popup", tut.gameObject);

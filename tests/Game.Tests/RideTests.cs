@@ -139,9 +139,14 @@ public class RideTests
 		float paused = music.time;
 		Fresh.Run(r, 30);
 		Assert.True(Time.timeScale < 0.9f && paused == music.time && !music.isPlaying, paused + " " + music.time);
-		r.Queue("return");
-		Fresh.Run(r, 25);
-		Assert.Equal(1f, Time.timeScale);
+		// Help & Options, Settings; then Escape goes back one menu at a time, the last one resumes the ride.
+		foreach (var (keys, back) in new[] { ("up,return,down,return,escape", "Settings"), ("escape", "Help & Options"), ("escape", null) })
+		{
+			r.Queue(keys);
+			Fresh.Run(r, 25 * keys.Split(',').Length);
+			Assert.Equal(back == null ? 1f : 1e-9f, Time.timeScale);
+			if (back != null) Assert.Equal(back, Player.Runner.Label(UIGamepadManager.instance.activeControl));
+		}
 		Ride(r, n => (n >= 100 && n < 125 ? 1f : 0f, n >= 100 && n < 125));
 		Assert.Equal("RideSummary", Application.loadedLevelName);
 		Assert.True(hits > 0 && misses > 0, hits + " hits, " + misses + " misses");
