@@ -50,11 +50,14 @@ public class SceneManager : MonoBehaviour
 		Destroy(go);
 	}
 
+	// Leaving the scene before the ride's end (the pause's "To Title" or "Restart", the tutorial's rewind) ends the
+	// running game, so the mode's Lua Update stops and the next ride starts from a stopped game.
 	void OnDestroy()
 	{
 		if (instance == this)
 		{
 			instance = null;
 		}
+		Game.Instance.gameIsRunning = false;
 	}
 }

@@ -112,8 +112,10 @@ public class RideTests
 		r.Queue("escape,wait,down,down,return");
 		Fresh.Run(r, 200, () => Application.loadedLevelName == "TitleScreen");
 		Assert.Equal("TitleScreen", Application.loadedLevelName);
+		Assert.False(Game.Instance.gameIsRunning);
 		Fresh.Run(r, 30);
 		ToRide(r, "swell.wav");
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("waveChunk updating for first time"));
 		var swell = Highway.Instance.rings;
 		Assert.Equal(8f, swell[^1].seconds, 1);
 		Assert.Contains(swell, n => n.isOptimalJump);
