@@ -71,7 +71,34 @@ namespace Player
 			var rigs = rideRigs.Select(r => made[r.name.Split('/').Last()]).ToList();
 			var pause = Obj<PauseScreenManager>("Pause", null, p => p.backgroundPrefab = Prefab("PauseBackground"));
 			Add<ControllerDisconnect>(pause.gameObject, c => c.pauser = pause);
-			Button(ui.gameObject, "Pause", pause, "TogglePauseMenu", "BACK");
+			Add<PauseKey>(ui.gameObject, k => k.button = Button(ui.gameObject, "Pause", pause, "TogglePauseMenu", "BACK").gameObject);
+			// The tutorial popup's yes/no buttons, which it labels (SetText) and aims at its steps.
+			var tut = made["Tutorial"].GetComponent<TutorialPopups>();
+			tut.popup = Placeholder("popup", tut.gameObject);
+			var yesNo = Column(false, Button(tut.popup, "Yes", tut, ""), Button(tut.popup, "No", tut, ""));
+			foreach (var b in yesNo) Add<TextSetter>(b.gameObject, t => t.staticMessage = "");
+			tut.popup_YesButton = yesNo[0].gameObject;
+			tut.popup_NoButton = yesNo[1].gameObject;
+			// The live scoreboard's row (name and score texts the script finds by their text) and the visualizer's screen, whose
+			// material shows the texture the cameras render into when a mod defines viewports.
+			var screen = new RenderTexture(512, 512, 24);
+			made["Camera"].GetComponent<CameraTricky>().visualizerModeRenderTexture = screen;
+			var board = made["SceneManager"].GetComponent<LiveScoreboard>();
+			board.rowSpacing = new Vector3(0, -1, 0);
+			board.scoreboardRow = Asset("ScoreboardRow", () =>
+			{
+				var row = Go("ScoreboardRow");
+				Add<TextMesh>(Go("name", row), t => t.text = "username");
+				Add<TextMesh>(Go("score", row), t => { t.text = "score"; t.transform.localPosition = new Vector3(4, 0, 0); });
+				return row;
+			});
+			made["SceneManager"].GetComponent<VisualizerScreens>().screenPrefab = Asset("VisualizerScreen", () =>
+			{
+				var go = Go("VisualizerScreen", null, typeof(MeshFilter));
+				go.GetComponent<MeshFilter>().mesh = new Mesh();
+				Add<MeshRenderer>(go, r => r.material = new Material(Shader.Find("Diffuse")) { mainTexture = screen });
+				return go;
+			});
 			foreach (var c in rigs.Concat(new[] { pause.gameObject }).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList()) Wire(c);
 			var find = (Func<string, GameObject>)(n => rigs.First(g => g.name == n));
 			foreach (var r in rigs.SelectMany(g => g.GetComponents<Renderer>())) if (r.sharedMaterial == null) r.material = Blank();
@@ -90,8 +117,9 @@ namespace Player
 			find("SceneManager").GetComponent<SceneManager>().vehicle = find("Vehicle");
 			find("Surfer").GetComponent<Surfer>().myWake = find("SurferWake").GetComponent<WakeWaves>();
 			find("Surfer").GetComponent<Surfer>().boatWake = find("BoatWake").GetComponent<WakeWaves>();
-			find("Tutorial").GetComponent<TutorialPopups>().psm = pause;
-			Add<TextSetter>(Add<TextMesh>(find("Tutorial").GetComponent<TutorialPopups>().popup).gameObject, t => t.staticMessage = "");
+			tut.psm = pause;
+			var said = Add<TextMesh>(tut.popup);
+			Add<TextSetter>(tut.popup, t => { t.staticMessage = ""; t.textMesh = said; });
 			var editor = find("SceneManager").GetComponent<CodeEditor>();
 			foreach (var o in new[] { editor.outputText, editor.outputTextMod }) o.AddComponent<GUIText>();
 			var marks = find("Minimap").GetComponent<MinimapJumpMarkers>();
@@ -134,6 +162,13 @@ namespace Player
 					else if (ft == typeof(System.Collections.Generic.List<GameObject>)) value = new System.Collections.Generic.List<GameObject> { Placeholder(f.Name, c.gameObject) };
 					if (value != null) f.SetValue(c, value);
 				}
+		}
+
+		// A template the scene refers to, kept out of the scene as a prefab asset is.
+		static GameObject Asset(string name, Func<GameObject> build)
+		{
+			Engine.RegisterPrefab(name, build);
+			return Prefab(name);
 		}
 
 		static void Set<T>(GameObject go, Action<T> set) where T : Component { set(go.GetComponent<T>()); }
