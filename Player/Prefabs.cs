@@ -88,6 +88,12 @@ namespace Player
 	// Part of the menu backdrop: points its Back button at the menu the backdrop was put under.
 	public class MenuBack : MonoBehaviour
 	{
+		// How many menu backdrops with a Back button are up.
+		public static int shown;
+
+		void OnEnable() { shown++; }
+		void OnDisable() { shown--; }
+
 		void Start()
 		{
 			var b = GetComponent<UIButton>();

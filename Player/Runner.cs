@@ -77,11 +77,9 @@ namespace Player
 		static void Tab()
 		{
 			var m = UIGamepadManager.instance;
-			var all = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>().Where(x => x.enabled && Compass(x) != null && Compass(x).PassFocusIfWanted() == Compass(x)).ToList();
+			var all = UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>().Where(x => x.enabled && Build.Compass(x) is UIGamepadCompass c && c.PassFocusIfWanted() == c).ToList();
 			if (m != null && all.Count > 0) m.HoverFocusTo(all[(all.IndexOf(m.activeControl) + 1) % all.Count].gameObject);
 		}
-
-		static UIGamepadCompass Compass(Component c) { return c.GetComponent<UIGamepadCompass>(); }
 
 		static void Axis(float v, params string[] names) { foreach (var n in names) Input.SetAxis(n, v); }
 		static void Buttons(bool down, params string[] names) { foreach (var n in names) Input.SetButton(n, down); }

@@ -10,7 +10,7 @@ namespace Player
 
 		void Update()
 		{
-			button.SetActive(FindObjectOfType(typeof(MenuBack)) == null);
+			button.SetActive(MenuBack.shown == 0);
 		}
 	}
 }
