@@ -58,7 +58,7 @@ public class OnlineTests
 	{
 		string mod = Path.Combine(Folders(""), "mods", "My Wake");
 		Directory.CreateDirectory(mod);
-		File.Copy(Path.Combine(root, "mods", "wakeboard", "wakeboard.lua"), Path.Combine(mod, "My Wake.lua"));
+		File.WriteAllText(Path.Combine(mod, "My Wake.lua"), File.ReadAllText(Path.Combine(root, "mods", "wakeboard", "wakeboard.lua")) + "\n-- mine");
 		// By keys: tab moves the hover over the tiles to My Wake's upload button.
 		var r = Boot("wait,return,wait,tab,tab,tab,return", 200);
 		Assert.Equal(new[] { "focus: wakeboard grid", "focus: My Wake", "focus: UPLOAD Button" }, r.report.Skip(r.report.Count - 3));
@@ -80,7 +80,12 @@ public class OnlineTests
 		Assert.Single(Directory.GetDirectories(Path.Combine(root, "Data", "steam_stub", "workshop")));
 		string owner = Steamworks.SteamInterface.User.GetSteamID().AsUInt64.ToString();
 		Assert.Equal("Mine.", File.ReadAllText(Path.Combine(root, "mods", owner, "my wake", "tooltip_EN.txt")));
-		Assert.Contains(UnityEngine.Object.FindObjectsOfType<GUITextCoach>(), t => t.name == "name" && t.GetComponent<GUIText>().text.Trim() == "my wake");
+		var tile = UnityEngine.Object.FindObjectsOfType<GUITextCoach>().Single(t => t.name == "name" && t.GetComponent<GUIText>().text.Trim() == "my wake");
+		// Picked, the downloaded mode's script is read although the upload named it "My Wake.lua".
+		UIGamepadManager.instance.ClickOn(tile.transform.parent.gameObject);
+		Fresh.Run(r, 60, () => Application.loadedLevelName == "Unlocks");
+		Assert.Equal("Unlocks", Application.loadedLevelName);
+		Assert.Equal(File.ReadAllText(Path.Combine(mod, "My Wake.lua")), ModeSelect.liveCode);
 	}
 
 	static void Pick(string row)
@@ -143,7 +148,7 @@ public class OnlineTests
 	{
 		string mod = Path.Combine(Folders(""), "mods", "My Wake");
 		Directory.CreateDirectory(mod);
-		File.Copy(Path.Combine(root, "mods", "wakeboard", "wakeboard.lua"), Path.Combine(mod, "My Wake.lua"));
+		File.WriteAllText(Path.Combine(mod, "My Wake.lua"), File.ReadAllText(Path.Combine(root, "mods", "wakeboard", "wakeboard.lua")) + "\n-- mine");
 		File.WriteAllText(Path.Combine(mod, "howtoplay_EN.html"), "<html><body>Cut the wake.</body></html>");
 		File.WriteAllText(Path.Combine(root, "index.html"), "<html><body>News.</body></html>");
 		BehindCheck(() =>
