@@ -17,7 +17,7 @@ namespace Player
 		public int interval = 20;
 		public readonly List<string> report = new List<string>();
 
-		// Queues comma-separated presses: up, down, left, right, return, escape, space, backspace, backquote, tab, or wait.
+		// Queues comma-separated presses: up, down, left, right, return, escape, space, backspace, backquote, tab, 1 to 4, or wait.
 		public void Queue(string list)
 		{
 			foreach (var k in (list ?? "").Split(',').Select(s => s.Trim().ToLowerInvariant()).Where(s => s.Length > 0)) keys.Enqueue(k);
@@ -70,6 +70,11 @@ namespace Player
 				case "backspace": Buttons(down, "Fire2"); Input.SetKey(KeyCode.Backspace, down); break;
 				case "backquote": Input.SetKey(KeyCode.BackQuote, down); break;
 				case "tab": if (down) Tab(); break;
+				// The trick keys the game names for the keyboard: '1' flip (A), '2' backflip (X), '3' twist (B), '4' uber-trick (Y).
+				case "1": Buttons(down, "Button 1"); break;
+				case "2": Buttons(down, "Button 3"); break;
+				case "3": Buttons(down, "Button 2"); break;
+				case "4": Buttons(down, "Button 4"); break;
 			}
 		}
 
@@ -98,6 +103,7 @@ namespace Player
 				case ConsoleKey.Spacebar: return "space";
 				case ConsoleKey.Backspace: return "backspace";
 				case ConsoleKey.Tab: return "tab";
+				case ConsoleKey.D1: case ConsoleKey.D2: case ConsoleKey.D3: case ConsoleKey.D4: return ((char)k).ToString();
 			}
 			return null;
 		}

@@ -178,8 +178,9 @@ end");
 		{
 			air = surfer.isJumping ? air + 1 : 0;
 			Input.SetButton("Button 1", air == 0 && i % 20 > 2);
-			Input.SetButton("Button 2", air > 8 && air < 14);
-			Input.SetButton("Button 3", air > 200 && air < 206);
+			// The trick keys the tutorial names: '3' twist, then '2' backflip.
+			if (air == 9) r.Queue("3");
+			if (air == 201) r.Queue("2");
 			Input.SetAxis("Horizontal", i / 30 % 2 == 0 ? 1 : -1);
 			if (tutorial.popup_YesButton.activeSelf && r.Idle) { clicked.Add(Player.Runner.Label(tutorial.popup_YesButton.GetComponent<UIButton>())); r.Queue("return"); }
 			r.Frame();
