@@ -87,6 +87,26 @@ static class Fresh
 		Run(r, frames, until);
 	}
 
+	// From the title as a player goes: Play, the "wakeboard grid" mode (its training and first play done), the skin, the song, Ride.
+	public static void ToRide(Player.Runner r, string song)
+	{
+		Game.Instance.settings.trainingLevel = 101;
+		Game.Instance.settings.finishedFirstPlay = true;
+		r.Queue("return");
+		Run(r, 100);
+		Click(r, "wakeboard grid", 60);
+		r.Queue("return");
+		Run(r, 100);
+		Pick(r, song);
+	}
+
+	// In the song browser: the song, then Ride once it is analysed.
+	public static void Pick(Player.Runner r, string song)
+	{
+		Click(r, song, 300, () => Control("Ride") != null);
+		Click(r, "Ride", 60, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameplayStarted);
+	}
+
 	// A mono PCM WAV file of that length and rate, 16 or 8 bits, sample(i) the i-th sample's value; a title and an artist go
 	// in a RIFF INFO tag.
 	public static byte[] Wav(double seconds, int rate, Func<int, double> sample, int bits = 16, string title = null, string artist = null)

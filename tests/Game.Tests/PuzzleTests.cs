@@ -25,15 +25,7 @@ public class PuzzleTests
 		Directory.CreateDirectory(Path.Combine(saves, "Music"));
 		File.WriteAllBytes(Path.Combine(saves, "Music", "hum.wav"), Fresh.Wav(40, 8000, i => 3000 * Math.Sin(2 * Math.PI * 220 * i / 8000)));
 		r = Fresh.Start(null, saves, "", 30);
-		Game.Instance.settings.trainingLevel = 101;
-		Game.Instance.settings.finishedFirstPlay = true;
-		r.Queue("return");
-		Fresh.Run(r, 100);
-		Fresh.Click(r, "wakeboard grid", 60);
-		r.Queue("return");
-		Fresh.Run(r, 100);
-		Fresh.Click(r, "hum.wav", 300, () => Fresh.Control("Ride") != null);
-		Fresh.Click(r, "Ride", 60, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameplayStarted);
+		Fresh.ToRide(r, "hum.wav");
 		Assert.True(Game.Instance.gameplayStarted && Highway.Instance.rings.All(n => !n.hasBlock));
 		Messenger.AddListener("PuzzleOverfill", () => overfills++);
 		Messenger<float>.AddListener("PuzzleMatchesCollected", shares.Add);

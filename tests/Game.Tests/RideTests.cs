@@ -41,31 +41,6 @@ public class RideTests
 		}));
 	}
 
-	// From the title as a player goes: Play, the "wakeboard grid" mode (its training and first play done), the skin, the song, Ride.
-	static void ToRide(Player.Runner r, string song)
-	{
-		ToSongs(r);
-		Pick(r, song);
-	}
-
-	static void ToSongs(Player.Runner r)
-	{
-		Game.Instance.settings.trainingLevel = 101;
-		Game.Instance.settings.finishedFirstPlay = true;
-		r.Queue("return");
-		Fresh.Run(r, 100);
-		Fresh.Click(r, "wakeboard grid", 60);
-		r.Queue("return");
-		Fresh.Run(r, 100);
-	}
-
-	// In the song browser: the song, then Ride once it is analysed.
-	static void Pick(Player.Runner r, string song)
-	{
-		Fresh.Click(r, song, 300, () => Fresh.Control("Ride") != null);
-		Fresh.Click(r, "Ride", 60, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameplayStarted);
-	}
-
 	// Rides to the summary; plan(frame) gives the steering axis and whether the jump button is held.
 	static void Ride(Player.Runner r, Func<int, (float steer, bool jump)> plan)
 	{
@@ -101,7 +76,7 @@ public class RideTests
 		var r = Boot(true);
 		Song("beats.wav", 6, 0.25, 0.15);
 		Song("swell.wav", 8, 9, 0.1, 3);
-		ToRide(r, "beats.wav");
+		Fresh.ToRide(r, "beats.wav");
 		var beats = Highway.Instance.rings.ToArray();
 		Assert.Equal(0f, beats[0].seconds);
 		Assert.Equal(6f, beats[^1].seconds, 1);
@@ -114,7 +89,7 @@ public class RideTests
 		Assert.Equal("TitleScreen", Application.loadedLevelName);
 		Assert.False(Game.Instance.gameIsRunning);
 		Fresh.Run(r, 30);
-		ToRide(r, "swell.wav");
+		Fresh.ToRide(r, "swell.wav");
 		Assert.DoesNotContain(Engine.Log, l => l.Contains("waveChunk updating for first time"));
 		var swell = Highway.Instance.rings;
 		Assert.Equal(8f, swell[^1].seconds, 1);
@@ -129,7 +104,7 @@ public class RideTests
 	{
 		var r = Boot(true);
 		Song("beats.wav", 6, 0.25, 0.15);
-		ToRide(r, "beats.wav");
+		Fresh.ToRide(r, "beats.wav");
 		var music = Music.Instance.GetComponent<AudioSource>();
 		Fresh.Run(r, 30);
 		var head = SongSync.Playhead;
@@ -162,14 +137,14 @@ public class RideTests
 	{
 		var r = Boot(true);
 		Song("rise.wav", 7, 0.25, 0.1, 3);
-		ToRide(r, "rise.wav");
+		Fresh.ToRide(r, "rise.wav");
 		Ride(r, Straight);
 		float plain = ScorecardFinal.finalScore;
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<GUIText>(), g => g.text.Contains("Final Score: " + plain));
 		Assert.Equal((int)plain, Stored());
 		r.Queue("return");
 		Fresh.Run(r, 60);
-		Pick(r, "rise.wav");
+		Fresh.Pick(r, "rise.wav");
 		r.Queue("escape,down,return");
 		Fresh.Run(r, 100, () => Application.loadedLevelName == "RestartGameplay");
 		Fresh.Run(r, 100, () => Application.loadedLevelName == "GameplayTricky");
@@ -179,7 +154,7 @@ public class RideTests
 		Assert.Equal((int)jumped, Stored());
 		r.Queue("return");
 		Fresh.Run(r, 60);
-		Pick(r, "rise.wav");
+		Fresh.Pick(r, "rise.wav");
 		Ride(r, Straight);
 		Assert.Equal(plain, ScorecardFinal.finalScore);
 		Assert.Equal((int)jumped, Stored());
