@@ -748,8 +748,9 @@ public class SteamWorkshop : MonoBehaviour
           // mark as up to date so it isn't downloaded again on every restart
           DirectoryInfo di = new DirectoryInfo(ugcPath);
           // The folder has the zip's lower-cased name; its script, read as <folder>/<folder>.lua, gets the same case.
+          string script = di.Name + ".lua";
           foreach (FileInfo lua in di.GetFiles("*.lua"))
-            if (lua.Name != di.Name + ".lua" && lua.Name.ToLower() == di.Name + ".lua") lua.MoveTo(Path.Combine(ugcPath, di.Name + ".lua"), true);
+            if (lua.Name != script && lua.Name.ToLower() == script) lua.MoveTo(Path.Combine(ugcPath, script), true);
           di.LastWriteTime = System.DateTime.Now;
         }
         File.Delete(tempTo);
