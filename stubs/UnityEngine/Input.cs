@@ -9,14 +9,11 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), prevKeys = new HashSet<KeyCode>();
 		static readonly HashSet<string> buttons = new HashSet<string>(), prevButtons = new HashSet<string>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static string[] joysticks = new string[0];
 
 		// host side
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
 		public static void SetButton(string name, bool down) { if (down) buttons.Add(name); else buttons.Remove(name); }
 		public static void SetAxis(string name, float value) { axes[name] = value; }
-		public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
-		public static void SetJoystickNames(params string[] names) { joysticks = names; }
 
 		// called by the loop at the end of each frame: what is held now is "previous" for the next frame
 		internal static void EndFrame()
@@ -27,7 +24,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			keys.Clear(); prevKeys.Clear(); buttons.Clear(); prevButtons.Clear(); axes.Clear();
-			joysticks = new string[0];
 		}
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
@@ -40,7 +36,7 @@ namespace UnityEngine
 		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
+		public static string[] GetJoystickNames() { return new string[0]; }
 		public static bool anyKeyDown { get { return keys.Any(k => !prevKeys.Contains(k)) || buttons.Any(b => !prevButtons.Contains(b)); } }
 		public static int touchCount { get { return 0; } }
 	}

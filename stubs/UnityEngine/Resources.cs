@@ -35,5 +35,13 @@ namespace UnityEngine
 			}
 			return null;
 		}
+
+		// Every asset of that type in the folder under Resources, as Load finds each.
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			string dir = Path.Combine(Application.dataPath, "Resources", path);
+			if (!Directory.Exists(dir)) return new Object[0];
+			return Directory.GetFiles(dir).Select(Path.GetFileNameWithoutExtension).Distinct().Select(stem => Load(Path.Combine(path, stem), systemTypeInstance)).Where(o => o != null).ToArray();
+		}
 	}
 }

@@ -1,7 +1,6 @@
-// Stand-in for the game engine's Texture2D (UnityEngine API): an image held as pixels (row 0 at the bottom); PNG out, PNG/JPG in.
+// Stand-in for the game engine's Texture2D (UnityEngine API): an image held as pixels (row 0 at the bottom); PNG out and PNG/JPG in through the stb image packages.
 using System;
 using System.IO;
-using System.IO.Compression;
 using StbImageSharp;
 
 namespace UnityEngine
@@ -52,51 +51,20 @@ namespace UnityEngine
 			return true;
 		}
 
-		// An 8-bit RGBA PNG: signature, IHDR, one zlib IDAT of filter-0 rows (top row first), IEND.
+		// An 8-bit RGBA PNG, top row first.
 		public byte[] EncodeToPNG()
 		{
-			byte[] raw = new byte[h * (w * 4 + 1)];
+			byte[] raw = new byte[w * h * 4];
 			int o = 0;
 			for (int y = h - 1; y >= 0; y--)
-			{
-				raw[o++] = 0;
 				for (int x = 0; x < w; x++)
 				{
 					Color32 c = pix[y * w + x];
 					raw[o++] = c.r; raw[o++] = c.g; raw[o++] = c.b; raw[o++] = c.a;
 				}
-			}
-			MemoryStream z = new MemoryStream();
-			using (ZLibStream zs = new ZLibStream(z, CompressionLevel.Optimal, true)) zs.Write(raw, 0, raw.Length);
 			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			byte[] ihdr = new byte[13];
-			BE(ihdr, 0, (uint)w); BE(ihdr, 4, (uint)h);
-			ihdr[8] = 8; ihdr[9] = 6;
-			Chunk(png, "IHDR", ihdr);
-			Chunk(png, "IDAT", z.ToArray());
-			Chunk(png, "IEND", new byte[0]);
+			new StbImageWriteSharp.ImageWriter().WritePng(raw, w, h, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, png);
 			return png.ToArray();
-		}
-
-		static void BE(byte[] b, int o, uint v) { b[o] = (byte)(v >> 24); b[o + 1] = (byte)(v >> 16); b[o + 2] = (byte)(v >> 8); b[o + 3] = (byte)v; }
-
-		static void Chunk(Stream s, string type, byte[] data)
-		{
-			byte[] head = new byte[8];
-			BE(head, 0, (uint)data.Length);
-			for (int i = 0; i < 4; i++) head[4 + i] = (byte)type[i];
-			s.Write(head, 0, 8);
-			s.Write(data, 0, data.Length);
-			uint crc = 0xFFFFFFFF;
-			for (int i = 4; i < 8 + data.Length; i++)
-			{
-				crc ^= i < 8 ? head[i] : data[i - 8];
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			byte[] c = new byte[4];
-			BE(c, 0, ~crc);
-			s.Write(c, 0, 4);
 		}
 
 		internal override Object CloneAsset()

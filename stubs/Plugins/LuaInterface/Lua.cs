@@ -36,11 +36,6 @@ namespace LuaInterface
 			return v.Type == DataType.Function || v.Type == DataType.ClrFunction ? new LuaFunction(this, v) : null;
 		}
 
-		public LuaTable GetTable(string fullPath)
-		{
-			return ToClr(Lookup(fullPath)) as LuaTable;
-		}
-
 		public void NewTable(string fullPath)
 		{
 			Store(fullPath, DynValue.NewTable(script));

@@ -2,17 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using UnityEngine;
 
 public class ObjReader : MonoBehaviour
 {
 	public static ObjReader instance;
-
-	public Mesh ConvertFile(string path)
-	{
-		return ConvertString(File.ReadAllText(path), Path.GetFileNameWithoutExtension(path));
-	}
 
 	public Mesh ConvertString(string objText, string meshName)
 	{
