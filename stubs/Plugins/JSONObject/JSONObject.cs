@@ -8,6 +8,7 @@ public class JSONObject
 	public List<JSONObject> list;
 	public double n;
 	readonly JsonElement e;
+	readonly List<string> keys;
 
 	public JSONObject(string json) : this(JsonDocument.Parse(json).RootElement)
 	{
@@ -16,20 +17,28 @@ public class JSONObject
 	JSONObject(JsonElement e)
 	{
 		this.e = e;
-		if (e.ValueKind == JsonValueKind.Object) list = e.EnumerateObject().Select(p => new JSONObject(p.Value)).ToList();
+		if (e.ValueKind == JsonValueKind.Object)
+		{
+			keys = e.EnumerateObject().Select(p => p.Name).ToList();
+			list = e.EnumerateObject().Select(p => new JSONObject(p.Value)).ToList();
+		}
 		else if (e.ValueKind == JsonValueKind.Array) list = e.EnumerateArray().Select(v => new JSONObject(v)).ToList();
 		else if (e.ValueKind == JsonValueKind.Number) n = e.GetDouble();
 	}
 
 	public bool HasField(string name)
 	{
-		return e.ValueKind == JsonValueKind.Object && e.TryGetProperty(name, out _);
+		return keys != null && keys.Contains(name);
 	}
 
 	// Value of the named field, or null when there is none.
 	public JSONObject this[string name]
 	{
-		get { return HasField(name) ? new JSONObject(e.GetProperty(name)) : null; }
+		get
+		{
+			int k = keys == null ? -1 : keys.IndexOf(name);
+			return k < 0 ? null : list[k];
+		}
 	}
 
 	// Element of an array, or the value of the object's field at that position; null past the end.
