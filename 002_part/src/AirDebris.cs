@@ -93,6 +93,12 @@ public class AirDebris : MonoBehaviour
 				{
 					spriteCaches[ i ].gameObject.SetActive( true );
 				}
+				spritesPerCache = numSprites / spriteCaches.Length;
+				for ( int i = 0; i < spriteCaches.Length; i++ )
+				{
+					spriteCaches[ i ].Init( spritesPerCache );
+				}
+				ringsPerCache = spritesPerCache / spritesPerRing;
 				Reset();
 			}
 			else
