@@ -53,10 +53,10 @@ public class BatchedSpritesRenderer : MonoBehaviour
 		}
 
 
-		// Each node makes one sprite plus one for each repeater spacing, yet the capacity counts
-		// only one per spacing. With 10 nodes and 2 spacings that gives a capacity of 20 for 30
+		// Each node makes one sprite plus one for each repeater spacing, and the capacity counts
+		// both. With 10 nodes and 2 spacings that gives a capacity of 30 for 30
 		// sprites.
-		sc.Init(nodes.Length * (repeaterSpacings != null ? repeaterSpacings.Length : 1));
+		sc.Init(nodes.Length * (1 + (repeaterSpacings != null ? repeaterSpacings.Length : 0)));
 		for (int i=0; i<nodes.Length; ++i) {
 			int ringID = nodes[i];
 
