@@ -161,7 +161,7 @@ public class CharacterSelector : MonoBehaviour
 		// Row 3 at rowHeight 5.7 puts the highlight 17.1 below its base.
 		highTransform.localPosition = new Vector3(highlighterXOffset, highlighterYOffset + -hoveredRow * rowHeight, 0);
 		// Past row 10 the text slides up one rowHeight per extra row; row 12 shifts it by 11.4.
-		// baseSongListPosition is the league text's start, so board and guide texts also snap
+		// baseSongListPosition is the league text's start, so only the league text snaps back
 		// there.
 		if(hoveredRow > 10)
 		{
@@ -169,7 +169,7 @@ public class CharacterSelector : MonoBehaviour
 			newListPosition.y += rowHeight * (hoveredRow - 10);
 			textTransform.localPosition = newListPosition;
 		}
-		else
+		else if(currentMenu == 0)
 		{
 			textTransform.localPosition = baseSongListPosition;
 		}
@@ -299,6 +299,7 @@ public class CharacterSelector : MonoBehaviour
 		if(Input.GetButtonDown("Fire2"))
 		{
 			MoveToNextMenu(-1);
+			numRows = (currentMenu == 1) ? numRows2 : ((currentMenu == 2) ? numRows3 : numRows1);
 		}
 
 		// A fresh push moves one row at once; holding the same way moves again each time the
