@@ -45,7 +45,7 @@ public class Flyups : MonoBehaviour {
 		Messenger.AddListener("ClearScoreMultiplier", OnClearScoreMultiplier);
 	}
 
-	void OnDisable()
+	void OnDestroy()
 	{
 		Messenger.RemoveListener("GameplayStart", OnGameplayStart);
 		Messenger.RemoveListener("GameplayEnd", OnGameplayEnd);
