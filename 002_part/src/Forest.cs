@@ -64,8 +64,8 @@ public class Forest : MonoBehaviour
 			offsetOrder=PlacementOrder.sequential;
 			break;
 		}
-		// Colliders are added only when collisiontest is set, yet both collision checks read them
-		// unconditionally.
+		// Colliders are added only when collisiontest is set, and both collision checks run only
+		// then.
 		trees=new Tree[numrendered];
 		for(int i=0;i<numrendered;i++) {
 			trees[i].go=(GameObject)Instantiate(treePrefabs[UnityEngine.Random.Range(0,treePrefabs.Count)]);
@@ -153,12 +153,12 @@ public class Forest : MonoBehaviour
 			if(trackpositioncolorproperty!=null) {
 				trees[i].go.renderer.material.SetColor(trackpositioncolorproperty,rings[currRing].color);
 			}
-			if(CollidesWithAnotherTree(i)) {
+			if(collisiontest&&CollidesWithAnotherTree(i)) {
 				trees[i].go.renderer.enabled=false;
 				trees[i].ring=-99999;
 				continue;
 			}
-			if(CollidesWithTrack(trees[i].go,currentRing)) {
+			if(collisiontest&&CollidesWithTrack(trees[i].go,currentRing)) {
 				trees[i].go.renderer.enabled=false;
 				trees[i].ring=-99999;
 				continue;
