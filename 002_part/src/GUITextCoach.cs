@@ -71,6 +71,7 @@ public class GUITextCoach : MonoBehaviour
 			OnResolutionChanged();
 			CalcMaxWidth();
 			prevMaxBaselineWidth = baselineMaxWidth;
+			unShortenedText = guitext.text;
 			FormatGUIText();
 			
 			initialized = true;
@@ -105,6 +106,7 @@ public class GUITextCoach : MonoBehaviour
 			{
 				CalcMaxWidth();
 				prevMaxBaselineWidth = baselineMaxWidth;
+				guitext.text = unShortenedText;
 				FormatGUIText();
 			}
 		}
@@ -147,6 +149,7 @@ public class GUITextCoach : MonoBehaviour
 				result = guitext.text;
 			}
 		}
+		guitext.text = result;
 	}
 	
 	public static void ShortenGUIText(ref GUIText guitext, float maxWidth)
