@@ -18,7 +18,7 @@ public class LightColorSetter : MonoBehaviour {
 		Messenger.AddListener(GameMsg.GameplayEnd, OnGameplayEnd);
 	}
 
-	void OnDisable() {
+	void OnDestroy() {
         Messenger.RemoveListener(GameMsg.GameplayStart, OnGameplayStart);
         Messenger.RemoveListener(GameMsg.GameplayEnd, OnGameplayEnd);
     }
