@@ -1946,6 +1946,15 @@ public class LuaMods : MonoBehaviour
 		wrapperTable[4] = t4;
 
 		returnTable["players"] = wrapperTable;
+
+		// The nested tables are now held by returnTable inside Lua, so their host references can go.
+		mouseTable.Dispose();
+		keyboardTable.Dispose();
+		wrapperTable.Dispose();
+		t1.Dispose();
+		t2.Dispose();
+		t3.Dispose();
+		t4.Dispose();
 		
 		return returnTable;
 	}
@@ -2047,7 +2056,14 @@ public class LuaMods : MonoBehaviour
 				args[2] = (double)Surfer.singlePlayerOnly_latestStrafe;
 				args[3] = GetInput();
 				
-				LuaUpdateFunction.Call(args);
+				try
+				{
+					LuaUpdateFunction.Call(args);
+				}
+				finally
+				{
+					((LuaTable)args[3]).Dispose();
+				}
 			}
 			catch (Exception e)
 			{
