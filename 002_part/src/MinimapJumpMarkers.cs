@@ -68,13 +68,16 @@ public class MinimapJumpMarkers : MonoBehaviour {
 		}
 	}
 	
-	void OnDisable()
+	void OnDestroy()
 	{
 		if (!displayOnStart) {
 			Messenger.RemoveListener("GameplayEnd", OnGameplayEnd);
 			Messenger<TrackServer.Node[]>.RemoveListener ("HighwayBuilt_LateOne", OnHighwayBuilt_LateOne);
 		}
-		
+	}
+	
+	void OnDisable()
+	{
 		CancelInvoke();
 		HideAll();
 	}
