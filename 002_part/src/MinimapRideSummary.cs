@@ -80,10 +80,11 @@ public class MinimapRideSummary : MonoBehaviour
 
             minimap.setMapSize();
 
-            // Two points per map pixel column. With a 200 pixel wide map that is 400 points, and a
-            // continuous line needs one fewer colour than points.
-            line = new Vector2[2 * (int)minimap.mapSize.x];
-            lineColors = new Color[2 * (int)minimap.mapSize.x - 1];
+            // One point per replay tick across the whole ride, and a continuous line needs one
+            // fewer colour than points.
+            int nmPoints = Mathf.CeilToInt(1f / tickSpeed) + 2;
+            line = new Vector2[nmPoints];
+            lineColors = new Color[nmPoints - 1];
 
             // Create the vector line!
             vectorLine = new VectorLine("MyJumpsLine", line, lineColors,
