@@ -124,7 +124,7 @@ public class MinimapTexture : MonoBehaviour
     void OnLobbyClose()
     {
         Messenger.RemoveListener("LobbyClose", OnLobbyClose);
-        if (hideInLobby)
+        if (hideInLobby && line != null)
         {
             Vector.DrawLine(line);
         }
@@ -279,6 +279,11 @@ public class MinimapTexture : MonoBehaviour
 
         float lineScreenWidth = 0;
         int depth = 0;
+
+        if (line != null)
+        {
+            Vector.DestroyLine(line);
+        }
 
         // Create the vector line!
         line = new VectorLine("MinimapLine", linePoints, lineColors,
