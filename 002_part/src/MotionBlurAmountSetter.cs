@@ -13,12 +13,12 @@ public class MotionBlurAmountSetter : MonoBehaviour
 
         // watch for start / end of games
         Messenger.AddListener("GameplayStart", OnGameplayStart);
-        // These listeners are registered in Awake, so a re-enabled object does not subscribe again
-        // after OnDisable has removed them.
+        // These listeners are registered in Awake and removed in OnDestroy, so they stay
+        // subscribed while the component is disabled between games.
         Messenger.AddListener("GameplayEnd", OnGameplayEnd);
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
         Messenger.RemoveListener("GameplayStart", OnGameplayStart);
         Messenger.RemoveListener("GameplayEnd", OnGameplayEnd);
