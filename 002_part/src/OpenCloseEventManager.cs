@@ -283,6 +283,7 @@ public class OpenCloseEventManager : MonoBehaviour {
 		// Cancels pending delayed activations from the previous Close so they cannot land after
 		// this Open.
 		this.StopAllCoroutines();
+		CancelInvoke("Close");
 		// iTween.Stop with no arguments stops every running iTween in the scene, not just this
 		// object's.
 		if(this.stopTweensOnEvent)
