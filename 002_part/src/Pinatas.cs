@@ -73,9 +73,8 @@ public class Pinatas : MonoBehaviour {
 					Pina p ;
 					p.go = go;
 					p.height = height;
-					// Stores the ring where the jump starts, not the spawn ring, so the hit test
-					// fires at takeoff.
-					p.ring = i;
+					// Stores the spawn ring, so the hit test fires where the pinata sits.
+					p.ring = start;
 					
 					pinas[index] = p;
 					
