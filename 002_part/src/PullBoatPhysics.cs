@@ -29,6 +29,9 @@ public class PullBoatPhysics : MonoBehaviour {
 		if (onWaterRotEuler.x > 180.0f) {
 			onWaterRotEuler.x -= 360.0f;
 		}
+		if (prevRotEuler.x > 180.0f) {
+			prevRotEuler.x -= 360.0f;
+		}
 		
 		Vector3 finalRotEuler = onWaterRotEuler;
 		// Only when the water pitch is at or above last frame's does pitch ease toward it at
@@ -48,14 +51,15 @@ public class PullBoatPhysics : MonoBehaviour {
 		float prevY = this.prevWorldPos.y;
 		Vector3 onWaterPos = onWaterTransform.position;
 		float waterY = onWaterPos.y;
-		// vel becomes negative through fallAcceleration, so subtracting it moves the boat
+		// vel becomes negative through fallAcceleration, so adding it moves the boat
 		// downward.
-		float desiredY = prevY - vel * Time.deltaTime;
+		float desiredY = prevY + vel * Time.deltaTime;
 		float finalY = desiredY;
 		
 		// Never below the water and never more than maxJumpHeight above it.
 		if (desiredY < waterY) {
 			finalY = waterY;
+			vel = 0;
 		} else {
 			finalY = Mathf.Min(waterY + maxJumpHeight, desiredY);
 		}
