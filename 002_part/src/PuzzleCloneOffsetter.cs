@@ -28,6 +28,7 @@ public class PuzzleCloneOffsetter : MonoBehaviour
     {
         Messenger<int, float>.RemoveListener("PlayerLandedFromDistanceTime", OnPlayerLandedFromDistance);
         Messenger.RemoveListener("PlayerCrashLanded", OnPlayerCrashLanded);
+        transform.localPosition = normalOffset;
     }
 
 
