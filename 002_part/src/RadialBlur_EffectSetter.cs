@@ -38,7 +38,7 @@ public class RadialBlur_EffectSetter : MonoBehaviour
             float strength = bias < 0.6f ? 0f : (bias - 0.6f) * 5f;
             strength = Mathf.Min(1.5f, strength);
             if (surfer.isJumping) strength = 0f; // don't apply blur, based on design
-            radialBlur.blurStrength = strength;
+            radialBlur.blurStrength = strength * strengthScaler;
             radialBlur.blurWidth = 0.5f;
             // Updates after the frame has rendered, so the new values take effect on the next
             // frame.
