@@ -294,6 +294,7 @@ public class RailJump : MonoBehaviour {
 		
 		this.mesh.vertices = this.vertices;
 		this.mesh.colors = this.colors;
+		this.mesh.triangles = this.triangles;
 		if(this.uvmode != 0) {
 			this.mesh.uv = this.uvs;
 		}
