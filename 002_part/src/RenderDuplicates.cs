@@ -62,10 +62,8 @@ public class RenderDuplicates : MonoBehaviour {
 		if (meshFilters == null) return;
 		
 		for (int i=0;i<GOs.Length;i++) {
-			Matrix4x4 m = new Matrix4x4();
-			// World position and rotation are paired with localScale, so a scaled parent is not
-			// reflected in the copy.
-			m.SetTRS(GOs[i].transform.position, GOs[i].transform.rotation, GOs[i].transform.localScale);
+			// The full local-to-world matrix is used, so a scaled parent is reflected in the copy.
+			Matrix4x4 m = GOs[i].transform.localToWorldMatrix;
 			Graphics.DrawMesh(meshFilters[i].mesh, m, mats[i], duplicatesLayer);
 		}
 	}
