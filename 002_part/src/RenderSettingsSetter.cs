@@ -19,6 +19,7 @@ public class RenderSettingsSetter : MonoBehaviour {
 	
 	public bool allowJumpFogEffect = true;
 	bool prev_isJumping;
+	bool jumpFogApplied;
 	
 	void OnEnable() {
 		Messenger.AddListener("GameplayStart", OnGameplayStart);
@@ -41,9 +42,9 @@ public class RenderSettingsSetter : MonoBehaviour {
 		
 		if (allowJumpFogEffect && Game.Instance.skin == Game.Skins.Black) {
 			if (surfer.isJumping) {
-				// The fog mode and colour switch only on a jump frame after one second in the air
-				// that follows a frame of not jumping.
-				if ( surfer.airSeconds > 1f && !prev_isJumping ) {
+				// The fog mode and colour switch once per jump, after one second in the air.
+				if ( surfer.airSeconds > 1f && !jumpFogApplied ) {
+					jumpFogApplied = true;
 					RenderSettings.fog = true;
 					RenderSettings.fogColor = GlobalColors.HighwayColor * jumpFogColorScaler;
 					RenderSettings.fogMode = FogMode.ExponentialSquared;
@@ -55,6 +56,7 @@ public class RenderSettingsSetter : MonoBehaviour {
 				// Restores only on the first frame after a jump, leaving the fog alone at other
 				// times.
 				if (prev_isJumping) {
+					jumpFogApplied = false;
 					RenderSettings.fog = normalFogIsOn;
 					RenderSettings.fogColor = normalFogColor;
 					RenderSettings.fogMode = normalFogMode;
