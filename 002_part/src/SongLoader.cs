@@ -14,6 +14,8 @@ public class SongLoader : MonoBehaviour {
     public static SongLoader instance;
 
     float downloadProgress;
+    volatile bool downloadDone;
+    bool downloadFailed;
 
 
     // for debugging
@@ -30,11 +32,13 @@ public class SongLoader : MonoBehaviour {
         instance = this;
     }
 
-    void Start() {
+    void OnEnable() {
         Messenger<Song>.AddListener("SongChanged", OnSongChanged);
         Messenger.AddListener("GameplayStart", OnGameplayStart);
         Messenger.AddListener("SongEnded", OnSongEnded);
+    }
 
+    void Start() {
         if (gtext == null) {
             gtext = gameObject.GetComponentInChildren<GUIText>();
         }
@@ -75,13 +79,15 @@ public class SongLoader : MonoBehaviour {
     IEnumerator waitForDownload(System.Net.WebClient client) {
         // Polls each frame until the WebClient finishes; progress arrives on another thread via
         // onDownloadProgress.
-        while (client.IsBusy) {
+        while (client.IsBusy || !downloadDone) {
             decodeProgressSlider.Value = downloadProgress;
             yield return null;
         }
     }
 
     void onDownloadFinish(object sender, System.ComponentModel.AsyncCompletedEventArgs e) {
+        downloadFailed = e.Cancelled || e.Error != null;
+        downloadDone = true;
     }
 
     void onDownloadProgress(object sender, System.Net.DownloadProgressChangedEventArgs e) {
@@ -111,11 +117,21 @@ public class SongLoader : MonoBehaviour {
                 System.Net.WebClient client = new System.Net.WebClient();
                 client.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(onDownloadFinish);
                 client.DownloadProgressChanged += new System.Net.DownloadProgressChangedEventHandler(onDownloadProgress);
+                downloadDone = false;
+                downloadFailed = false;
                 client.DownloadFileAsync(new System.Uri(path), cacheFilename);
 
                 yield return StartCoroutine(waitForDownload(client));
 
                 decodeProgressSlider.gameObject.SetActive(false);
+                if (downloadFailed) {
+                    Debug.LogError("song download failed: " + path);
+                    if (System.IO.File.Exists(cacheFilename)) {
+                        System.IO.File.Delete(cacheFilename);
+                    }
+                    busy = false;
+                    yield break;
+                }
             }
             // Later steps read the local cache path, so the song must point there before analysis.
             theSong.specialPath = cacheFilename;
