@@ -79,7 +79,7 @@ public class SoundEffectManager : MonoBehaviour
 	
 	AudioSource jumpLoopSource;
 	
-    private Dictionary<string, AudioClip> sounds;
+    private Dictionary<string, AudioClip> sounds = new Dictionary<string, AudioClip>();
 	private AudioSource pitchShiftingAudioSource;
 	private AudioSource loopingAudioSource;
 	
@@ -95,9 +95,8 @@ public class SoundEffectManager : MonoBehaviour
 		// The jumpLoop object must carry an AudioSource; loops play there so Stop can cut them
 		// without silencing one-shots.
 		loopingAudioSource = jumpLoop.audio;
-		sounds = new Dictionary<string, AudioClip>();
-		// Must run after the dictionary is created; sounds arriving through LoadedSound before
-		// Start would hit a null dictionary.
+		// The dictionary exists from construction, so sounds arriving through LoadedSound before
+		// Start are kept in it.
 		LoadDefaultSounds();
 	}
 	
