@@ -40,14 +40,14 @@ public class SpriteCache : MonoBehaviour
 		atlasTLs = new Vector2[4];
 		atlasBRs = new Vector2[4];
 		// Atlas quadrants use UV space with v up, so the top row has v from 0.5 to 1.
-		atlasTLs[(int)TextureQuadrants.TL] = new Vector2(0, 0.5f);
-		atlasBRs[(int)TextureQuadrants.TL] = new Vector2(0.5f, 1.0f);
-		atlasTLs[(int)TextureQuadrants.TR] = new Vector2(0.5f, 0.5f);
-		atlasBRs[(int)TextureQuadrants.TR] = new Vector2(1.0f, 1.0f);
-		atlasTLs[(int)TextureQuadrants.BL] = new Vector2(0, 0);
-		atlasBRs[(int)TextureQuadrants.BL] = new Vector2(0.5f, 0.5f);
-		atlasTLs[(int)TextureQuadrants.BR] = new Vector2(0.5f, 0);
-		atlasBRs[(int)TextureQuadrants.BR] = new Vector2(1f, 0.5f);
+		atlasTLs[(int)TextureQuadrants.TL] = new Vector2(0, 1.0f);
+		atlasBRs[(int)TextureQuadrants.TL] = new Vector2(0.5f, 0.5f);
+		atlasTLs[(int)TextureQuadrants.TR] = new Vector2(0.5f, 1.0f);
+		atlasBRs[(int)TextureQuadrants.TR] = new Vector2(1.0f, 0.5f);
+		atlasTLs[(int)TextureQuadrants.BL] = new Vector2(0, 0.5f);
+		atlasBRs[(int)TextureQuadrants.BL] = new Vector2(0.5f, 0);
+		atlasTLs[(int)TextureQuadrants.BR] = new Vector2(0.5f, 0.5f);
+		atlasBRs[(int)TextureQuadrants.BR] = new Vector2(1f, 0);
 		numSprites = maxCount;
 		mesh = new Mesh();
 		GetComponent<MeshFilter>().mesh = mesh;
