@@ -41,7 +41,7 @@ public class StorageManager : MonoBehaviour {
 		IEnumerator cr = coroutineQ[0];
 		yield return new WaitForEndOfFrame();
 		yield return cr.Current;
-		while(cr.MoveNext()) {
+		while(safeMoveNext(cr)) {
 			yield return cr.Current;
 		}
 		coroutineQ.RemoveAt(0);
@@ -56,6 +56,15 @@ public class StorageManager : MonoBehaviour {
 			}
 		}
 		yield return false;
+	}
+	
+	private bool safeMoveNext(IEnumerator cr) {
+		try {
+			return cr.MoveNext();
+		} catch (System.Exception e) {
+			Debug.LogException(e);
+			return false;
+		}
 	}
 	
 	void queCoroutine(IEnumerator cr) {

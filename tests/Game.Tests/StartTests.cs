@@ -18,6 +18,8 @@ public class StartTests
 		Assert.Contains("scene: TitleScreen", r.report);
 		Assert.Contains("focus: Play", r.report);
 		Assert.True(StorageManager.instance && LeaderboardContents.instance && GameSocket.Instance && Loader.instance && LuaMods.instance && ObjReader.instance && NavFrame.instance && AudioPlayer_CrossScene.instance);
+		// A save that fails (its folder is gone) holds up none of the saves queued after it.
+		StorageManager.instance.save(StorageManager.Content.User, "gone/settings.bin", new byte[1]);
 		Game.Instance.settings.musicVolume = 0.25f;
 		Game.Instance.settings.save();
 		for (int i = 0; i < 400; i++) Engine.RunFrame();
