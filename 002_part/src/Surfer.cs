@@ -550,7 +550,7 @@ public class Surfer : MonoBehaviour, IAttachToHighwayPostUpdater
 		} else {
 			float tempmouse = mouseSpeed * Input.GetAxis("Mouse X");
 			strafe += tempmouse;
-			if (surferTricks.GetIsTrickCharging() && !isJumping && !isCrashed && CharacterManager.Instance.autoFinishMouseJumpStrafes) {
+			if (tempmouse != 0f && surferTricks.GetIsTrickCharging() && !isJumping && !isCrashed && CharacterManager.Instance.autoFinishMouseJumpStrafes) {
 				autoStrafeToWake = true;
 				autoStrafeToWakeLean = tempmouse;
 			}
