@@ -35,7 +35,7 @@ public class SurferTrick_TimeLeftIndicator : MonoBehaviour {
 	void LateUpdate ()
 	{
 		transform.LookAt(lookat);
-		if(surferTricks.trickID >= 0 && surferTricks.trickDuration > 0)
+		if(surferTricks.trickID > 0 && surferTricks.trickDuration > 0)
 		{
 			// The material is chosen once at the start of each visible period, indexed by trickID
 			// minus one.
