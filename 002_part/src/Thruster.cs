@@ -187,7 +187,7 @@ public class Thruster : MonoBehaviour {
         pulseSizes[0] = newPulse;
 
         float divd = (numRings - 1);
-        // Only even rings are rescaled, matching the even rings that UpdateGeometry reads.
+        // Only even rings are rescaled; odd rings keep the size computed one ring earlier.
         for(i = 0; i < numRings; i += 2) {
             if(i == 0 || i == 1 || i == 2){
                 pulseSizes[i].distScaler = 1;
@@ -210,9 +210,8 @@ public class Thruster : MonoBehaviour {
 
         int index = 0;
         int stride = extrusionPoints.Length;
-        // Steps by two but fills vertices contiguously, so only the first half of the vertex array
-        // moves while its z spacing is doubled.
-        for(i = 0; i < numRings; i+=2) {
+        // Fills every ring's vertices contiguously, spaced ringSeparation apart along z.
+        for(i = 0; i < numRings; i++) {
             for(j = 0; j < stride; j++) {
                 v.x = extrusionPoints[j].x * pulseSizes[i].current * xscaler;
                 v.y = extrusionPoints[j].y * pulseSizes[i].current * yscaler;

@@ -111,6 +111,10 @@ public class RideTests
 		Assert.True(music.isPlaying && music.time > 0.4f);
 		Assert.Equal(music.time, head.songPos);
 		Assert.InRange(head.songPos, Highway.Instance.rings[head.iCurrentRing].seconds, Highway.Instance.rings[head.iNextRing].seconds);
+		// The thruster's tube: each ring of its mesh sits one ringSeparation behind the one before, none at the origin.
+		var thruster = (Thruster)UnityEngine.Object.FindObjectOfType(typeof(Thruster));
+		var tube = thruster.mesh.vertices;
+		Assert.All(Enumerable.Range(0, tube.Length), k => Assert.Equal(thruster.ringSeparation * (k / thruster.extrusionPoints.Length), tube[k].z, 4));
 		r.Queue("escape");
 		Fresh.Run(r, 25);
 		float paused = music.time;
