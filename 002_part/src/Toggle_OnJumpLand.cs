@@ -43,8 +43,10 @@ public class Toggle_OnJumpLand : MonoBehaviour,INeverDisable
 			Debug.LogError("This Toggle will do nothing");
 		}
 
-		// Listeners are added in Start but removed in OnDisable, so re-enabling does not subscribe
-		// again.
+		// Listeners are added in OnEnable and removed in OnDisable.
+	}
+	void OnEnable ()
+	{
 		if (useGameWideMessaging == true) {
 			Messenger<float>.AddListener ("PlayerJumped", OnPlayerJumped);
 			Messenger.AddListener ("PlayerLanded", OnPlayerLanded);
