@@ -160,8 +160,8 @@ public class TunnelSprites : MonoBehaviour
             // Need to update our intensity threshold
             rings = Highway.Instance.rings;
 			// The threshold is the intensity at that fraction of the intensity-sorted ring list,
-			// e.g. 0.2 of 1000 indices selects entry 200. A fraction of 1 runs past the end.
-			int index = Highway.Instance.ringIndicesByIntensity[(int)(Highway.Instance.ringIndicesByIntensity.Length * this.percentRingsHaveTunnel)];
+			// e.g. 0.2 of 1000 indices selects entry 200. A fraction of 1 selects the last entry.
+			int index = Highway.Instance.ringIndicesByIntensity[Mathf.Min((int)(Highway.Instance.ringIndicesByIntensity.Length * this.percentRingsHaveTunnel), Highway.Instance.ringIndicesByIntensity.Length - 1)];
             this.intensityThreshold = rings[index].intensity;
 
 			// Rebuild right now.
@@ -195,7 +195,7 @@ public class TunnelSprites : MonoBehaviour
     {
         this.rings = rings;
 		
-		int index = Highway.Instance.ringIndicesByIntensity[(int)(Highway.Instance.ringIndicesByIntensity.Length * this.percentRingsHaveTunnel)];
+		int index = Highway.Instance.ringIndicesByIntensity[Mathf.Min((int)(Highway.Instance.ringIndicesByIntensity.Length * this.percentRingsHaveTunnel), Highway.Instance.ringIndicesByIntensity.Length - 1)];
         this.intensityThreshold = rings[index].intensity;
     }
 
