@@ -193,6 +193,7 @@ public class UIGamepadCompass : MonoBehaviour
 	}
 	
 	void OnDisable() {
+		DeRegisterHotkeys();
 	}
 
 	// Use this for initialization
