@@ -529,10 +529,10 @@ private static UIGamepadManager s_Instance = null;
 		prevActiveControl = activeControl;
 		activeControl = uiControl;
 
+		activeCompass = compass;
 		if (activeCompass != null)
 		{
-			// This notifies the previously active compass, since activeCompass is not updated
-			// here.
+			// This notifies the newly active compass.
 			activeCompass.OnHoverChange(true);
 		}
 		
