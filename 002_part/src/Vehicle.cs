@@ -193,6 +193,7 @@ public class Vehicle : MonoBehaviour {
 					audio.PlayOneShot(vehicleChange);
 				}
 				else {	// setup for next transition
+					bool wasNormal = vehiclemode == VEHICLEMODE.normal;
 					vehiclemode = VEHICLEMODE.normal;
 					vehicle.SetActiveRecursively(true);
 					if (airVehicle != null)
@@ -206,7 +207,7 @@ public class Vehicle : MonoBehaviour {
 					else {
 						rooster.SetSizeScaler(0f);
 					}
-					if (waterVehicle != null || airVehicle != null) {
+					if (!wasNormal && (waterVehicle != null || airVehicle != null)) {
 						audio.PlayOneShot(vehicleChange);
 					}
 				}
@@ -223,6 +224,7 @@ public class Vehicle : MonoBehaviour {
 					audio.PlayOneShot(vehicleChange);
 				}
 				else {	// setup for next transition
+					bool wasNormal = vehiclemode == VEHICLEMODE.normal;
 					vehiclemode = VEHICLEMODE.normal;
 					vehicle.SetActiveRecursively(true);
 					if (airVehicle != null)
@@ -236,7 +238,7 @@ public class Vehicle : MonoBehaviour {
 					else {
 						rooster.SetSizeScaler(0f);
 					}
-					if (waterVehicle != null || airVehicle != null) {
+					if (!wasNormal && (waterVehicle != null || airVehicle != null)) {
 						audio.PlayOneShot(vehicleChange);
 					}
 				}
