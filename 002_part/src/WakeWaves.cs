@@ -261,6 +261,9 @@ public class WakeWaves : MonoBehaviour
         if (lparams.height == 0) {
             bRunning = false;
         } else {
+			if(rings != null){
+				bRunning = true;
+			}
 			if(lparams.height > 0){
 				startHeightScaler = lparams.height;
 			}
@@ -422,7 +425,7 @@ public class WakeWaves : MonoBehaviour
 		
 		myTimer += Time.deltaTime;
 		while( myTimer > updateThreshold ) {
-			myTimer -= updateThreshold;
+			myTimer = (updateThreshold > 0f) ? myTimer - updateThreshold : updateThreshold;
 			
 			for( i = 0; i < (int)(numRows); ++i ) {
 				cacheRingOffsets[i] -= (1.0f/(rowsPerRing*(1))); // Record dat waveFront motion!!
