@@ -122,6 +122,12 @@ public class WaterSurfaceCubes : MonoBehaviour {
         Messenger<Color>.AddListener("WaterTintChanged", OnWaterTintChanged);
         Messenger<Texture>.AddListener("WaterTextureChanged", OnWaterTextureChanged);
         Messenger<Vector3[]>.AddListener("SetWaterSurfaceCubeClones", OnSetWaterSurfaceCubeClones);
+        if (builtChunks) {
+            posPix = new Color[32*256];
+            playhead = new SongSync.HighwayPosition();
+            previousFirstChunk = 0;
+            FillFullTrackWithChunks();
+        }
     }
 
     void OnDisable() {
@@ -141,8 +147,8 @@ public class WaterSurfaceCubes : MonoBehaviour {
         }
         waveChunks.Clear();
         posPix = null;
-        // The caches are dropped here but only recreated in Start, so a later Update after
-        // re-enabling would find them null.
+        // The caches are dropped here and recreated in OnEnable, together with the chunks,
+        // before Update runs again.
         playhead = null;
     }
 
@@ -187,7 +193,7 @@ public class WaterSurfaceCubes : MonoBehaviour {
 
         // The three pixel rows around 37% of the height are painted white. This matches the
         // jumpable top UV of 0.37.
-        if (CharacterManager.Instance.GetIsUsingJumpMarkers()) {
+        if (newTex2D != null && CharacterManager.Instance.GetIsUsingJumpMarkers()) {
             int yIndex = (int)(newTex2D.height * 0.37f);
             for(int x=0; x<newTex2D.width; x++) {
                 for(int y=yIndex-1; y<=yIndex+1; y++) {
@@ -431,6 +437,7 @@ public class WaterSurfaceCubes : MonoBehaviour {
         Texture2D posTex = waveChunks[chunkID].posTex;
         for (int i=0; i < posPix.Length; i++) {
             posPix[i].r = 0f;
+            posPix[i].g = 45.0f*0.01f;
             posPix[i].b = 0.1f;
         }
         waveChunks[chunkID].posTex.SetPixels(posPix);
