@@ -74,6 +74,7 @@ public class YardstickManager : MonoBehaviour {
 		objectRings = new int[num];
 		meshFilters = new MeshFilter[num];
 		currRing = 0;
+		pastEnd = false;
 		if(colorByTrackPosition)
 		{
 			// instantiate the base yardstick
@@ -196,7 +197,7 @@ public class YardstickManager : MonoBehaviour {
 
 		// this is specialized for the Preverify running, many Yardsticks sprinting close to each other
 		Vector3 newPos = new Vector3();
-		// Once pastEnd is set the posts never move again in this session.
+		// Once pastEnd is set the posts stay put until the next gameplay start.
 		if (!pastEnd && currRing < rings.Length)
 		{
 			
