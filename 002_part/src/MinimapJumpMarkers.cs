@@ -107,9 +107,10 @@ public class MinimapJumpMarkers : MonoBehaviour {
 		float lineZPositon = 0f;
 		minimap.setMapSize();
 
-		// Two points per map pixel of width, and one colour per segment between them.
-		line = new Vector2[2*(int)minimap.mapSize.x];
-		lineColors = new Color[2*((int)minimap.mapSize.x)-1];
+		// One point per replay tick across the whole ride, and one colour per segment between them.
+		int nmPoints = Mathf.CeilToInt(1f / tickSpeed) + 2;
+		line = new Vector2[nmPoints];
+		lineColors = new Color[nmPoints - 1];
 
 		vectorLine = new VectorLine("BestJumpsLine", line, lineColors, lineMaterial, lineWidth, lineZPositon, 2, LineType.Continuous, Joins.Fill);
 		Vector.DrawLine(vectorLine);
