@@ -48,7 +48,7 @@ public class BeatFlashes : MonoBehaviour
 		Messenger<int, float, Vector3>.AddListener("TrafficCollisionTested", OnTrafficCollisionTested);		
 	}
 
-	void OnDisable()
+	void OnDestroy()
 	{
 		Messenger.RemoveListener("GameplayStart", OnGameplayStart);
 		Messenger.RemoveListener("GameplayEnd", OnGameplayEnd);

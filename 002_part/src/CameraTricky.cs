@@ -158,7 +158,7 @@ public class CameraTricky : MonoBehaviour
 		}
 	}
 	
-	private void OnDisable()
+	private void OnDestroy()
 	{
 	    Messenger.RemoveListener("GameplayStart", OnGameplayStart);
 		Messenger.RemoveListener("GameplayEnd", OnGameplayEnd);
