@@ -49,8 +49,6 @@ public class AirDebris : MonoBehaviour
 
 		cacheEndRings = new int[ spriteCaches.Length ];
 
-		Messenger.AddListener( "GameplayStart", OnGameplayStart );
-
 		// Integer division drops remainders: 500 sprites over 3 caches gives 166 each, and 166 /
 		// 10 gives 16 rings per cache.
 		spritesPerCache = numSprites / spriteCaches.Length;
@@ -67,6 +65,7 @@ public class AirDebris : MonoBehaviour
 
 	protected void OnEnable()
 	{
+		Messenger.AddListener( "GameplayStart", OnGameplayStart );
 		Messenger<int, int>.AddListener( "UpdateAirDebris", OnUpdateAirDebris );
 	}
 

@@ -73,6 +73,10 @@ using AssemblyCSharp;
 		void Awake()
 		{
 		    shouldUpdate = false;
+		}
+
+		void OnEnable()
+		{
 			// Both listeners are removed again in OnDisable; add any new message there as well.
 			Messenger<TrackServer.Node[]>.AddListener("HighwayBuilt_LateOne", OnHighwayBuilt_LateOne);
 			Messenger.AddListener("GameplayStart", OnGameplayStart);

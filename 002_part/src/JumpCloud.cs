@@ -10,8 +10,10 @@ public class JumpCloud : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		transform.localScale = new Vector3(0, 0, 0);
-		// Listeners are added in Start but removed in OnDisable, so re-enabling the object does
-		// not add them again.
+	}
+
+	// Listeners are added in OnEnable and removed in OnDisable.
+	void OnEnable () {
 		Messenger<float>.AddListener("PlayerJumped", OnPlayerJumped);
 		Messenger.AddListener("PlayerLanded", OnPlayerLanded);
 		Messenger.AddListener("PlayerCrashLanded", OnPlayerCrashLanded);

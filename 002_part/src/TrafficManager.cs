@@ -66,7 +66,10 @@ public class TrafficManager : MonoBehaviour
         // Stays off until GameplayStart, because Update reads activeTraffic and
         // materialProperties, which exist only after TrafficBuilt.
         shouldUpdate = false;
-        
+    }
+
+    void OnEnable()
+    {
         Messenger.AddListener("GameplayStart", OnGameplayStart);
         Messenger.AddListener("GameplayEnd", OnGameplayEnd);
 
@@ -83,8 +86,7 @@ public class TrafficManager : MonoBehaviour
 	}
 
     /// <summary>
-    /// Listeners are added in Awake but removed in OnDisable, so re-enabling this component does
-    /// not subscribe it again.
+    /// Removes the listeners that OnEnable adds.
     /// </summary>
     void OnDisable()
     {
