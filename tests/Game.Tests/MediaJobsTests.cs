@@ -5,7 +5,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 21 (a mod's files reload while the code editor is open) and 24 (intro and preview videos), from the start.
+// A mod's files reload while the code editor is open; intro and preview videos; from the start.
 [Collection("Engine")]
 public class MediaJobsTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The menu jobs of issues 12 and 13 (settings, character and league, mode, skin, the trial) from the start.
+// The menu jobs (settings, character and league, mode, skin, the trial) from the start.
 [Collection("Engine")]
 public class MenuJobsTests
 {

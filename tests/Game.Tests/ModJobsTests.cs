@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10, 14, 15 and 22 from the start: a mode (mod folder) and skin written by hand, picked by keys, ridden to the
+// The mod jobs from the start: a mode (mod folder) and skin written by hand, picked by keys, ridden to the
 // summary; what the scripts asked for is read back from the ride, the log and the files the game wrote.
 [Collection("Engine")]
 public class ModJobsTests
@@ -89,7 +89,7 @@ end");
 		}
 	}
 
-	// Job 22: viewports the mod defines become screens of the gameplay scene's visualizer.
+	// Viewports the mod defines become screens of the gameplay scene's visualizer.
 	[Fact]
 	public void ViewportsDefinedByAModBecomeVisualizerScreens()
 	{
@@ -108,7 +108,7 @@ end");
 		Assert.True(rendered is RenderTexture && screens.All(s => s.renderer.sharedMaterial.mainTexture == rendered));
 	}
 
-	// Job 14: the ride's final score goes to the board under its own song; only a better one replaces it,
+	// The ride's final score goes to the board under its own song; only a better one replaces it,
 	// and the next start reads the board back.
 	[Fact]
 	public void TheLeaderboardKeepsTheBestRideOfEachSong()
@@ -132,7 +132,7 @@ end");
 		Assert.Equal(0, LeaderboardContents.instance.GetSongID());
 	}
 
-	// Job 15: a first ride of "wakeboard" runs the training: its popups come, the level-0 challenges are passed by
+	// A first ride of "wakeboard" runs the training: its popups come, the level-0 challenges are passed by
 	// wake-jumping and flipping (the jump button held, steering hard side to side, re-pressed in the air), the double
 	// flip of level 1 too, and the song rewinds with the level saved for the next start.
 	[Fact]
@@ -161,7 +161,7 @@ end");
 		Assert.Equal(2, Game.Instance.settings.trainingLevel);
 	}
 
-	// Job 15, its paused steps: from level 4 (a song quiet 10 s, loud 5 s, for long air), the backflip and the twist
+	// The training's paused steps: from level 4 (a song quiet 10 s, loud 5 s, for long air), the backflip and the twist
 	// (X and B held in the air) lead to the popup's buttons, which Return takes on (OK, I will, Yes) until the ride resumes.
 	[Fact]
 	public void TheTutorialsPopupButtonsTakeItOnAfterTheTricks()

@@ -9,7 +9,7 @@ using Servers;
 using UnityEngine;
 using Xunit;
 
-// The online jobs (issues 14, 15): Steam sign-in, the workshop, web views and the music service, from the start.
+// The online jobs: Steam sign-in, the workshop, web views and the music service, from the start.
 [Collection("Engine")]
 public class OnlineTests
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: the puzzle grid's rules in a ride from the start ("wakeboard grid", Pro: 3 columns of 7 rows, clusters of 3
+// The puzzle grid's rules in a ride from the start ("wakeboard grid", Pro: 3 columns of 7 rows, clusters of 3
 // match), on a quiet song that brings no traffic; blocks come in as a hit sends them (the flying block to a lane).
 [Collection("Engine")]
 public class PuzzleTests

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The ride jobs of issues 9, 10 and 11 (track building, the ride, blocks and the grid, scoring) from the start.
+// The ride jobs (track building, the ride, blocks and the grid, scoring) from the start.
 [Collection("Engine")]
 public class RideTests
 {

@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7 and 8 from the start: a song file is picked by keys in the song browser (in a folder of the music folder),
+// The song jobs from the start: a song file is picked by keys in the song browser (in a folder of the music folder),
 // analysed with its progress shown, cached in an ash file, and its name shown on the ride; a file that is not audio is refused.
 [Collection("Engine")]
 public class SongTests

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The start's jobs of issue 7, through the start's own scene builders and frame driver.
+// The start's jobs, through the start's own scene builders and frame driver.
 [Collection("Engine")]
 public class StartTests
 {
