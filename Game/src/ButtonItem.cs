@@ -23,7 +23,7 @@ public class ButtonItem : Item
 		{
 			prefab = Resources.Load("MenuButton");
 		}
-		GameObject buttonGO = menu.instantubate(prefab);
+		GameObject buttonGO = menu.InstantiatePrefab(prefab);
 		buttonGO.transform.localPosition = pos;
 		buttonGO.transform.parent = menu.transform;
 		buttonGO.layer = menu.drawLayer;

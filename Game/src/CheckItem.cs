@@ -46,7 +46,7 @@ public class CheckItem : Item
 		{
 			labelPrefab = Resources.Load("MenuButton");
 		}
-		GameObject labelGO = menu.instantubate(labelPrefab);
+		GameObject labelGO = menu.InstantiatePrefab(labelPrefab);
 		labelGO.transform.localPosition = pos;
 		labelGO.transform.parent = menu.transform;
 		labelGO.layer = menu.drawLayer;
@@ -64,7 +64,7 @@ public class CheckItem : Item
 		n.characterSize = 19f;
 		n.SetAlignment(SpriteText.Alignment_Type.Right);
 		n.SetAnchor(SpriteText.Anchor_Pos.Middle_Right);
-		GameObject boxGO = menu.instantubate(prefab);
+		GameObject boxGO = menu.InstantiatePrefab(prefab);
         boxGO.transform.parent = menu.transform;
 		boxGO.layer = menu.drawLayer;
 		boxGO.transform.localPosition = pos + new Vector3(-2f, 0f, 0f);

@@ -146,8 +146,8 @@ public class Forest : MonoBehaviour
 				currOffset=UnityEngine.Random.Range(0,offsetPairs.Count);
 			}
 			// Turns the offset by the ring's yaw so it stays relative to the track direction.
-			Vector3 backwardsorglizurf=Quaternion.AngleAxis(rings[currRing].rotVector.x,Vector3.up)*offsettuple;
-			trees[i].go.transform.position=rings[currRing].pos+backwardsorglizurf;
+			Vector3 rotatedOffset=Quaternion.AngleAxis(rings[currRing].rotVector.x,Vector3.up)*offsettuple;
+			trees[i].go.transform.position=rings[currRing].pos+rotatedOffset;
 			trees[i].go.renderer.enabled=true;
 			trees[i].ring=currRing;
 			if(trackpositioncolorproperty!=null) {

@@ -2006,7 +2006,7 @@ public class LuaMods : MonoBehaviour
 	}
 
 	// -----------------------------------------------
-	public static void BlockLuaEventsWhileShittingDownScene()
+	public static void BlockLuaEventsWhileShuttingDownScene()
 	{
 		// This static flag stops the per-frame script call but does not touch the Lua state.
 		// InitLua sets it back to true.

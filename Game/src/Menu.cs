@@ -21,12 +21,12 @@ public class Menu : MonoBehaviour
 
 	private int savedMenuSelPos = -1;
 
-	public GameObject instantubate(UnityEngine.Object prefab)
+	public GameObject InstantiatePrefab(UnityEngine.Object prefab)
 	{
-		return instantubate(prefab, Vector3.zero, Quaternion.identity);
+		return InstantiatePrefab(prefab, Vector3.zero, Quaternion.identity);
 	}
 
-	public GameObject instantubate(UnityEngine.Object prefab, Vector3 pos, Quaternion q)
+	public GameObject InstantiatePrefab(UnityEngine.Object prefab, Vector3 pos, Quaternion q)
 	{
 		return (GameObject)UnityEngine.Object.Instantiate(prefab, pos, q);
 	}

@@ -53,13 +53,13 @@ public class NavFrame : MonoBehaviour
 	
 	void LoadDefaults()
 	{
-		string prevMords = PlayerPrefs.GetString("Audiosurf2PreviousMode");
+		string prevModePath = PlayerPrefs.GetString("Audiosurf2PreviousMode");
 		string prevSkins = PlayerPrefs.GetString("Audiosurf2PreviousSkin");
 		// Both saved values are needed; if either is missing, both defaults are used.
-		if (!string.IsNullOrEmpty(prevMords) && !string.IsNullOrEmpty(prevSkins))
+		if (!string.IsNullOrEmpty(prevModePath) && !string.IsNullOrEmpty(prevSkins))
 		{
 			if (!string.IsNullOrEmpty(prevSkins)) RingDesignManager.SetSkinPath(prevSkins);
-			if (!string.IsNullOrEmpty(prevMords)) ModeSelect.SetModeScript(prevMords);
+			if (!string.IsNullOrEmpty(prevModePath)) ModeSelect.SetModeScript(prevModePath);
 		}
 		else //Load before intro happens
 		{
@@ -132,7 +132,7 @@ public class NavFrame : MonoBehaviour
 	/// </summary>
 	void ChangeScene(string sceneName)
 	{
-		LuaMods.BlockLuaEventsWhileShittingDownScene();
+		LuaMods.BlockLuaEventsWhileShuttingDownScene();
 		Time.timeScale = 1;
 		Screen.lockCursor = false;
 		Application.LoadLevel(sceneName);

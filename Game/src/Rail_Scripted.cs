@@ -231,7 +231,7 @@ public class Rail_Scripted : MonoBehaviour
         mesh1 = new Mesh();
         mesh2 = new Mesh();
 
-        int totalShittyRings = ringSpan;
+        int originalRingSpan = ringSpan;
 
         if (QualitySettings.GetQualityLevel() <= 0)
         {
@@ -255,7 +255,7 @@ public class Rail_Scripted : MonoBehaviour
         {
             renderFullTrack = false;
 
-            ringSpan = totalShittyRings;
+            ringSpan = originalRingSpan;
             totalVerticies = extrusionPoints.Length * ringSpan;
         }
 
@@ -304,12 +304,12 @@ public class Rail_Scripted : MonoBehaviour
         int pPreN2_1 = pPreN + pPreN - 1;
         int baseIndex;
 
-        // Each ring step emits one quad per extrusion edge, two triangles each, between ring shit
-        // and ring shit+1; vertex index is ring * pPreN + point. With ringSkip above 1 fewer rings
+        // Each ring step emits one quad per extrusion edge, two triangles each, between rings ring
+        // and ring+1; vertex index is ring * pPreN + point. With ringSkip above 1 fewer rings
         // are visited than numQuads assumes, so the tail of the triangle array stays zero-filled.
-        for (int shit = 0; shit < ringSpan - 1; shit += ringSkip)
+        for (int ring = 0; ring < ringSpan - 1; ring += ringSkip)
         {
-            baseIndex = pPreN * (shit);
+            baseIndex = pPreN * (ring);
 
             for (int i = 0; i < pPreN1; i++)
             {
@@ -346,7 +346,7 @@ public class Rail_Scripted : MonoBehaviour
             float currentSemicircleSector = 0.0f;
             float coordU = 1.0f;
 
-            for (int shit = 0; shit < ringSpan; shit += 1)
+            for (int ring = 0; ring < ringSpan; ring += 1)
             {
                 for (int x = 0; x < extrusionPoints.Length; x += 1)
                 {
@@ -912,12 +912,12 @@ public class Rail_Scripted : MonoBehaviour
                 break;
 
             case COLORMODE.CANJUMPBINARYNOTELITE:
-                float xxx = 1.0f;
-                float yyy = 0.0f;
+                float widthScale = 1.0f;
+                float topRaise = 0.0f;
                 for (ringIndex = start; ringIndex < end; ringIndex += ringSpacing)
                 {
-                    xxx = 1.0f;
-                    yyy = 0.0f;
+                    widthScale = 1.0f;
+                    topRaise = 0.0f;
                     currentRing = rings[ringIndex];
                     pos = rings[ringIndex].pos;
 
@@ -930,13 +930,13 @@ public class Rail_Scripted : MonoBehaviour
                     // 25 units, making them stand out as tall markers.
                     if (rings[ringIndex].isOptimalJump)
                     {
-                        xxx = 3.0f;
-                        yyy = 25.0f;
+                        widthScale = 3.0f;
+                        topRaise = 25.0f;
                     }
                     else
                     {
-                        xxx = 1.0f;
-                        yyy = 0.0f;
+                        widthScale = 1.0f;
+                        topRaise = 0.0f;
                     }
 
                     currentDarkerColor = 0.5f * Color.Lerp(aqua, deepBlue, rings[ringIndex].intensity);
@@ -945,13 +945,13 @@ public class Rail_Scripted : MonoBehaviour
                     for (int i = 0; i < extrusionPoints.Length; i++)
                     {
                         rotatedExtrusionPoint = extrusionPoints[i];
-                        rotatedExtrusionPoint.x *= xxx;
+                        rotatedExtrusionPoint.x *= widthScale;
 
                         // The first two extrusion points take the highway colour and the rest a
                         // darker aqua-to-blue blend by intensity at half brightness.
                         if (i < 2)
                         {
-                            rotatedExtrusionPoint.y += yyy;
+                            rotatedExtrusionPoint.y += topRaise;
 
                             colors[vertIndex] = currentColor * extrusionColorScalers[i];
                         }

@@ -43,8 +43,8 @@ public class SampleSongs : MonoBehaviour {
             sampleSongResourcesName[i] = sampleSongs[i].name;
             // "Title;Artist" splits into two parts; "A;B;C" or a missing semicolon fails the check
             // below.
-            string[] TT_AT_TA = titleSemicolonArtist[i].Split(';');
-            if (TT_AT_TA.Length != 2) {
+            string[] titleAndArtist = titleSemicolonArtist[i].Split(';');
+            if (titleAndArtist.Length != 2) {
                 Logger.LogError("Disabling Sample SONGS!!! TitleArtist Typo: " + titleSemicolonArtist[i]);
                 Debug.LogError("Disabling Sample SONGS!!! TitleArtist Typo: " + titleSemicolonArtist[i]);
                 DisableSampleSongs();
@@ -52,8 +52,8 @@ public class SampleSongs : MonoBehaviour {
                 // the arrays are replaced with empty ones.
                 break;
             }
-            sampleSongTitles[i] = TT_AT_TA[0];
-            sampleSongArtists[i] = TT_AT_TA[1];
+            sampleSongTitles[i] = titleAndArtist[0];
+            sampleSongArtists[i] = titleAndArtist[1];
             AudioClip s = (AudioClip)Resources.Load(sampleSongResourcesName[i], typeof(AudioClip));
             if (s != null) {
                 sampleSongDurations[i] = s.length;

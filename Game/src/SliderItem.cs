@@ -49,7 +49,7 @@ public class SliderItem : Item
 		}
 
 		// label
-		GameObject text = menu.instantubate(labelPrefab);
+		GameObject text = menu.InstantiatePrefab(labelPrefab);
 		text.transform.localPosition = pos;
 		text.transform.parent = menu.transform;
 		text.layer = menu.drawLayer;
@@ -57,7 +57,7 @@ public class SliderItem : Item
 		text.AddComponent("MenuSlideCatcher");
 
 		// slider
-		GameObject slider = menu.instantubate(prefab);
+		GameObject slider = menu.InstantiatePrefab(prefab);
 		slider.transform.localPosition = pos + new Vector3(58f, 0f, 0f);
 		slider.transform.parent = menu.transform;
 		slider.layer = menu.drawLayer;

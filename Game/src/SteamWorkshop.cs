@@ -438,15 +438,15 @@ public class SteamWorkshop : MonoBehaviour
 
     // enumerate all subscribed file ids with status
 
-    bool fugazi = false; // bail out if this goes wrong
+    bool timedOut = false; // bail out if this goes wrong
 
     int prev_currentSuscribedEnumerationIndex = currentSubscribedEnumerationIndex;
-    while (!fugazi && (totalSubscribedFilesEnumerating < 0 || currentSubscribedEnumerationIndex < totalSubscribedFilesEnumerating
+    while (!timedOut && (totalSubscribedFilesEnumerating < 0 || currentSubscribedEnumerationIndex < totalSubscribedFilesEnumerating
       ))
     {
       cloud.EnumerateUserSubscribedFiles(currentSubscribedEnumerationIndex);
       float startSeconds = Time.realtimeSinceStartup;
-      while (!fugazi && currentSubscribedEnumerationIndex == prev_currentSuscribedEnumerationIndex && totalSubscribedFilesEnumerating != 0)
+      while (!timedOut && currentSubscribedEnumerationIndex == prev_currentSuscribedEnumerationIndex && totalSubscribedFilesEnumerating != 0)
       {
         yield return null;
         float waitSeconds = Time.realtimeSinceStartup - startSeconds;
@@ -454,14 +454,14 @@ public class SteamWorkshop : MonoBehaviour
         if (waitSeconds > (enumerationTimeoutPerFile * 2.0f))
         {
           Debug.LogError("Timed out waiting for subscribed fileIDs. Bailing");
-          fugazi = true;
+          timedOut = true;
         }
       }
       prev_currentSuscribedEnumerationIndex = currentSubscribedEnumerationIndex;
     }
 
     // get more detailed blurb of info about each file
-    if (!fugazi && getDetails)
+    if (!timedOut && getDetails)
     {
       for (int i = 0; i < mySubscribedFileIDs.Count; i++)
       {
@@ -487,7 +487,7 @@ public class SteamWorkshop : MonoBehaviour
       }
     }
 
-    if (fugazi)
+    if (timedOut)
     {
       mySubscribedFileIDs.Clear();
       mySubscribedFiles.Clear();

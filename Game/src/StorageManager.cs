@@ -12,10 +12,10 @@ using UserProfile;
 /// </summary>
 public class StorageManager : MonoBehaviour {
 	public static StorageManager instance;
-  public delegate void callbackTypeLala(byte[] data);
+  public delegate void LoadCallback(byte[] data);
 	public enum Content{ User, Shared };
 	
-	static callbackTypeLala mg;
+	static LoadCallback mg;
 	private List<IEnumerator> coroutineQ = new List<IEnumerator>();
 	
 	private int loadedUser = -1;
@@ -80,7 +80,7 @@ public class StorageManager : MonoBehaviour {
 		queCoroutine(saveInternals(content, filename, data));
 	}
 	
-	IEnumerator loadInternals(Content content, string filename, callbackTypeLala callback) {
+	IEnumerator loadInternals(Content content, string filename, LoadCallback callback) {
 		byte[] data = null;
 		try {
 			int flen = (int)new FileInfo(filename).Length;
@@ -99,7 +99,7 @@ public class StorageManager : MonoBehaviour {
 	}
 	
 	
-	public void load(Content content, string filename, callbackTypeLala callback) {
+	public void load(Content content, string filename, LoadCallback callback) {
 
 		queCoroutine(loadInternals(content, filename, callback));
 	}

@@ -264,7 +264,7 @@ public class TunnelSprites : MonoBehaviour
 		if (!airMode || !Game.Instance.tunnelSpritelparams.hideAirRings)
 		{
 	        Vector3 pos = new Vector3(0, 0, 0);
-	        Vector3 localParaffinByPlayer = new Vector3(0, 0, 0);
+	        Vector3 strafeOffset = new Vector3(0, 0, 0);
 	
 	        int renderCount = 0;
 	
@@ -320,12 +320,12 @@ public class TunnelSprites : MonoBehaviour
 					{
 			            pos.y = jumpHeights[jumpIndex];
 		
-			            localParaffinByPlayer.x = airStrafe;
-			            localParaffinByPlayer.y = 0;
-			            localParaffinByPlayer.z = 0;
-			            localParaffinByPlayer = degLeftRighto * localParaffinByPlayer;
+			            strafeOffset.x = airStrafe;
+			            strafeOffset.y = 0;
+			            strafeOffset.z = 0;
+			            strafeOffset = degLeftRighto * strafeOffset;
 		
-			            pos += localParaffinByPlayer;
+			            pos += strafeOffset;
 			
 			
 			            renderingFloating = true;

@@ -958,7 +958,7 @@ public class Game {
         List<List<float>> freqNodeSeconds = null;
         int numBins = numSeperateFrequenncyBinsToCalculateTrafficFor;
         if(numBins > 0) {
-            List<List<float>> scrembledScans = SongLoader.instance.PrescanFrequencyBins(song, numBins);
+            List<List<float>> frequencyBins = SongLoader.instance.PrescanFrequencyBins(song, numBins);
             freqNodeSeconds = new List<List<float>>();
             for(int i = 0; i < numBins; i++) {
                 freqNodeSeconds.Add(new List<float>());
@@ -966,7 +966,7 @@ public class Game {
             for(int i = 0; i < numBins; i++) {
                 // Each frequency bin is built as its own throwaway track, only to collect the
                 // times of nodes that fall inside traffic chains.
-                TrackServer.Node[] rings = TrackServer.Instance.BuildAll(scrembledScans[i].ToArray(), song.DurationSeconds);
+                TrackServer.Node[] rings = TrackServer.Instance.BuildAll(frequencyBins[i].ToArray(), song.DurationSeconds);
                 for(int ring_index = 0; ring_index < rings.Length; ring_index++) {
                     if(rings[ring_index].hasBlock) {
                         for(int traffic_index = rings[ring_index].trafficChainStart;
