@@ -401,7 +401,7 @@ public class CameraTricky : MonoBehaviour
 		timeSinceLastLanding += Time.deltaTime;
 			
 		
-		bool desiredBool = true;
+		bool showThirdPerson = true;
 		float desiredThirdPersonBias = prefer3p ? 1.0f : 0.0f;
 		
 		
@@ -430,11 +430,11 @@ public class CameraTricky : MonoBehaviour
 		
 		if ( thirdPersonBias > 0.0f )
 		{
-			desiredBool = true;
+			showThirdPerson = true;
 		}
 		else
 		{
-			desiredBool = false;
+			showThirdPerson = false;
 		}
 		
 		
@@ -442,13 +442,13 @@ public class CameraTricky : MonoBehaviour
 		secondsZoomFirstThird_Ticker = Mathf.Clamp01(secondsZoomFirstThird_Ticker);
 		prev_DesiredThirdPersonBias = desiredThirdPersonBias;
 		
-		if ( prevShownPerspectiveIsThird != desiredBool )
+		if ( prevShownPerspectiveIsThird != showThirdPerson )
 		{
 			// We've switched perspectives this update frame.
-			Game.Instance.SetIsCameraExternal( desiredBool );
+			Game.Instance.SetIsCameraExternal( showThirdPerson );
 		}
 		
-		prevShownPerspectiveIsThird = desiredBool;
+		prevShownPerspectiveIsThird = showThirdPerson;
 		
 		
 		if ( highwayParent != null )
@@ -568,14 +568,13 @@ public class CameraTricky : MonoBehaviour
 			
 			int landRing = surfer.GetLandingRing();
 			float landRingSeconds = rings[landRing].seconds;
-			int rightNow = playhead.iCurrentRing;
+			int currentRing = playhead.iCurrentRing;
 			
-			// Despite the name, this is the number of seconds until landing taken from ring times;
-			// the wide jump view needs at least 1.
-			float ringsToLand = landRingSeconds - rings[rightNow].seconds;
+			// The seconds until landing, taken from ring times; the wide jump view needs at least 1.
+			float secondsToLand = landRingSeconds - rings[currentRing].seconds;
 			
 			
-			if ( !useThirdPersonForJumps || ringsToLand < 1.0f )
+			if ( !useThirdPersonForJumps || secondsToLand < 1.0f )
 			{
 				desiredWideStrafe = 0.0f;
 			}

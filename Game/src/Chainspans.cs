@@ -232,7 +232,7 @@ using AssemblyCSharp;
 			int k;
 			// Diagonal to the next point on the next ring; with four points, vertex k+5 for vertex
 			// k.
-			int loopMinusOne = segmentsPerLoop+1;
+			int segmentsPerLoopPlusOne = segmentsPerLoop+1;
 		
 			// Only sectionCount-1 bands are stitched, so no triangles ever join the last ring of
 			// one chain to the first ring of the next.
@@ -247,10 +247,10 @@ using AssemblyCSharp;
 				{
 					triangles[currentIndex++] = k+thisSectionLoopOffset;
 					triangles[currentIndex++] = k+thisSectionLoopOffset+segmentsPerLoop;
-					triangles[currentIndex++] = k+thisSectionLoopOffset+loopMinusOne;
+					triangles[currentIndex++] = k+thisSectionLoopOffset+segmentsPerLoopPlusOne;
 
 					triangles[currentIndex++] = k+thisSectionLoopOffset;
-					triangles[currentIndex++] = k+thisSectionLoopOffset+loopMinusOne;
+					triangles[currentIndex++] = k+thisSectionLoopOffset+segmentsPerLoopPlusOne;
 					triangles[currentIndex++] = k+1+thisSectionLoopOffset;
 				}
 				

@@ -134,14 +134,14 @@ public class CityManager : MonoBehaviour
 			pedestalRenderers[i] = pedestalGO.renderer;
 			pedestalRenderers[i].enabled = false;
 
-			MeshFilter mesh = pedestalGO.GetComponent<MeshFilter>();
+			MeshFilter meshFilter = pedestalGO.GetComponent<MeshFilter>();
 			// Pedestal UV v becomes 1 above the mesh origin and 0 at or below it, so the texture
 			// spans the full height.
-			Vector2[] newUV = new Vector2[mesh.mesh.vertices.Length];
-			for(int j=0; j<mesh.mesh.vertices.Length; ++j)
+			Vector2[] newUV = new Vector2[meshFilter.mesh.vertices.Length];
+			for(int j=0; j<meshFilter.mesh.vertices.Length; ++j)
 			{
-				newUV[j] = mesh.mesh.uv[j];
-				if(mesh.mesh.vertices[j].y > 0)
+				newUV[j] = meshFilter.mesh.uv[j];
+				if(meshFilter.mesh.vertices[j].y > 0)
 				{
 					newUV[j].y = 1f;
 				}
@@ -150,7 +150,7 @@ public class CityManager : MonoBehaviour
 					newUV[j].y = 0f;
 				}
 			}
-			mesh.mesh.uv = newUV;
+			meshFilter.mesh.uv = newUV;
 			// Far below any playhead, so every slot counts as behind and gets placed on the first
 			// pass.
 			objectRings[i] = -10000;

@@ -122,7 +122,7 @@ public class FlightPathCalculator
     {
         jumpVel = minJumpVel;
 
-        bool isDoneCalculatingJugTime = true;
+        bool keepCalculating = true;
         float airSeconds = 0f;
 
         //if jumping past end of track, updates socring to fix this condition
@@ -130,12 +130,12 @@ public class FlightPathCalculator
         float jumpFixStep = 0f;
         jumpFixSteps = 0;
 
-        while (isDoneCalculatingJugTime)
+        while (keepCalculating)
         {
             airSeconds = CalculateJump(ref jumpHeights, playhead, rings, true, jumpVel, -1f, jumpFixStep, 0f, 0f);
             if (airSeconds >= minJumpTime)
             {
-                isDoneCalculatingJugTime = false;
+                keepCalculating = false;
             }
             else
             {
@@ -143,7 +143,7 @@ public class FlightPathCalculator
                 if (bTriedToCalculateJumpPastTrackEnd == true)
                 {
                     //can't find valid jump, stop calculating. this is for the end of track case that this JumpFixStep conpensates for
-                    isDoneCalculatingJugTime = false;
+                    keepCalculating = false;
                 }
                 else
                 {

@@ -379,7 +379,7 @@ public class Highway {
                 float checkEnd;
                 float myAngle;
                 float absFromThis;
-                float angleRadians;
+                float sinAngle;
                 float yDeltaTargetToStart;
                 bool segFits = true;
                 for (int j = startRing + 1; j <= endRing; j++) {
@@ -394,10 +394,10 @@ public class Highway {
                     }
                     absFromThis = Mathf.Abs (yDeltaTargetToStart - checkEnd);
 
-                    angleRadians = Mathf.Sin( 0.01745329252f * myAngle); // 0.01745... == "Deg2Rad"
+                    sinAngle = Mathf.Sin( 0.01745329252f * myAngle); // 0.01745... == "Deg2Rad"
                     // The vertical gap is divided by the sine of 90 minus the pitch. For example,
                     // at a pitch of 60 degrees, a gap of 1 becomes 2.
-                    float test = absFromThis / angleRadians;
+                    float test = absFromThis / sinAngle;
                     if (isBelow && test > maxTilt0) {
                         segFits = false;
                         break;
@@ -671,12 +671,11 @@ public class Highway {
         float myWorldLength = 3f;
         
         int nextSwerveAt = UnityEngine.Random.Range( 750, 1250 );
-        float bigzz = 99999f;
-        float smallzz = -99999f;
+        float minPitch = 99999f;
+        float maxPitch = -99999f;
         for( int i=0; i<rings.Length; i++ ) {
-            // bigzz ends up as the minimum pitch and smallzz as the maximum, despite their names.
-            bigzz = Mathf.Min( bigzz, rings[i].rotVector.y );
-            smallzz = Mathf.Max( smallzz, rings[i].rotVector.y );
+            minPitch = Mathf.Min( minPitch, rings[i].rotVector.y );
+            maxPitch = Mathf.Max( maxPitch, rings[i].rotVector.y );
         }
         for (int i = 0; i < rings.Length;  i ++) {
             pi = (float) (steepnessScaler * rings[i].rotVector.y);
@@ -708,9 +707,9 @@ public class Highway {
                 // linearly onto the cap, and the stepped y is dropped.
                 if (maxAllowedTrackHeight < 99999f) {
                     if (rings [i].rotVector.y < 0) {
-                        rings [i].pos = new Vector3 (rings [i].pos.x, maxAllowedTrackHeight * (rings [i].rotVector.y / bigzz), rings [i].pos.z);
+                        rings [i].pos = new Vector3 (rings [i].pos.x, maxAllowedTrackHeight * (rings [i].rotVector.y / minPitch), rings [i].pos.z);
                     } else {
-                        rings [i].pos = new Vector3 (rings [i].pos.x, -maxAllowedTrackHeight * (rings [i].rotVector.y / smallzz), rings [i].pos.z);
+                        rings [i].pos = new Vector3 (rings [i].pos.x, -maxAllowedTrackHeight * (rings [i].rotVector.y / maxPitch), rings [i].pos.z);
                     }
                 }
                 vLastPosition = rings [i].pos;
@@ -751,11 +750,11 @@ public class Highway {
 
 
         int nextSwerveAt = UnityEngine.Random.Range( 750, 1250 );
-        float bigzz = 99999f;
-        float smallzz = -99999f;
+        float minPitch = 99999f;
+        float maxPitch = -99999f;
         for (int i = 0; i < rings.Length; i++) {
-            bigzz = Mathf.Min( bigzz, rings[i].rotVector.y );
-            smallzz = Mathf.Max( smallzz, rings[i].rotVector.y );
+            minPitch = Mathf.Min( minPitch, rings[i].rotVector.y );
+            maxPitch = Mathf.Max( maxPitch, rings[i].rotVector.y );
         }
 
         float[] xlocations = new float[rings.Length];

@@ -105,9 +105,9 @@ public class Pinatas : MonoBehaviour {
                 //for now just use a sound feedback when intersecting a pinata
                 float deltaheight = Mathf.Abs(surfer.jumpHeight - pinas[i].height);
                 // Reward only when the jump height is within 3 units of the stored height.
-                float min = 3.0f;
+                float maxHeightDifference = 3.0f;
 
-                if (deltaheight <= min)
+                if (deltaheight <= maxHeightDifference)
                 {
                     Debug.Log("Hit pinata!");
                     SoundEffectManager.instance.PlayPinataHitReward();

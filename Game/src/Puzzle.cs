@@ -499,7 +499,7 @@ public class Puzzle : MonoBehaviour
 
         addPoints *= CharacterManager.Instance.matchCollectionPointsMultiplier;
 
-        bool isFirst = false;
+        bool pointsShown = false;
 
         if (numMatchedCells > 0)
         {
@@ -512,8 +512,8 @@ public class Puzzle : MonoBehaviour
                     {
                         // Only the first flyup carries the whole score; the rest launch with 0 so
                         // the points are shown once.
-                        flyups.Launch(y, x, cells[x, y].colorID, (isFirst) ? 0f : addPoints, 1);
-                        isFirst = true;
+                        flyups.Launch(y, x, cells[x, y].colorID, (pointsShown) ? 0f : addPoints, 1);
+                        pointsShown = true;
                         cells[x, y].colorID = -1;
                     }
                 }
@@ -523,8 +523,8 @@ public class Puzzle : MonoBehaviour
                     {
                         if (cells[x, y].isMatched)
                         {
-                            flyups.Launch(y, x, cells[x, y].colorID, (isFirst) ? 0f : addPoints, 1);
-                            isFirst = true;
+                            flyups.Launch(y, x, cells[x, y].colorID, (pointsShown) ? 0f : addPoints, 1);
+                            pointsShown = true;
                             cells[x, y].colorID = -1;
                         }
                     }

@@ -247,11 +247,11 @@ public class RailJump : MonoBehaviour {
 			if(!show) { this.mesh.Clear(); return; }
 			var jumpHighwayPos = new SongSync.HighwayPosition();
 			jumpHighwayPos.InitUnsafe(firstJumpRing);
-			var jumpTime = FlightPathCalculator.Instance.CalculateJumpHeights(jumpHighwayPos, rings);
+			var jumpDistance = FlightPathCalculator.Instance.CalculateJumpHeights(jumpHighwayPos, rings);
 			jumpHeights = FlightPathCalculator.Instance.jumpHeightsLocalPlayer;
 			// The value returned by CalculateJumpHeights is added as a ring count to find the
 			// landing ring.
-			airroadEndRing = firstJumpRing + jumpTime;
+			airroadEndRing = firstJumpRing + jumpDistance;
 			this.firstRenderRing = Highway.Instance.GetNextRingByTimeDelta(firstJumpRing, frontNoRenderSeconds);
 			this.lastRenderRing = Highway.Instance.GetNextRingByTimeDelta(airroadEndRing, -backNoRenderSeconds);
 			maximumRenderRing = rings.Length - 1;

@@ -155,8 +155,8 @@ public class SoundEffectManager : MonoBehaviour
 	/// </summary>
 	void StoreSound(AudioClip ac, string name)
 	{
-		string anim = name.ToLower();
-		sounds[anim] = ac;
+		string key = name.ToLower();
+		sounds[key] = ac;
 	}
 	
 	void LoadDefaultSounds()

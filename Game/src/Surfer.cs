@@ -1042,12 +1042,12 @@ public class Surfer : MonoBehaviour, IAttachToHighwayPostUpdater
 	        //SNOW BOARD PHYSICS CHECKER
 			RaycastHit surfaceHit;
             //setting ray origin and target position variable
-			float vvelocityNEW = 25f;
+			float rayStartHeight = 25f;
 			// The ray starts 25 units above the rider along the highway's up axis and reaches 37.5
 			// units, so ground up to 12.5 units below the rider is still found.
-			Vector3 sourcePos = transform.position + vvelocityNEW * (highwayParent.transform.rotation * Vector3.up);
+			Vector3 sourcePos = transform.position + rayStartHeight * (highwayParent.transform.rotation * Vector3.up);
 			Vector3 targetPos = Vector3.Normalize(transform.position - sourcePos);
-			if (Physics.Raycast(sourcePos, targetPos, out surfaceHit, vvelocityNEW * 1.5f)) {
+			if (Physics.Raycast(sourcePos, targetPos, out surfaceHit, rayStartHeight * 1.5f)) {
 				Vector3 newpos = sourcePos + targetPos * surfaceHit.distance;
 				highwayy = newpos.y;
 			}

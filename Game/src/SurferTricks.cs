@@ -530,33 +530,33 @@ public class SurferTricks : MonoBehaviour {
 	/// </summary>
 	public static Vector3 GetTrickRotation(int trickID, float elapsed)
 	{
-		float tmpAngle;
+		float progress;
 		float localFlip = 0;
 		float localSpin = 0;
 		float localRoll = 0;
 		switch (trickID)
 		{
 			case 1: //a/jump
-				tmpAngle = elapsed / CharacterManager.Instance.trickDurations[0];
-				if (tmpAngle > 1f) return Vector3.zero;
-				localFlip = tmpAngle * 360f;
+				progress = elapsed / CharacterManager.Instance.trickDurations[0];
+				if (progress > 1f) return Vector3.zero;
+				localFlip = progress * 360f;
 				break;
 			case 2: //x/barrelroll
-				tmpAngle = elapsed / CharacterManager.Instance.trickDurations[1];
-				if (tmpAngle > 1f) return Vector3.zero;
-				localFlip = tmpAngle * -2f * 360f;
+				progress = elapsed / CharacterManager.Instance.trickDurations[1];
+				if (progress > 1f) return Vector3.zero;
+				localFlip = progress * -2f * 360f;
 				break;
 			case 3: //b/spin
-				tmpAngle = elapsed / CharacterManager.Instance.trickDurations[2];
-				if (tmpAngle > 1f) return Vector3.zero;
-				localRoll = tmpAngle * 3f * 360f * (jumpedOnLeft ? -1 : 1);
+				progress = elapsed / CharacterManager.Instance.trickDurations[2];
+				if (progress > 1f) return Vector3.zero;
+				localRoll = progress * 3f * 360f * (jumpedOnLeft ? -1 : 1);
 				break;
 			case 4: //y/jumpSpin
-				tmpAngle = elapsed / CharacterManager.Instance.trickDurations[3];
-				if (tmpAngle > 1f) return Vector3.zero;
-				localFlip = tmpAngle * 4f * 540f;
-				localSpin = tmpAngle * 8f * 540f;
-				localRoll = tmpAngle * 2f * 270f;
+				progress = elapsed / CharacterManager.Instance.trickDurations[3];
+				if (progress > 1f) return Vector3.zero;
+				localFlip = progress * 4f * 540f;
+				localSpin = progress * 8f * 540f;
+				localRoll = progress * 2f * 270f;
 				break;
 		}
 		return new Vector3(localFlip, localSpin, localRoll);

@@ -189,7 +189,7 @@ public class TrafficManager : MonoBehaviour
 		TrackServer.Node[] rings = Highway.Instance.rings;
 		allTraffic = blocks;
 
-		int laneForBlockAdjustment = 0;
+		int lastBlockType = 0;
 		float previousRingForBlockAdjustment = 0;
 		float previousLaneForAdjustment = 0;
 		
@@ -197,7 +197,7 @@ public class TrafficManager : MonoBehaviour
 		{
 			// Only the last block's type is left in this variable after the loop, and the trail
 			// blocks built below take that type.
-			laneForBlockAdjustment = allTraffic[i].iType;
+			lastBlockType = allTraffic[i].iType;
 
             if (CharacterManager.Instance.blocksInLanes)
             {
@@ -304,7 +304,7 @@ public class TrafficManager : MonoBehaviour
                             trailBlock.impactNode = j;
                             trailBlock.chainEnd = j;
                             trailBlock.chainStart = j;
-                            trailBlock.iType = laneForBlockAdjustment;
+                            trailBlock.iType = lastBlockType;
                             trailBlock.iLane = UnityEngine.Random.Range(-1, 2);
                             trailBlock.strafe = -8f + (countForLane * 0.4f);
                             if(trailBlock.strafe > 8.5)

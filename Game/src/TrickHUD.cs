@@ -96,18 +96,18 @@ public class TrickHUD : MonoBehaviour
 		}
 		else if ( isFailing )
 		{
-			float FrameDuration = 1f;
+			float failDuration = 1f;
 			Vector3 failDestination = startPosition + new Vector3( 0, -150, 0 );
 			Quaternion rotation = Quaternion.AngleAxis(-80, Vector3.forward );
 			
 			age += Time.deltaTime;
-			if( age >= FrameDuration )
+			if( age >= failDuration )
 			{
 				Reset();
 			}
 			else
 			{
-				float lerp = age/FrameDuration;
+				float lerp = age/failDuration;
 				// The first half of the second tilts the display to -80 degrees. The second half
 				// drops it 150 units.
 				float rotLerp = 2*Mathf.Min( lerp, .5f );

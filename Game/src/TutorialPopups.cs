@@ -1880,11 +1880,11 @@ public class TutorialPopups : MonoBehaviour {
         // Uses the ring under the playhead at takeoff. A jump counts as optimal when it is within
         // 0.7 seconds of a best jump and has at least 75% of that jump's air time. For example,
         // against a 4 second best jump, 3 seconds of air qualifies.
-        float landingSeconds = Highway.Instance.rings[ SongSync.Playhead.iCurrentRing ].seconds;
+        float takeoffSeconds = Highway.Instance.rings[ SongSync.Playhead.iCurrentRing ].seconds;
         for(int i = 0; i < Game.Instance.bestJumps.Length; i++) {
             float optimalSeconds = (Highway.Instance.rings[Game.Instance.bestJumps[i].highwayRing]).seconds;
             float optimalAirDuration = Game.Instance.bestJumps[i].airDuration;
-            if(Mathf.Abs(landingSeconds - optimalSeconds) < 0.7f
+            if(Mathf.Abs(takeoffSeconds - optimalSeconds) < 0.7f
                 && airTime >= 0.75f * optimalAirDuration) {
                 jumpWasAtAnOptimalCountdownSpot = true;
             }

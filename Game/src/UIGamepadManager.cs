@@ -710,7 +710,7 @@ private static UIGamepadManager s_Instance = null;
 		}
 	}
 	
-	private UIGamepadCompass GetNextGameObject(UIGamepadCompass compass, GAMEPAD_DIRECTION dir)
+	private UIGamepadCompass GetNextCompass(UIGamepadCompass compass, GAMEPAD_DIRECTION dir)
 	{
 		if (compass == null)
 		{
@@ -793,7 +793,7 @@ private static UIGamepadManager s_Instance = null;
 			}
 
 		}
-		if (GetNextGameObject(activeCompass, gdir) == null)
+		if (GetNextCompass(activeCompass, gdir) == null)
 		{
 			// if this is a left right move with nowhere to go ... send a custom "slide" message in case we want to do a sound for example:-
 			if (gdir == GAMEPAD_DIRECTION.RIGHT || gdir == GAMEPAD_DIRECTION.LEFT)
@@ -804,7 +804,7 @@ private static UIGamepadManager s_Instance = null;
 		}
 		if (!dirIsOnSlider)
 		{
-			UIGamepadCompass nextCompass = GetNextGameObject(activeCompass, gdir);
+			UIGamepadCompass nextCompass = GetNextCompass(activeCompass, gdir);
 			if( nextCompass != null )
 			{
 				HoverFocusTo( nextCompass.gameObject );

@@ -302,10 +302,10 @@ public class WaterSurfaceCubes : MonoBehaviour {
             totalChunksInSong++;
         }
 
-        int totalRingsInSong = nmRings;
+        int ringsPerChunk = nmRings;
         if (preBuildMeshes) {
             int chunkID = 0;
-            for (int i=0; i<iTotalRings; i+=totalRingsInSong) {
+            for (int i=0; i<iTotalRings; i+=ringsPerChunk) {
                 waveChunks.Add(CreateWaveChunk(i, chunkID++));
             }
         }
@@ -654,25 +654,25 @@ public class WaterSurfaceCubes : MonoBehaviour {
                             // The wake needs three rings behind a block, all inside this chunk.
                             // Blocks too close to the chunk's start get no wake.
                             if (planningRing > 0) {
-                                int endCube = 14;
-                                int endCube1 = 17;
+                                int laneFirstCube = 14;
+                                int laneLastCube = 17;
                                 float cubeLaneOfBlock = 15.5f;
                                 bool execWave = true;
                                 switch(activeBlocks[i].lane) {
                                 case -1:
                                     cubeLaneOfBlock = 11.5f;
-                                    endCube = 10;
-                                    endCube1 = 13;
+                                    laneFirstCube = 10;
+                                    laneLastCube = 13;
                                     break;
                                 case 1:
                                     cubeLaneOfBlock = 19.5f;
-                                    endCube = 18;
-                                    endCube1 = 21;
+                                    laneFirstCube = 18;
+                                    laneLastCube = 21;
                                     break;
                                 case 0:
                                     cubeLaneOfBlock = 15.5f;
-                                    endCube = 14;
-                                    endCube1 = 17;
+                                    laneFirstCube = 14;
+                                    laneLastCube = 17;
                                     break;
                                 default:
                                     execWave = false;
@@ -690,7 +690,7 @@ public class WaterSurfaceCubes : MonoBehaviour {
                                 for(int iZ=intRingPos-1; iZ>=minRing; iZ--) {
                                     for(int iRow=rowsPerRing-1; iRow>=0; iRow--) {
                                         for(int iCube=0; iCube<cubesPerRow; iCube++) {
-                                            if (iCube >= endCube && iCube <= endCube1) {
+                                            if (iCube >= laneFirstCube && iCube <= laneLastCube) {
                                                 float randomBrightness = Random.Range(0.0f, 1.0f);
                                                 if (randomBrightness > 0.99f) {
                                                     posPix[origCube].r = light_ForJumpMarks;

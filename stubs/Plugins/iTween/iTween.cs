@@ -64,8 +64,8 @@ public class iTween : MonoBehaviour
 		t.time = a.Contains("time") ? Convert.ToSingle(a["time"]) : 1f;
 		t.delay = a.Contains("delay") ? Convert.ToSingle(a["delay"]) : 0f;
 		t.isLocal = a.Contains("islocal") && (bool)a["islocal"];
-		object e2 = a["easetype"];
-		t.ease = e2 == null ? EaseType.easeOutExpo : e2 is string ? (EaseType)Enum.Parse(typeof(EaseType), (string)e2, true) : (EaseType)e2;
+		object easeArg = a["easetype"];
+		t.ease = easeArg == null ? EaseType.easeOutExpo : easeArg is string ? (EaseType)Enum.Parse(typeof(EaseType), (string)easeArg, true) : (EaseType)easeArg;
 	}
 
 	void Kill()
