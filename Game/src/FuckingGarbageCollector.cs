@@ -14,7 +14,7 @@ public class FuckingGarbageCollector : MonoBehaviour
 		if(useExtraLargeHeap) {
 			object[] o=new object[4096];
 			for(int i=0;i<4096;i++) {
-				o[i]=(object)new byte[1024];
+				o[i]=new byte[1024];
 			}
 			o=null;
 		}

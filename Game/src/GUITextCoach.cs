@@ -48,7 +48,7 @@ public class GUITextCoach : MonoBehaviour
 		if( !initialized )
 		{
 			if( guitext == null )
-				guitext = (GUIText)gameObject.GetComponentInChildren<GUIText>();
+				guitext = gameObject.GetComponentInChildren<GUIText>();
 			
 			if( guitext == null )
 				Debug.LogError("GUITextCoach failed to find GUIText:" + gameObject.name);

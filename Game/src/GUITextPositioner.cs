@@ -24,7 +24,7 @@ public class GUITextPositioner : MonoBehaviour
 	void Start()
 	{
 		if( guitext == null )
-			guitext = (GUIText)gameObject.GetComponentInChildren<GUIText>();
+			guitext = gameObject.GetComponentInChildren<GUIText>();
 		
 		if( renderCamera == null )
 		{

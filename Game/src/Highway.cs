@@ -678,12 +678,12 @@ public class Highway {
             maxPitch = Mathf.Max( maxPitch, rings[i].rotVector.y );
         }
         for (int i = 0; i < rings.Length;  i ++) {
-            pi = (float) (steepnessScaler * rings[i].rotVector.y);
+            pi = steepnessScaler * rings[i].rotVector.y;
 
             float swerveFactor = (float)( i % nextSwerveAt) / (float)nextSwerveAt;
 
-            swerveFactor *= (float) Mathf.PI * 2f;
-            swerveFactor = (float)Mathf.Sin( swerveFactor);
+            swerveFactor *= Mathf.PI * 2f;
+            swerveFactor = Mathf.Sin( swerveFactor);
 
             float intensity = rings[i].intensity;
             float straightenedUponHigherIntensity = 1f;

@@ -1489,11 +1489,11 @@ public class LuaMods : MonoBehaviour
 			
 			// For prototypes, child 0 is the visual object, and the clone's child 0 receives
 			// commands and the transform.
-			clonedSource = ((GameObject)mainGo.transform.GetChild(0).gameObject);
+			clonedSource = mainGo.transform.GetChild(0).gameObject;
 			cloneParent = (GameObject)GameObject.Instantiate( mainGo );
 			cloneParent.SetActive(true);
 			
-			cloneGo = ((GameObject)cloneParent.transform.GetChild(0).gameObject);
+			cloneGo = cloneParent.transform.GetChild(0).gameObject;
 		}
 
 		// A prefab name that is neither "vehicle" nor a known prototype creates nothing, and the
@@ -2052,7 +2052,7 @@ public class LuaMods : MonoBehaviour
 					dtime = 0f;
 				}
 				args[0] = dtime;
-				args[1] = (double)GetCurrentTrackLocation();
+				args[1] = GetCurrentTrackLocation();
 				args[2] = (double)Surfer.singlePlayerOnly_latestStrafe;
 				args[3] = GetInput();
 				

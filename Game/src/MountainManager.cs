@@ -157,7 +157,7 @@ public class MountainManager : MonoBehaviour
 
     bool CollidesWithTrack(GameObject go, int startRing)
     {
-        MeshCollider meshCollider = (MeshCollider)go.GetComponent<MeshCollider>();
+        MeshCollider meshCollider = go.GetComponent<MeshCollider>();
         int timeStep = 50;
         int collisionXOffset = 0;
 

@@ -24,7 +24,7 @@ public class PauseScreenManager : Menu {
 
 	void ShowAchievements()
 	{
-		((AchievementManager)AchievementManager.Instance).ShowAchievementGuide();
+		AchievementManager.Instance.ShowAchievementGuide();
 	}
 
 	void Restart()

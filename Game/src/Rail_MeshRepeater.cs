@@ -75,8 +75,8 @@ public class Rail_MeshRepeater : MonoBehaviour {
 		mesh = new Mesh();
 		// Buffers are sized for ringSpan copies; rings beyond the track end leave the tail unused,
 		// and Rebuild fills it.
-		int n = mirrorMesh.vertexCount * (int)ringSpan;
-		int m = mirrorMesh.triangles.Length * (int)ringSpan;
+		int n = mirrorMesh.vertexCount * ringSpan;
+		int m = mirrorMesh.triangles.Length * ringSpan;
 		vertices = new Vector3[ n ];
 		colors = new Color[ n ];
 		triangles = new int[ m ];
@@ -116,7 +116,7 @@ public class Rail_MeshRepeater : MonoBehaviour {
 			for (i=0;i<triangleKnotsPerRing;i++) {
 				// Each copy reuses the source triangle list shifted by its own vertex block, e.g.
 				// copy 2 of a 24-vertex mesh adds 48.
-				triangles[triKnotsBase + i] = (int)(vertsBase + mirrorMesh.triangles[i]);
+				triangles[triKnotsBase + i] = vertsBase + mirrorMesh.triangles[i];
 			}
 		}
 		
@@ -148,10 +148,10 @@ public class Rail_MeshRepeater : MonoBehaviour {
 	private void Rebuild() {
 		// Starts a little behind the playhead (startRingOffset) so the strip covers the player's
 		// position; clamped to ring 0.
-		int startKnot = Mathf.Max( 0, (int)SongSync.Playhead.iCurrentRing + startRingOffset );
-		int endKnot = Mathf.Min( (int)rings.Length, startKnot + (int)(ringSpan*ringSpacing) );
+		int startKnot = Mathf.Max( 0, SongSync.Playhead.iCurrentRing + startRingOffset );
+		int endKnot = Mathf.Min( rings.Length, startKnot + ringSpan*ringSpacing );
 		// Capped at Length - 2 so rings[i + 1] is always in range.
-		endKnot = Mathf.Min( endKnot, (int)rings.Length - 2 );
+		endKnot = Mathf.Min( endKnot, rings.Length - 2 );
 		
 		TrackServer.Node ring;
 		TrackServer.Node nextRing;

@@ -126,11 +126,11 @@ public class Rail_WavingWater : MonoBehaviour {
 	void Build() {
 		mesh = new Mesh();
 		
-		int n = extrusionPoints.Length * (int)ringSpan;
+		int n = extrusionPoints.Length * ringSpan;
 		
 		// One quad per neighbouring point pair per ring gap, plus the wrap-around pair when the
 		// loop is closed, e.g. 1000 rings and 4 points closed give 999 * 4 = 3996 quads.
-		numQuads = ( ((int)ringSpan - 1) * (extrusionPoints.Length - (shouldCloseExtrusionLoop ? 0 : 1)));
+		numQuads = ( (ringSpan - 1) * (extrusionPoints.Length - (shouldCloseExtrusionLoop ? 0 : 1)));
 		
 		int m = numQuads * 6;
 		vertices = new Vector3[ n ];
@@ -244,7 +244,7 @@ public class Rail_WavingWater : MonoBehaviour {
 		Color[] ringColorsByJumpDistance = FlightPlanPrescanner.Instance.ringColorsByJumpDistance;
 		Color[] ringColorsByJumpTime 		 = FlightPlanPrescanner.Instance.ringColorsByJumpTime;
 		
-		int startKnot = Mathf.Max( 0, (int)SongSync.Playhead.iCurrentRing + startRingOffset );
+		int startKnot = Mathf.Max( 0, SongSync.Playhead.iCurrentRing + startRingOffset );
 		
 		if (stretchToFinish) {
 			// Spreads ringSpan samples over the remaining track, e.g. 5000 rings left and ringSpan
@@ -264,8 +264,8 @@ public class Rail_WavingWater : MonoBehaviour {
 			startKnot = 0;
 		}
 		
-		int endKnot = Mathf.Min( (int)rings.Length, startKnot + (int)(ringSpan*ringSpacing) );
-		endKnot = Mathf.Min( endKnot, (int)rings.Length );
+		int endKnot = Mathf.Min( rings.Length, startKnot + ringSpan*ringSpacing );
+		endKnot = Mathf.Min( endKnot, rings.Length );
 		
 		TrackServer.Node ring;
 		

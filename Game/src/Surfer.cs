@@ -730,7 +730,7 @@ public class Surfer : MonoBehaviour, IAttachToHighwayPostUpdater
                     {
                         float curHeight = jumpHeights[ringOffset];
                         float nextHeight = jumpHeights[ringOffsetNext];
-                        worldHeight = Mathf.Lerp(curHeight, nextHeight, (float)partialSeconds);
+                        worldHeight = Mathf.Lerp(curHeight, nextHeight, partialSeconds);
                     }
                     catch {
                         Debug.LogError("Caught error on jumpHeights Lerp");

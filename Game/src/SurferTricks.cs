@@ -362,28 +362,28 @@ public class SurferTricks : MonoBehaviour {
 					trickTimer = 0;
 					// Score = global multiplier × (launch multiplier × points), truncated toward
 					// zero by the int cast. Example: 2 × (1.5 × 100) = 300.
-					UpdateTrickScore((int)((float)Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[0])));
+					UpdateTrickScore((int)(Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[0])));
 					
 					if (useXboxButtonColorsForTrickTrails) { SetTrickTrailColors(new Color(0, 1, 0)); }
 					break;
 				case 2: //x/wake jump
 					trickDuration = CharacterManager.Instance.trickDurations[1];
 					trickTimer = 0;
-					UpdateTrickScore((int)((float)Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[1])));
+					UpdateTrickScore((int)(Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[1])));
 					
 					if (useXboxButtonColorsForTrickTrails) { SetTrickTrailColors(new Color(0, 0, 1)); }
 					break;
 				case 3: //b/spin
 					trickDuration = CharacterManager.Instance.trickDurations[2];
 					trickTimer = 0;
-					UpdateTrickScore((int)((float)Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[2])));
+					UpdateTrickScore((int)(Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[2])));
 					
 					if (useXboxButtonColorsForTrickTrails) { SetTrickTrailColors(new Color(1, 0, 0)); }
 					break;
 				case 4: //y/both jump and spin
 					trickDuration = CharacterManager.Instance.trickDurations[3];
 					trickTimer = 0;
-					UpdateTrickScore((int)((float)Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[3])));
+					UpdateTrickScore((int)(Game.Instance.GetTrickScoreMultiplier() * (myMultiplier * CharacterManager.Instance.trickPoints[3])));
 					
 					if (useXboxButtonColorsForTrickTrails) { SetTrickTrailColors(new Color(1, 0.75f, 0)); }
 					break;

@@ -427,7 +427,7 @@ public class WakeWaves : MonoBehaviour
 		while( myTimer > updateThreshold ) {
 			myTimer = (updateThreshold > 0f) ? myTimer - updateThreshold : updateThreshold;
 			
-			for( i = 0; i < (int)(numRows); ++i ) {
+			for( i = 0; i < numRows; ++i ) {
 				cacheRingOffsets[i] -= (1.0f/(rowsPerRing*(1))); // Record dat waveFront motion!!
 				cacheScales[i].y *= cacheFallRates[i];
 				cacheStrafes[i] += cacheLeans[i] * sidewaysSpeed;
@@ -463,7 +463,7 @@ public class WakeWaves : MonoBehaviour
 		Vector3 vLeftStrafe = new Vector3(leftStrafe, 0f, 0f);
 		Vector3 vRightStrafe = new Vector3(rightStrafe, 0f, 0f);
 		
-		int renderAmount = (int)(numRows);
+		int renderAmount = numRows;
 		if(!surfer.isJumping){
 			renderAmount = 55;
 		}

@@ -132,7 +132,7 @@ public class WakeWavesCubeCache
 						vTemp.y = topHeight + bottomHeightOffset;
 					}
 				}
-				vertices[numCubesAdded * 8 + i] = pos + (Vector3)(rot*vTemp);
+				vertices[numCubesAdded * 8 + i] = pos + rot*vTemp;
 			}
 			if( usingColors ) {
 				for( int i = 0; i < 4; ++i ) {

@@ -791,7 +791,7 @@ public class WaterSurfaceCubes : MonoBehaviour {
         // The queue values are handed out from the farthest chunk to the nearest, so nearer chunks
         // get higher values and draw later. For example, with renderQueue 3500 and 4 chunks, the
         // far chunk gets 3496 and the near chunk 3499.
-        int renderQueueToStart = (int)renderQueue - numChunksToRender;
+        int renderQueueToStart = renderQueue - numChunksToRender;
         for(int c=lastChunkToDraw-1; c >= firstChunkToDraw; c--) {
             i = c;
             if (preBuildMeshes == false) {

@@ -172,7 +172,7 @@ public class WaterSurfaceRolling : MonoBehaviour {
 	{
 		Color color = rings[SongSync.Playhead.iCurrentRing].color;
 		Color newColor = new Color();
-		float[] fft512 = (Music.Instance as Music).GetLiveUnalignedFFT512();
+		float[] fft512 = Music.Instance.GetLiveUnalignedFFT512();
 		
 		int j = 0;
 		// Splits bins 1..504 into 12 bands of 42 bins each (12*42 = 504), so the last read stays

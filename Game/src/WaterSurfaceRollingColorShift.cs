@@ -209,7 +209,7 @@ public class WaterSurfaceRollingColorShift : MonoBehaviour {
 	void BuildRow(WakeWavesCubeCache cubeCache, WakeWavesCubeCache cubeCacheUnderwater)
 	{
 		Color newColor = new Color();
-		float[] fft512 = (Music.Instance as Music).GetLiveUnalignedFFT512();
+		float[] fft512 = Music.Instance.GetLiveUnalignedFFT512();
 		
 		int j = 0;
 		for (int i=1; i<512; i+=42)

@@ -779,7 +779,7 @@ public class Game {
     public int GetLaneFromStrafe(float playerStrafe) {
         // Strafe is split at half a lane spacing either way, so only three lanes (-1, 0, 1) are
         // ever returned.
-        float laneLimit = ((float)laneSpacing) / 2.0f;
+        float laneLimit = laneSpacing / 2.0f;
         if(playerStrafe < -laneLimit) {
             return -1;
         }

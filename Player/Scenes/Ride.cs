@@ -100,7 +100,7 @@ namespace Player
 				return go;
 			});
 			foreach (var c in rigs.Concat(new[] { pause.gameObject }).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList()) Wire(c);
-			var find = (Func<string, GameObject>)(n => rigs.First(g => g.name == n));
+			Func<string, GameObject> find = n => rigs.First(g => g.name == n);
 			foreach (var r in rigs.SelectMany(g => g.GetComponents<Renderer>())) if (r.sharedMaterial == null) r.material = Blank();
 			find("RenderSettings").GetComponent<Skybox>().material = Blank();
 			find("Camera").tag = "MainCamera";
@@ -154,8 +154,8 @@ namespace Player
 						else value = all.FirstOrDefault() ?? (et.Assembly == typeof(SceneManager).Assembly ? null : et == typeof(Transform) ? Placeholder(f.Name, c.gameObject).transform : Placeholder(f.Name, c.gameObject).GetComponent(et) ?? Placeholder(f.Name, c.gameObject).AddComponent(et));
 					}
 					else if (ft == typeof(UnityEngine.Object)) value = Placeholder(f.Name, c.gameObject);
-					else if (et == typeof(GameObject)) value = ft.IsArray ? (object)new GameObject[0] : Placeholder(f.Name, c.gameObject);
-					else if (et == typeof(Material)) value = ft.IsArray ? (object)new[] { Blank() } : Blank();
+					else if (et == typeof(GameObject)) value = ft.IsArray ? new GameObject[0] : Placeholder(f.Name, c.gameObject);
+					else if (et == typeof(Material)) value = ft.IsArray ? new[] { Blank() } : Blank();
 					else if (ft == typeof(Mesh)) value = new Mesh();
 					else if (ft == typeof(Texture) || ft == typeof(Texture2D)) value = new Texture2D(2, 2);
 					else if (ft.IsArray) value = Array.CreateInstance(et, 0);

@@ -94,8 +94,7 @@ internal class LansaNix_NativePINVOKE {
   /// Each view runs the work queued before this call, in order.
   /// </summary>
   internal static void UISystem_Update(HandleRef p) {
-    Obj s = O(p.Handle);
-    foreach (IntPtr v in ((List<IntPtr>)s["views"]).ToArray()) {
+    foreach (IntPtr v in G<List<IntPtr>>(p, "views").ToArray()) {
       Queue<Action> q = G<Queue<Action>>(v, "q");
       for (int n = q.Count; n > 0 && q.Count > 0; n--) q.Dequeue()();
     }

@@ -28,8 +28,7 @@ namespace UnityEngine
 
 		static async Task<byte[]> Fetch(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			Uri uri = new Uri(url);
-			HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
+			HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, new Uri(url));
 			if (postData != null) req.Content = new ByteArrayContent(postData);
 			if (headers != null)
 				foreach (KeyValuePair<string, string> h in headers)
