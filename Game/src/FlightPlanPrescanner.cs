@@ -164,15 +164,13 @@ public class FlightPlanPrescanner {
 	{
 		TrackServer.Node[] rings = Highway.Instance.rings;
 
-		float minAirTime = minAirTimeForMark;
-
 		List<int> bestJumps = new List<int>();
 
 		for (int i = 5; i < rings.Length - 30; i++)
 		{
 			bool isJumpStart = false;
 
-			if (jumpTimes[i] >= minAirTime)
+			if (jumpTimes[i] >= minAirTimeForMark)
 			{
 				isJumpStart = true;
 

@@ -111,8 +111,7 @@ public class LeaderboardData{
 		
 		// The song key mangles artist and title together, while scoreboardSet mangles the title
 		// alone, so the two strings differ for the same song.
-		String name = mangleName(duration, artist + title);
-		currentSongKey = name;
+		currentSongKey = mangleName(duration, artist + title);
 		currentSongDuration = duration;
 		
 	}

@@ -285,9 +285,7 @@ public class Rail_WavingWater : MonoBehaviour {
 				float y = h.GetWavingWaterHeight(i, waveCompression) - rings[i].pos.y;
 				y *= 0.1875f;
 				
-				float max = rings[i].pos.y + y;
-				
-				ringPos.y = max;
+				ringPos.y = rings[i].pos.y + y;
 				
 				ringPos.z = rings[i].pos.z;
 				if (useGuardrailHeights) {

@@ -172,8 +172,7 @@ public class SoundEffectManager : MonoBehaviour
 		StoreSound(badLanding, "landcrash");
 		// The "hit" sound is whatever clip is assigned to the hitColor source, not a separate
 		// field.
-		AudioClip hitTouch = hitColor.clip;
-		StoreSound(hitTouch, "hit");
+		StoreSound(hitColor.clip, "hit");
 		// "trickfail" and "hitgrey" share the same clip.
 		StoreSound(hitGrey, "trickfail");
 		StoreSound(hitGrey, "hitgrey");

@@ -103,9 +103,7 @@ public class TrackServer {
 	private GCHandle ringsHandle;
 		
 	public Node[] BuildAll(float[] sums, double durationSeconds) {
-		Node[] builtRings = BuildTrackNatively(sums, durationSeconds);
-
-		return builtRings;
+		return BuildTrackNatively(sums, durationSeconds);
 	}
 
 	private Node[] BuildTrackNatively(float[] sums, double durationSeconds) {

@@ -117,9 +117,7 @@ public class Track_3DModelMaker : MonoBehaviour {
 		triangles[10] = totalNumberOfVertices - 4;
 		triangles[11] = totalNumberOfVertices - 1;
 		
-		int ii = 0;	// triangle index
-
-		ii = 12;	// after end cap
+		int ii = 12;	// triangle index, after end cap
 
 		for (int i = 0; i < ringsUsed-1; i += step) {
 			curRiOfs = sideWidthCount*i;
@@ -334,9 +332,7 @@ public class Track_3DModelMaker : MonoBehaviour {
 		triangles[4 + 6] = totalNumberOfVertices - numQuadRingsUsed - 4;
 		triangles[5 + 6] = totalNumberOfVertices - numQuadRingsUsed - 1;
 		
-		int ii = 0;
-		
-		ii = 12;
+		int ii = 12;
 		
 		for (int i = 0; i < ringsUsed-1; i += step) {
 			curRiOfs = sideWidthCount*i;

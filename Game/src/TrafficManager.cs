@@ -785,9 +785,7 @@ public class TrafficManager : MonoBehaviour
                 }
             }
 
-            Quaternion rot = originNode.rot;
-
-			activeTraffic[i].rot = rot;
+			activeTraffic[i].rot = originNode.rot;
 
 			// Blocks more than 9 rings behind the player are recycled without a hit or miss, and
 			// are not drawn.

@@ -580,11 +580,7 @@ private static UIGamepadManager s_Instance = null;
 		// and forcefully set that as the active focusObject
 		focusObject = passFocusTo.gameObject;
 		
-		AutoSpriteControlBase focusObjectUIControl =
-							focusObject.GetComponent<AutoSpriteControlBase>();
-		
-			
-		AutoSpriteControlBase uiControl = focusObjectUIControl;
+		AutoSpriteControlBase uiControl = focusObject.GetComponent<AutoSpriteControlBase>();
 		if( uiControl == null )
 		{
 			Debug.LogError("HoverFocusTo object with no button:" + focusObject.name);

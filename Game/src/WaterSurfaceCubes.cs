@@ -302,10 +302,9 @@ public class WaterSurfaceCubes : MonoBehaviour {
             totalChunksInSong++;
         }
 
-        int ringsPerChunk = nmRings;
         if (preBuildMeshes) {
             int chunkID = 0;
-            for (int i=0; i<iTotalRings; i+=ringsPerChunk) {
+            for (int i=0; i<iTotalRings; i+=nmRings) {
                 waveChunks.Add(CreateWaveChunk(i, chunkID++));
             }
         }
@@ -508,8 +507,7 @@ public class WaterSurfaceCubes : MonoBehaviour {
             bool useJumpMarkerWave = false;
             float ringRelativeJumpSeconds = rings[iRing].jumpSeconds; //n.b. capped to 5/4
             float jumpBrightnessScaler = Mathf.Clamp01(ringRelativeJumpSeconds/5);
-            float jumpHeightBonus = 0;
-            jumpHeightBonus = jumpBrightnessScaler*1.2f;
+            float jumpHeightBonus = jumpBrightnessScaler*1.2f;
             if (iRing <= iCurrentRing) {
                 speed = 0.25f;
             }

@@ -206,8 +206,7 @@ public class YardstickManager : MonoBehaviour {
 				if (objectRings[n] < currRingPosition - 10)
 				{
 					transforms[n].rotation = Quaternion.AngleAxis(rings[currRing].rotVector.x, Vector3.up);
-					int offsetIndex = 0;
-					 offsetIndex = currRing % offsets.Length;
+					int offsetIndex = currRing % offsets.Length;
 					
 					shift = transforms[n].rotation * offsets[offsetIndex];
 					
