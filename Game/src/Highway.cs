@@ -394,7 +394,7 @@ public class Highway {
                     }
                     absFromThis = Mathf.Abs (yDeltaTargetToStart - checkEnd);
 
-                    sinAngle = Mathf.Sin( 0.01745329252f * myAngle); // 0.01745... == "Deg2Rad"
+                    sinAngle = Mathf.Sin( Mathf.Deg2Rad * myAngle);
                     // The vertical gap is divided by the sine of 90 minus the pitch. For example,
                     // at a pitch of 60 degrees, a gap of 1 becomes 2.
                     float test = absFromThis / sinAngle;

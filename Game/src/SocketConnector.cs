@@ -127,7 +127,7 @@ public class SocketConnector
 		try
 		{
 			StreamWriter writer = new StreamWriter(this.client.GetStream());
-            writer.Write(data + "|*|");
+            writer.Write(data + delim);
 			writer.Flush();
 		}
 		catch

@@ -275,7 +275,7 @@ public class SongLoader : MonoBehaviour {
         float loopCounter = 0;
         // Estimated frame count, assuming 44100 Hz and 1024 samples per step; e.g. 60 s gives
         // about 2584 steps.
-        float totalLoops = theSong.DurationSeconds* 44100f / 1024f;
+        float totalLoops = theSong.DurationSeconds* MediaPlayer.Rate / 1024f;
         bool isLooping = true;
 
         int stutteredYieldCounter = 0;

@@ -797,7 +797,7 @@ public class Surfer : MonoBehaviour, IAttachToHighwayPostUpdater
             {
                 // A quick flip adds a half-sine hop peaking at 3 units halfway through
                 // quickFlipDuration and returning to 0 at the end.
-                quickFlipAddedHeight = 3f * Mathf.Sin(quickFlipProgress * 3.1415927f);
+                quickFlipAddedHeight = 3f * Mathf.Sin(quickFlipProgress * Mathf.PI);
                 worldHeight += quickFlipAddedHeight;
             }
 
