@@ -157,9 +157,9 @@ public class SurferCharacter : MonoBehaviour {
 	
 	void MsgLanded()
 	{
-		isCameraExternal = false;
 		isJumping = false;
 		Squat();
+		isCameraExternal = false;
 		// Invoke looks the method up by name, so renaming StandUp breaks this call.
 		this.Invoke("StandUp", 0.85f);
 	}
