@@ -125,7 +125,7 @@ public static class TrafficGenerator {
                 }
             }
             else if (easyOrCasual) {
-				block.iType = GetRandomNonStoneColor(easyOrCasual);
+				block.iType = GetRandomNonStoneColor(tricky);
 			}
 			traffic[i] = block;
 		}
