@@ -65,16 +65,15 @@ public class JumpRamps : MonoBehaviour {
                 int minOffset = Mathf.Max(0, longestJumpIndex - segmentSizeCalc * 2);
                 int maxOffset = Mathf.Min(rings.Length - 1, longestJumpIndex + segmentSizeCalc * 2);
                 for (int j = minOffset; j < maxOffset; j++) {
-                    // Only a strictly longer jump inside the window adds a node, so a block's own
-                    // peak is added only when a neighbour beats it. Nodes land in scan order, not
-                    // ring order.
+                    // A strictly longer jump inside the window replaces the block's own peak; the
+                    // window's longest jump gets the node. Nodes land in scan order, not ring order.
                     if (rings[j].jumpSeconds > longestJumpSeconds) {
                         longestJumpSeconds = rings[j].jumpSeconds;
                         longestJumpIndex = j;
-                        if (!jumpnodes.Contains(longestJumpIndex)) {
-                            jumpnodes.Add(longestJumpIndex);
-                        }
                     }
+                }
+                if (!jumpnodes.Contains(longestJumpIndex)) {
+                    jumpnodes.Add(longestJumpIndex);
                 }
             }
         }

@@ -108,6 +108,21 @@ end");
 		Assert.True(rendered is RenderTexture && screens.All(s => s.renderer.sharedMaterial.mainTexture == rendered));
 	}
 
+	// A mode with ramps: the track's longest jump (a slow 40 s swell holds some of over 4 s) gets a ramp at its ring.
+	[Fact]
+	public void ARampsModePutsARampAtTheLongestJump()
+	{
+		var r = Boot("ramps", "ramps", "GameplaySettings{ jumpmode = 'ramps' }", null, true, 40, n => 0.5 + 0.5 * Math.Sin(n / 11000.0));
+		r.Queue(ToRide);
+		Fresh.Run(r, 3000, () => Application.loadedLevelName == "GameplayTricky" && Game.Instance.gameIsRunning);
+		Fresh.Run(r, 5);
+		var rings = Highway.Instance.rings;
+		var best = rings.OrderByDescending(n => n.jumpSeconds).First();
+		Assert.True(CharacterManager.Instance.useRamps && best.jumpSeconds >= 4);
+		var ramps = UnityEngine.Object.FindObjectOfType<JumpRamps>();
+		Assert.Contains(Array.IndexOf(rings, best), (int[])typeof(JumpRamps).GetField("rampRings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ramps));
+	}
+
 	// The ride's final score goes to the board under its own song; only a better one replaces it,
 	// and the next start reads the board back.
 	[Fact]
