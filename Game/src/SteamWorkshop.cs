@@ -700,67 +700,73 @@ public class SteamWorkshop : MonoBehaviour
   {
     Debug.Log("CallbackUGCDownload. value.Size:" + value.Size + " value.Handle:" + value.Handle + " value.Result:" + value.Result + " ioFailure:" + ioFailure);
 
-    // Every exit path still reaches the counter increment at the end, which DownloadAllUGC waits
-    // on.
-    if (!ioFailure && value.Result == SteamTypes.Result.OK)
+    // Every exit path, a throw included, still reaches the counter increment at the end, which
+    // DownloadAllUGC waits on.
+    try
     {
-      byte[] datas = new byte[value.Size];
-      int ret = cloud.UGCRead(value.Handle, datas, 0);
-      Debug.Log("cloud.UGCRead ret:" + ret);
-
-      if (ret != value.Size)
+      if (!ioFailure && value.Result == SteamTypes.Result.OK)
       {
-        Debug.LogError("SteamWorkshop file read wasn't expected size!");
+        byte[] datas = new byte[value.Size];
+        int ret = cloud.UGCRead(value.Handle, datas, 0);
+        Debug.Log("cloud.UGCRead ret:" + ret);
+
+        if (ret != value.Size)
+        {
+          Debug.LogError("SteamWorkshop file read wasn't expected size!");
+        }
+        else
+        {
+          // must write to temp because cant't write directly to data dir
+          string tempTo = Application.temporaryCachePath + "/" + Path.GetFileName(value.FileName);
+          using (FileStream fs = File.Open(tempTo, FileMode.Create, FileAccess.Write))
+          using (BinaryWriter writer = new BinaryWriter(fs))
+          {
+            Debug.Log("wrote ugc data to temp file:" + tempTo);
+            writer.Write(datas);
+          }
+
+          // unzip
+          using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(tempTo))
+          {
+            ulong creatorID = value.CreatorID.AsUInt64;
+            bool isSkin = gCurrentDownloadIsSkin;
+            string ugcPath = rootPath + (isSkin ? "/skins/" : "/mods/") + creatorID.ToString() + "/" + Path.GetFileNameWithoutExtension(value.FileName);
+            if (!Directory.Exists(ugcPath))
+            {
+              Directory.CreateDirectory(ugcPath);
+            }
+            Debug.Log("Extracting UGC to:" + ugcPath);
+            foreach (Ionic.Zip.ZipEntry entry in zip)
+            {
+              // Entries whose resolved path falls outside ugcPath, for example ones using "..", are
+              // not extracted.
+              if (!IsInsideFolder(ugcPath, entry.FileName))
+              {
+                Debug.LogWarning("Skipping UGC zip entry outside target folder:" + entry.FileName);
+                continue;
+              }
+              entry.Extract(ugcPath, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
+            }
+            // mark as up to date so it isn't downloaded again on every restart
+            DirectoryInfo di = new DirectoryInfo(ugcPath);
+            // The folder has the zip's lower-cased name; its script, read as <folder>/<folder>.lua, gets the same case.
+            string script = di.Name + ".lua";
+            foreach (FileInfo lua in di.GetFiles("*.lua"))
+              if (lua.Name != script && lua.Name.ToLower() == script) lua.MoveTo(Path.Combine(ugcPath, script), true);
+            di.LastWriteTime = System.DateTime.Now;
+          }
+          File.Delete(tempTo);
+        }
       }
       else
       {
-        // must write to temp because cant't write directly to data dir
-        string tempTo = Application.temporaryCachePath + "/" + Path.GetFileName(value.FileName);
-        using (FileStream fs = File.Open(tempTo, FileMode.Create, FileAccess.Write))
-        using (BinaryWriter writer = new BinaryWriter(fs))
-        {
-          Debug.Log("wrote ugc data to temp file:" + tempTo);
-          writer.Write(datas);
-        }
-
-        // unzip
-        using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile(tempTo))
-        {
-          ulong creatorID = value.CreatorID.AsUInt64;
-          bool isSkin = gCurrentDownloadIsSkin;
-          string ugcPath = rootPath + (isSkin ? "/skins/" : "/mods/") + creatorID.ToString() + "/" + Path.GetFileNameWithoutExtension(value.FileName);
-          if (!Directory.Exists(ugcPath))
-          {
-            Directory.CreateDirectory(ugcPath);
-          }
-          Debug.Log("Extracting UGC to:" + ugcPath);
-          foreach (Ionic.Zip.ZipEntry entry in zip)
-          {
-            // Entries whose resolved path falls outside ugcPath, for example ones using "..", are
-            // not extracted.
-            if (!IsInsideFolder(ugcPath, entry.FileName))
-            {
-              Debug.LogWarning("Skipping UGC zip entry outside target folder:" + entry.FileName);
-              continue;
-            }
-            entry.Extract(ugcPath, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
-          }
-          // mark as up to date so it isn't downloaded again on every restart
-          DirectoryInfo di = new DirectoryInfo(ugcPath);
-          // The folder has the zip's lower-cased name; its script, read as <folder>/<folder>.lua, gets the same case.
-          string script = di.Name + ".lua";
-          foreach (FileInfo lua in di.GetFiles("*.lua"))
-            if (lua.Name != script && lua.Name.ToLower() == script) lua.MoveTo(Path.Combine(ugcPath, script), true);
-          di.LastWriteTime = System.DateTime.Now;
-        }
-        File.Delete(tempTo);
+        Debug.Log("ioFailure error on CallbackUGCDownload");
       }
     }
-    else
+    finally
     {
-      Debug.Log("ioFailure error on CallbackUGCDownload");
+      countUnzippedFiles++;
     }
-    countUnzippedFiles++;
   }
 
   private static bool IsInsideFolder(string baseFolder, string entryName)

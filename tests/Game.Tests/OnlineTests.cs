@@ -88,6 +88,20 @@ public class OnlineTests
 		Assert.Equal(File.ReadAllText(Path.Combine(mod, "My Wake.lua")), ModeSelect.liveCode);
 	}
 
+	// A subscribed item whose zip is broken: its download at the start fails, and the download still comes to its end.
+	[Fact]
+	public void ABrokenSubscribedItemStillEndsTheDownload()
+	{
+		string workshop = Path.Combine(Folders(""), "Data", "steam_stub", "workshop");
+		Directory.CreateDirectory(Path.Combine(workshop, "7"));
+		File.WriteAllText(Path.Combine(workshop, "7", "broken.zip"), "not a zip");
+		File.WriteAllText(Path.Combine(workshop, "7", "details.json"), "{\"Id\":7,\"Owner\":76561197960265729,\"Tags\":\"mod\",\"File\":\"broken.zip\",\"Updated\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "}");
+		File.WriteAllText(Path.Combine(workshop, "subscribed.txt"), "7\n");
+		Boot("", 300);
+		Assert.Contains("starting download for UGC:broken.zip", Engine.Log);
+		Assert.Contains("ugc download complete. not reloading scene.", Engine.Log);
+	}
+
 	static void Pick(string row)
 	{
 		var list = UnityEngine.Object.FindObjectOfType<SongSelector>().scrollList;
