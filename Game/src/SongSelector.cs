@@ -68,7 +68,9 @@ public class SongSelector : MonoBehaviour
 		foreach (string e in entries)
 		{
 			IUIListObject item = scrollList.CreateItem(prefab_ListItem);
-			item.Text = e == null ? "Random song from your library" : e == scRoot ? "SoundCloud/" : IsFolder(e) ? Path.GetFileName(e.TrimEnd(Path.DirectorySeparatorChar)) + "/" : Path.GetFileName(e);
+			// A music-service title may hold the separator, so it is all that follows the folder.
+			string name = e == null || e == scRoot ? null : e.StartsWith(scRoot) ? e.Substring(dir.Length).TrimEnd(Path.DirectorySeparatorChar) : Path.GetFileName(e.TrimEnd(Path.DirectorySeparatorChar));
+			item.Text = e == null ? "Random song from your library" : e == scRoot ? "SoundCloud/" : IsFolder(e) ? name + "/" : name;
 			item.AddValueChangedDelegate(UIGlobals.Instance.ListItemClickedDelegate);
 		}
 		// The rows are linked in a ring for the gamepad and keyboard; the first row takes the focus.

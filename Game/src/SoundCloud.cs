@@ -170,7 +170,12 @@ public class SoundCloud
 			}
 
 			if (!subItemFound)
-				return null;
+			{
+				if (i + 1 == pathItems.Length)
+					return null;
+				// A title may hold the separator: an unmatched segment is joined to the next one.
+				pathItems[i + 1] = s + Path.DirectorySeparatorChar + pathItems[i + 1];
+			}
 		}
 
 		return currentFolder;

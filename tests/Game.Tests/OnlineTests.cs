@@ -120,7 +120,11 @@ public class OnlineTests
 	[Fact]
 	public void MusicServiceLoginListsItsFoldersAndAPickedTrackIsDownloadedAndAnalysed()
 	{
-		var service = MusicService.Start(0, Path.Combine(AppContext.BaseDirectory, "MusicService", "sample"));
+		// The sample, its track "My Tone" named with the path separator in it.
+		string sample = Path.Combine(AppContext.BaseDirectory, "MusicService", "sample"), data = Fresh.Folder("music");
+		File.Copy(Path.Combine(sample, "tone.wav"), Path.Combine(data, "tone.wav"));
+		File.WriteAllText(Path.Combine(data, "data.json"), File.ReadAllText(Path.Combine(sample, "data.json")).Replace("My Tone", "My Tone 1/2"));
+		var service = MusicService.Start(0, data);
 		Folders("https://api.soundcloud.com/ " + service.BaseUrl + "\nhttps://soundcloud.com/ " + service.BaseUrl);
 		try
 		{
@@ -142,13 +146,13 @@ public class OnlineTests
 				Tap(GameObject.Find("Up a folder").GetComponent<UIButton>());
 				Tap(GameObject.Find("Up a folder").GetComponent<UIButton>());
 				Pick("Tracks/");
-				Pick("My Tone");
+				Pick("My Tone 1/2");
 				Fresh.Run(r, 3000, () => { System.Threading.Thread.Sleep(1); return GameObject.Find("Ride") != null; });
 				string got = Path.Combine(root, "Data");
-				Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "MusicService", "sample", "tone.wav")), File.ReadAllBytes(Directory.GetFiles(Path.Combine(got, "songs")).Single()));
+				Assert.Equal(File.ReadAllBytes(Path.Combine(sample, "tone.wav")), File.ReadAllBytes(Directory.GetFiles(Path.Combine(got, "songs")).Single()));
 				Assert.Single(Directory.GetFiles(Path.Combine(got, "ash")));
 				Assert.NotEmpty(AshBank.Instance.ashSums);
-				Assert.Equal("My Tone", Music.Instance.GetCurrentSong().Name);
+				Assert.Equal("My Tone 1/2", Music.Instance.GetCurrentSong().Name);
 			});
 		}
 		finally
