@@ -903,8 +903,6 @@ public class Game {
 
         Highway.Instance.CalcGuardrailHeights();
         Highway.Instance.MarkOptimalJumps(bestJumps);
-        Messenger<TrackServer.Node[]>.Broadcast("HighwayBuilt_EarlyOne", Highway.Instance.rings, MessengerMode.DONT_REQUIRE_LISTENER);
-        Messenger<TrackServer.Node[]>.Broadcast("HighwayBuilt", Highway.Instance.rings, MessengerMode.DONT_REQUIRE_LISTENER);
     }
 
     public void LaunchGame(bool trackBuildNeeded) {

@@ -74,9 +74,13 @@ public class RideTests
 	public void TheTrackIsBuiltFromTheChosenSongsCurve()
 	{
 		var r = Boot(true);
+		// The highway-built listeners run once a track, after the skin's.
+		var built = new System.Collections.Generic.List<string>();
+		foreach (var m in new[] { "HighwayBuilt_ExtraEarlyLuaSkin", "HighwayBuilt" }) Messenger<TrackServer.Node[]>.AddListener(m, n => built.Add(m));
 		Song("beats.wav", 6, 0.25, 0.15);
 		Song("swell.wav", 8, 9, 0.1, 3);
 		Fresh.ToRide(r, "beats.wav");
+		Assert.Equal(new[] { "HighwayBuilt_ExtraEarlyLuaSkin", "HighwayBuilt" }, built);
 		var beats = Highway.Instance.rings.ToArray();
 		Assert.Equal(0f, beats[0].seconds);
 		Assert.Equal(6f, beats[^1].seconds, 1);
