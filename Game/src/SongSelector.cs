@@ -69,8 +69,7 @@ public class SongSelector : MonoBehaviour
 		{
 			IUIListObject item = scrollList.CreateItem(prefab_ListItem);
 			// A music-service title may hold the separator, so it is all that follows the folder.
-			string name = e == null || e == scRoot ? null : e.StartsWith(scRoot) ? e.Substring(dir.Length).TrimEnd(Path.DirectorySeparatorChar) : Path.GetFileName(e.TrimEnd(Path.DirectorySeparatorChar));
-			item.Text = e == null ? "Random song from your library" : e == scRoot ? "SoundCloud/" : IsFolder(e) ? name + "/" : name;
+			item.Text = e == null ? "Random song from your library" : e == scRoot ? "SoundCloud/" : (e.StartsWith(scRoot) ? e.Substring(dir.Length).TrimEnd(Path.DirectorySeparatorChar) : Path.GetFileName(e.TrimEnd(Path.DirectorySeparatorChar))) + (IsFolder(e) ? "/" : "");
 			item.AddValueChangedDelegate(UIGlobals.Instance.ListItemClickedDelegate);
 		}
 		// The rows are linked in a ring for the gamepad and keyboard; the first row takes the focus.
